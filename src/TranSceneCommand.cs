@@ -1,0 +1,9 @@
+using strange.extensions.command.impl;
+using UnityEngine;
+
+public class TranSceneCommand : Command
+{
+    public override void Execute()
+    {
+    }
+}

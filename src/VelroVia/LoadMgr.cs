@@ -1,0 +1,239 @@
+using VelroVia;
+using Spine.Unity;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace VelroVia
+{
+    /// <summary>
+    /// Loads prefabs, configs and Spine data through ABMgr. UI sprite holder objects are cached by
+    /// name as children of this manager.
+    /// </summary>
+    public class LoadMgr : MonoSingleton<LoadMgr>
+    {
+        private Dictionary<string, GameObject> m_assets = new Dictionary<string, GameObject>();
+
+        public LoadMgr()
+        {
+
+        }
+
+        /// <summary>
+        /// 释放Go
+        /// </summary>
+        public void DisposeGo(string assetName)
+        {
+            // A missing name does nothing. The entry is removed before the object is destroyed.
+            GameObject go = null;
+            m_assets.TryGetValue(assetName, out go);
+            m_assets.Remove(assetName);
+
+            if (null != go)
+            {
+                GameObject.Destroy(go);
+            }
+           
+        }
+
+        public Sprite LoadUISpriteSync(string assetName)
+        {
+            // The format is "holder@sprite". A name without '@' throws when reading paths[1].
+            string[] paths = assetName.Split('@');
+            string abName = paths[0];
+            string spaName = paths[1];
+
+            // A cached holder serves the sprite without loading any bundle.
+            if (m_assets.ContainsKey(abName))
+            {
+                GameObject go = m_assets[abName];
+                SpriteData spd = go.GetComponent<SpriteData>();
+                Sprite spaData = spd.GetSprite(spaName);
+
+                return spaData;
+            }
+            
+            // This path loads the UI bundle directory as one bundle and instantiates the holder
+            // named abName from it.
+            String uiPath = ABPathTools.UIABPath().TrimEnd('/');
+            BundleInfo bi1 = ABMgr.Instance.LoadBundleSync(uiPath);
+            GameObject prefab1 = bi1.Instantiate(abName);
+            // The dictionary entry keeps the holder reusable until DisposeGo destroys it.
+            prefab1.transform.SetParent(transform);
+            prefab1.name = abName;
+
+            m_assets.Add(abName, prefab1);
+
+            SpriteData data = prefab1.GetComponent<SpriteData>();
+            Sprite spData = data.GetSprite(spaName);
+
+            return spData;
+        }
+
+        public void LoadUISpriteAsync(string assetName, Action<Sprite> handle)
+        {
+            string[] paths = assetName.Split('@');
+            string _abName = paths[0];
+            string _assetName = paths[1];
+
+            if (m_assets.ContainsKey(_abName))
+            {
+                GameObject go = m_assets[_abName];
+                SpriteData spd = go.GetComponent<SpriteData>();
+                Sprite spaData = spd.GetSprite(_assetName);
+
+                handle(spaData);
+                return;
+            }
+            
+            // Here the bundle path ends with the holder's own name.
+            String uiPath = ABPathTools.UIABPath() + _abName;
+            ABMgr.Instance.LoadBundleAsync(uiPath, (info) =>
+            {
+                GameObject go = info.Instantiate(_abName);
+                go.transform.SetParent(transform);
+                go.name = _abName;
+                m_assets.Add(_abName, go);
+
+                SpriteData spd = go.GetComponent<SpriteData>();
+                Sprite spaData = spd.GetSprite(_assetName);
+                handle(spaData);
+            });
+        }
+
+        public void LoadScene(string abName, string assetName)
+        {
+        }
+
+        public GameObject LoadStarScenes(string assetName)
+        {
+            GameObject obj = null;
+            // Each scene prefab is its own bundle under "Scenes/", named like the asset.
+            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "Scenes/" + assetName).Instantiate(assetName);
+            return obj;
+        }
+
+        public GameObject LoadGameObject(string assetName)
+        {
+            GameObject obj = null;
+            // Each prefab is its own bundle named after the asset.
+            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + assetName).Instantiate(assetName);
+            return obj;
+        }
+
+        public T LoadGameObject<T>(string assetName)
+        {
+            GameObject obj = LoadGameObject(assetName);
+            return obj.GetComponent<T>();
+        }
+
+        public void LoadGameObjectAsync(string assetName, Action<GameObject> handle)
+        {
+            ABMgr.Instance.LoadBundleAsync(ABPathTools.PrefabsABPath() + assetName, (info) => {
+                if (handle != null)
+                {
+                    handle(info.Instantiate(assetName));
+                }
+            });
+        }
+
+        /// <summary>
+        /// 加载Ui资源
+        /// </summary>
+        public GameObject LoadUiGameObject(string assetName)
+        {
+            GameObject obj = null;
+            // All UI prefabs share the single "uiprefabs" bundle.
+            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs").
+                Instantiate(assetName);
+            return obj;
+        }
+
+        public T LoadUiGameObject<T>(string assetName)
+        {
+            GameObject obj = null;
+            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs")
+                .Instantiate(assetName);
+            return obj.GetComponent<T>();
+        }
+
+        public void LoadUiGameObjectAsync<T>(string assetName, Action<T> handle)
+        {
+            ABMgr.Instance.LoadBundleAsync(ABPathTools.PrefabsABPath() + "uiprefabs", (info) =>
+            {
+                if (handle != null)
+                {
+                    handle(info.Instantiate(assetName).GetComponent<T>());
+                }
+            });
+        }
+
+        /// <summary>
+        /// 加载可编程对象
+        /// </summary>
+        /// <param name="assetName"> assetName </param>
+        public ScriptableObject LoadScriptableObject(string assetName, out BundleInfo bundleInfo)
+        {
+            ScriptableObject obj = null;
+            bundleInfo = null;
+            bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + assetName);
+            // Gives null if the asset is not a ScriptableObject. bundleInfo is handed out so the
+            // caller can reach the bundle afterwards.
+            obj = bundleInfo.Bundle.LoadAsset(assetName) as ScriptableObject;
+            return obj;
+        }
+
+        public T LoadJson<T>(string assetName, out BundleInfo bundleInfo, bool delEnd = true)
+        {
+            TextAsset ta = null;
+            bundleInfo = null;
+            bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.GetProjConfig().configsDir);
+            ta = bundleInfo.Bundle.LoadAsset<TextAsset>(assetName);
+
+            string dataStr = ta.text;
+            if (delEnd)
+            {
+                // Keeps the text after the first ':' and drops the last character.
+                // {"data":{"a":1}} becomes {"a":1}. With no ':', only the last character is
+                // dropped.
+                int dot = dataStr.IndexOf(':');
+                dataStr = dataStr.Substring(dot + 1, dataStr.Length - dot - 2);
+            }
+            T obj = JsonUtility.FromJson<T>(dataStr);
+            return obj;
+        }
+
+        #region Skeleton
+
+        public Spine.Unity.SkeletonDataAsset LoadSkeletonDataAsset(string assetName, out BundleInfo bundleInfo)
+        {
+            Spine.Unity.SkeletonDataAsset sda = null;
+            bundleInfo = null;
+            // All Spine data assets share one bundle, named by the path without its trailing
+            // slash.
+            bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.SkeletondataPath().TrimEnd('/'));
+            sda = bundleInfo.Bundle.LoadAsset<Spine.Unity.SkeletonDataAsset>(assetName);
+            return sda;
+        }
+
+        /// <summary>
+        /// 加载骨骼动画数据
+        /// </summary>
+        /// <param name="assetName"> 加载资源名字,后缀名需指定 </param>
+        public void LoadSkeletonDataAssetAsync(string assetName, Action<Spine.Unity.SkeletonDataAsset, BundleInfo> handle)
+        {
+            SkeletonDataAsset sda = null;
+            ABMgr.Instance.LoadBundleAsync(ABPathTools.SkeletondataPath().TrimEnd('/'), (info) =>
+            {
+                sda = info.Bundle.LoadAsset<Spine.Unity.SkeletonDataAsset>(assetName);
+                if (handle != null)
+                {
+                    handle(sda, info);
+                }
+            });
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace VelroVia
+{
+    public class SceneMgr : MonoSingleton<SceneMgr>
+    {
+        /// <summary>
+        /// 当前场景名
+        /// </summary>
+        public string CurrentScene { get; private set; }
+
+        /// <summary>
+        /// 加载设置的场景
+        /// </summary>
+        public void LoadSettingScene(string sceneName)
+        {
+            CurrentScene = sceneName;
+            SceneManager.LoadScene(sceneName);
+        }
+
+        /// <summary>
+        /// 加载设置的场景
+        /// </summary>
+        public AsyncOperation LoadSettingSceneAsync(string sceneName)
+        {
+            AsyncOperation _asyncOp = SceneManager.LoadSceneAsync(sceneName);
+            return _asyncOp;
+        }
+
+        /// <summary>
+        /// 加载ab 中的场景
+        /// </summary>
+        public void LoadABSceneSync(string abName)
+        {
+            CurrentScene = abName;
+            var _bundleInfo = ABMgr.Instance.LoadBundleSync(abName);
+            SceneManager.LoadScene(abName);
+        }
+
+        /// <summary>
+        /// 加载ab 中的场景
+        /// </summary>
+        public void LoadABSceneAsync(string abName)
+        {
+            CurrentScene = abName;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VelroVia
+{
+    public class SdkMgr : MonoSingleton<SdkMgr>
+    {
+        
+    }
+}
