@@ -1,0 +1,50 @@
+// The scenes that the code loads, built in a few lines each (scenes are not written): each scene's
+// root scripts, a main camera and an event system.
+using System;
+using System.IO;
+using StandIn;
+using UnityEngine;
+
+public static class Scenes
+{
+    /// <summary>The project's Assets folder, found above the working folder or the program.</summary>
+    public static string FindAssets()
+    {
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+        {
+            for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+            {
+                if (Directory.Exists(Path.Combine(d.FullName, "Assets")) && Directory.Exists(Path.Combine(d.FullName, "host")))
+                    return Path.Combine(d.FullName, "Assets");
+            }
+        }
+        throw new DirectoryNotFoundException("No Assets folder above " + Directory.GetCurrentDirectory());
+    }
+
+    /// <summary>Sets the paths, registers the scene builder and loads the first scene.</summary>
+    public static void Start(string assets, string persistent, string firstScene)
+    {
+        Player.Init(assets, persistent);
+        Player.SceneBuilder = Build;
+        Player.LoadScene(firstScene);
+    }
+
+    public static void Build(string name)
+    {
+        switch (name)
+        {
+            case "CheckUpdate":
+                Add(new GameObject("CheckAssets"), "CheckAssets");
+                break;
+            default:
+                Debug.LogError("The host has no scene named " + name);
+                break;
+        }
+    }
+
+    private static Component Add(GameObject go, string type)
+    {
+        try { return go.AddComponent(PrefabLoader.FindType(type)); }
+        catch (TypeLoadException e) { Debug.LogError(e.Message); return null; }
+    }
+}
