@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 namespace StandIn
 {
-    public static class Player
+    public static partial class Player
     {
         public const float FrameTime = 1f / 60f;
 
