@@ -17,7 +17,7 @@ public abstract class BaseMap : UnityEngine.MonoBehaviour, VelroVia.IEventListne
     /// the code throws.
     /// </summary>
     public virtual void Init() {
-        if (Type == StarType.None) {
+        if (Type == StarType.Def) {
             LogDebug.LogError("场景设置为空，不能初始化地图 " + Type);
             return;
         }

@@ -186,7 +186,7 @@ public class InfoMgr : MonoSingleton<InfoMgr>
         {
             IsFirstPlay = true;
             Infos = new PlayerInfo();
-            Infos.UnlockStars.Add((int)StarType.YuYinZhou);
+            Infos.UnlockStars.Add((int)SelectStarPanel2.StarArrange[0]);
             // Starting balance is set absolutely, not added, so any leftover coin value is
             // replaced with 50.
             MoneyMgr.Instance.Trim(50);

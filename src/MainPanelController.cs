@@ -130,7 +130,7 @@ public class MainPanelController : BaseViewController
                     {
                         UIMgr.Instance.CloseUI("Main2");
                     });
-                    MonoSingleton<StarMgr>.Instance.LoadStar(StarType.Null);
+                    MonoSingleton<StarMgr>.Instance.LoadStar(StarType.Def);
                     Input.multiTouchEnabled = false;
                     Time.timeScale = 1;
                 }
