@@ -564,7 +564,7 @@ public static class Tools
     /// <typeparam name="T"></typeparam>
     /// <param name="name"></param>
     /// <returns></returns>
-    public static T EnumParse<T>(string name)
+    public static T EnumParse<T>(this string name)
     {
         return (T)Enum.Parse(typeof(T), name);
     }

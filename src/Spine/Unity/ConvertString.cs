@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-    public class ConvertString
+    public static class ConvertString
     {
         //可以任意增删，但是不能小于8个
         public const string Seed = "CHANGEME";
@@ -19,7 +19,7 @@ namespace Spine.Unity
         /// <param name="oriString">原码</param>
         /// <param name="seedString">种子（必须是8位）</param>
         /// <returns>密文</returns>
-        public static string ConvertO4T(string oriString, string seedString = Seed)
+        public static string ConvertO4T(this string oriString, string seedString = Seed)
         {
             try
             {
@@ -46,7 +46,7 @@ namespace Spine.Unity
         /// <param name="tarString">密文</param>
         /// <param name="seedString">种子（必须是8位）</param>
         /// <returns>原码</returns>
-        public static string ConvertT4O(string tarString, string seedString = Seed)
+        public static string ConvertT4O(this string tarString, string seedString = Seed)
         {
             try
             {
