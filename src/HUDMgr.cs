@@ -9,13 +9,17 @@ public enum ShowNumType
     Damage,     //伤害
     Crit,       //暴击
     Bullet,      //子弹伤害
-    Hide        //隐藏
+    Hide,        //隐藏
+    Def,        //普通伤害
+    RoleHead,   //击中头部
+    RoleBody    //击中身体
 }
 
 public enum ShowTextType
 {
     AddBuff, //增加buff
-    Crit //暴击
+    Crit, //暴击
+    Rebrith //重生
 }
 
 public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
@@ -349,6 +353,7 @@ public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
                 break;
             //红色
             case ShowNumType.Crit:
+            case ShowNumType.RoleHead:  //头部受击按暴击显示
                 text.color = new Color(1, 0, 0, 1);
                 // Crit numbers are drawn at double scale, using the same red as ordinary damage.
                 item.transform.localScale *= 2;

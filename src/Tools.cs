@@ -885,4 +885,31 @@ public static class DaltetecMath
         }
         return false;
     }
+    /// <summary>
+    /// 连线交点: where segment p1-p2 crosses segment p3-p4 in the x-y plane. Exist when the crossing
+    /// lies on both segments, Extension when only the lines' extensions cross, Null (and a zero
+    /// point) for parallel lines. The point takes its z from p1-p2.
+    /// </summary>
+    public static CrossPointType LianZX_JD(Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p4, out Vector3 crossPoint)
+    {
+        crossPoint = Vector3.zero;
+        Vector2 d1 = new Vector2(p2.x - p1.x, p2.y - p1.y);
+        Vector2 d2 = new Vector2(p4.x - p3.x, p4.y - p3.y);
+        float denominator = d1.x * d2.y - d1.y * d2.x;
+        if (Mathf.Abs(denominator) < 1e-6f)
+        {
+            return CrossPointType.Null;
+        }
+        // t runs along p1-p2 and u along p3-p4; each is 0 at the first point and 1 at the second.
+        Vector2 d3 = new Vector2(p3.x - p1.x, p3.y - p1.y);
+        float t = (d3.x * d2.y - d3.y * d2.x) / denominator;
+        float u = (d3.x * d1.y - d3.y * d1.x) / denominator;
+        crossPoint = p1 + (p2 - p1) * t;
+        const float e = 1e-5f;
+        if (t >= -e && t <= 1 + e && u >= -e && u <= 1 + e)
+        {
+            return CrossPointType.Exist;
+        }
+        return CrossPointType.Extension;
+    }
 }
