@@ -28,9 +28,12 @@ public class CheckVisible : MonoBehaviour
         {
             return;
         }
-        // Inside the view means a viewport point within 0..1 on both axes, in front of the camera.
-        Vector3 view = cam.WorldToViewportPoint(transform.position);
-        if (view.z > 0 && view.x >= 0 && view.x <= 1 && view.y >= 0 && view.y <= 1)
+        // The 2D camera is orthographic: it sees orthographicSize above and below its centre, and
+        // that times the screen's aspect to either side.
+        float halfHeight = cam.orthographicSize;
+        float halfWidth = halfHeight * Screen.width / Screen.height;
+        Vector3 offset = transform.position - cam.transform.position;
+        if (Mathf.Abs(offset.x) <= halfWidth && Mathf.Abs(offset.y) <= halfHeight)
         {
             MonoSingleton<EventMgr>.Instance.DispatchEvent(eEventType.SeeEnemy);
             Destroy(this);
