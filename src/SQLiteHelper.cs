@@ -9,7 +9,7 @@ using UnityEngine;
 /// One connection at a time, to a database file under persistentDataPath. Statements that this
 /// class builds bind their values as parameters: a value is given as the SQL literal that callers
 /// write ('text' in quotes, or a bare number) and is bound as the value that literal stands for.
-/// Table and column names and operators are placed into the statement as given.
+/// Table and column names are placed into the statement as given; operators must be SQL comparisons.
 /// </summary>
 public class SQLiteHelper : Singleton<SQLiteHelper>
 {
