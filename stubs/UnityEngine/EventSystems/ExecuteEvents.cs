@@ -19,17 +19,12 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        private static T ValidateEventData<T>(BaseEventData data) where T : class
         {
             T t = data as T;
             if (t == null) throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
@@ -86,31 +81,6 @@ namespace UnityEngine.EventSystems
             get { return (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d)); }
         }
 
-        public static EventFunction<IScrollHandler> scrollHandler
-        {
-            get { return (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<ISelectHandler> selectHandler
-        {
-            get { return (h, d) => h.OnSelect(d); }
-        }
-
-        public static EventFunction<IDeselectHandler> deselectHandler
-        {
-            get { return (h, d) => h.OnDeselect(d); }
-        }
-
-        public static EventFunction<ISubmitHandler> submitHandler
-        {
-            get { return (h, d) => h.OnSubmit(d); }
-        }
-
-        public static EventFunction<ICancelHandler> cancelHandler
-        {
-            get { return (h, d) => h.OnCancel(d); }
-        }
-
         /// <summary>The object's enabled, active components that handle T, in component order.</summary>
         private static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
         {
@@ -139,7 +109,7 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>Runs the event on the first object, from the root up its parents, that handles it.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        internal static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
             for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
             {
@@ -153,7 +123,7 @@ namespace UnityEngine.EventSystems
             return Handlers<T>(go).Count > 0;
         }
 
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        internal static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
         {
             for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
             {
@@ -187,8 +157,7 @@ namespace UnityEngine.EventSystems
     /// <summary>Calls the entries registered for each event type it receives.</summary>
     public class EventTrigger : MonoBehaviour,
         IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-        IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler, IScrollHandler,
-        ISelectHandler, IDeselectHandler, ISubmitHandler, ICancelHandler
+        IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -230,10 +199,5 @@ namespace UnityEngine.EventSystems
         public virtual void OnDrag(PointerEventData eventData) { Run(EventTriggerType.Drag, eventData); }
         public virtual void OnEndDrag(PointerEventData eventData) { Run(EventTriggerType.EndDrag, eventData); }
         public virtual void OnDrop(PointerEventData eventData) { Run(EventTriggerType.Drop, eventData); }
-        public virtual void OnScroll(PointerEventData eventData) { Run(EventTriggerType.Scroll, eventData); }
-        public virtual void OnSelect(BaseEventData eventData) { Run(EventTriggerType.Select, eventData); }
-        public virtual void OnDeselect(BaseEventData eventData) { Run(EventTriggerType.Deselect, eventData); }
-        public virtual void OnSubmit(BaseEventData eventData) { Run(EventTriggerType.Submit, eventData); }
-        public virtual void OnCancel(BaseEventData eventData) { Run(EventTriggerType.Cancel, eventData); }
     }
 }

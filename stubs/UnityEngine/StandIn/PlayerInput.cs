@@ -24,9 +24,7 @@ namespace StandIn
 
         private static PointerEventData s_pointer;
         private static GameObject s_pointerTarget;
-
-        /// <summary>The object the finger rests on while pressed, else null.</summary>
-        internal static GameObject PointerOverObject { get { return s_pointer == null ? null : s_pointerTarget; } }
+        private static bool s_inputHooked;
 
         /// <summary>
         /// The first active object at the path: the '/'-joined names from a root object, or from any
@@ -188,9 +186,14 @@ namespace StandIn
 
         private static void Press(GameObject go, Vector2 pos)
         {
+            if (!s_inputHooked)
+            {
+                // A fresh world has no finger down.
+                s_inputHooked = true;
+                OnReset += () => { s_pointer = null; s_pointerTarget = null; };
+            }
             PointerEventData data = NewPointer(go, pos);
             data.eligibleForClick = true;
-            data.useDragThreshold = true;
             s_pointer = data;
             s_pointerTarget = go;
             SetFinger(pos, Vector2.zero, TouchPhase.Began);
@@ -200,7 +203,7 @@ namespace StandIn
             data.pointerEnter = go;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
-                data.hovered.Add(t.gameObject);
+                data.m_Hovered.Add(t.gameObject);
                 ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
             }
 
@@ -208,8 +211,6 @@ namespace StandIn
             if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             data.pointerPress = pressed;
             data.rawPointerPress = go;
-            data.clickTime = Time.unscaledTime;
-            data.clickCount = 1;
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
             if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
         }
@@ -264,9 +265,9 @@ namespace StandIn
             data.pointerDrag = null;
 
             // The finger leaves: exit from what it entered.
-            foreach (GameObject g in data.hovered.ToList())
+            foreach (GameObject g in data.m_Hovered.ToList())
                 ExecuteEvents.Execute(g, data, ExecuteEvents.pointerExitHandler);
-            data.hovered.Clear();
+            data.m_Hovered.Clear();
             data.pointerEnter = null;
         }
 

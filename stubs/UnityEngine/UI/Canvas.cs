@@ -16,22 +16,18 @@ namespace UnityEngine
     {
         [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] private Camera m_Camera;
-        [SerializeField] private float m_PlaneDistance = 100f;
-        [SerializeField] private bool m_OverrideSorting;
         [SerializeField] private int m_SortingOrder;
         [SerializeField] private string m_SortingLayerName = "Default";
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value ?? "Default"; } }
 
-        public bool isRootCanvas { get { return ParentCanvas() == null; } }
+        internal bool isRootCanvas { get { return ParentCanvas() == null; } }
 
         /// <summary>The top-most canvas above (or this one).</summary>
-        public Canvas rootCanvas
+        internal Canvas rootCanvas
         {
             get
             {
@@ -42,7 +38,7 @@ namespace UnityEngine
         }
 
         /// <summary>The CanvasScaler's factor on a screen-space root canvas, else 1.</summary>
-        public float scaleFactor
+        internal float scaleFactor
         {
             get
             {
@@ -94,7 +90,6 @@ namespace UnityEngine
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
 
         /// <summary>No enabled group at or above the object forbids interaction.</summary>
         internal static bool AllowsInteractionAt(Transform t)
@@ -165,9 +160,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MatchWidthOrHeight;
 
         public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; } }
         public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
 
         /// <summary>The canvas scale for the current screen size.</summary>
@@ -188,16 +181,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class BaseRaycaster : UIBehaviour
-    {
-    }
-
     /// <summary>Marks a canvas whose graphics EventSystem.RaycastAll may hit.</summary>
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
+    public class GraphicRaycaster : UIBehaviour
     {
-        [SerializeField] private bool m_IgnoreReversedGraphics = true;
-
-        public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
     }
 }

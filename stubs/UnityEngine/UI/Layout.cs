@@ -3,7 +3,7 @@
 // LateUpdate (and before the stand-in feeds a pointer event) each screen-space root canvas is put
 // over the screen, and each layout group whose children changed places its active children in a
 // row, a column or a grid, from its padding, spacing and alignment. Sizes are the children's own
-// (a grid's cells set them); the expand and control-size options are kept but not applied.
+// (a grid's cells set them); children are not stretched to fill the group.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -20,22 +20,12 @@ namespace UnityEngine
         [SerializeField] private int m_Top;
         [SerializeField] private int m_Bottom;
 
-        public RectOffset() { }
-
-        public RectOffset(int left, int right, int top, int bottom)
-        {
-            m_Left = left;
-            m_Right = right;
-            m_Top = top;
-            m_Bottom = bottom;
-        }
-
         public int left { get { return m_Left; } set { m_Left = value; } }
         public int right { get { return m_Right; } set { m_Right = value; } }
         public int top { get { return m_Top; } set { m_Top = value; } }
         public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
-        public int horizontal { get { return m_Left + m_Right; } }
-        public int vertical { get { return m_Top + m_Bottom; } }
+        internal int horizontal { get { return m_Left + m_Right; } }
+        internal int vertical { get { return m_Top + m_Bottom; } }
     }
 }
 
@@ -98,15 +88,14 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        [SerializeField] private protected RectOffset m_Padding = new RectOffset();
+        [SerializeField] private protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         private string m_lastLayout;
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; m_lastLayout = null; } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; m_lastLayout = null; } }
 
-        protected RectTransform rectTransform { get { return transform as RectTransform; } }
+        private RectTransform rectTransform { get { return transform as RectTransform; } }
 
         protected override void OnEnable()
         {
@@ -115,7 +104,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>The active children that the group places.</summary>
-        protected List<RectTransform> rectChildren
+        private List<RectTransform> rectChildren
         {
             get
             {
@@ -149,18 +138,18 @@ namespace UnityEngine.UI
             return sb.ToString();
         }
 
-        protected virtual string Signature() { return string.Empty; }
+        private protected virtual string Signature() { return string.Empty; }
 
         internal abstract void Layout(List<RectTransform> children, Rect area);
 
         /// <summary>0, 0.5 or 1 along x for the alignment.</summary>
-        protected float AlignX() { return ((int)m_ChildAlignment % 3) * 0.5f; }
+        private protected float AlignX() { return ((int)m_ChildAlignment % 3) * 0.5f; }
 
         /// <summary>0 (upper), 0.5 or 1 (lower) along y for the alignment.</summary>
-        protected float AlignY() { return ((int)m_ChildAlignment / 3) * 0.5f; }
+        private protected float AlignY() { return ((int)m_ChildAlignment / 3) * 0.5f; }
 
         /// <summary>Puts the child so that its rect's top-left corner is at (left, top) in the group's space.</summary>
-        protected static void PlaceTopLeft(RectTransform child, float left, float top)
+        private protected static void PlaceTopLeft(RectTransform child, float left, float top)
         {
             if (child.anchorMin != child.anchorMax)
             {
@@ -178,22 +167,14 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true;
-        [SerializeField] protected bool m_ChildForceExpandHeight = true;
-        [SerializeField] protected bool m_ChildControlWidth = true;
-        [SerializeField] protected bool m_ChildControlHeight = true;
+        [SerializeField] private protected float m_Spacing;
 
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 
-        protected override string Signature() { return "s" + m_Spacing; }
+        private protected override string Signature() { return "s" + m_Spacing; }
 
         /// <summary>Places the children one after another along x (horizontal) or down y (vertical).</summary>
-        protected void Line(List<RectTransform> children, Rect area, bool horizontal)
+        private protected void Line(List<RectTransform> children, Rect area, bool horizontal)
         {
             float innerW = area.width - m_Padding.horizontal;
             float innerH = area.height - m_Padding.vertical;
@@ -242,21 +223,14 @@ namespace UnityEngine.UI
         public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
 
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField] protected int m_ConstraintCount = 2;
+        [SerializeField] private protected Vector2 m_CellSize = new Vector2(100f, 100f);
+        [SerializeField] private protected Vector2 m_Spacing = Vector2.zero;
+        [SerializeField] private protected Corner m_StartCorner = Corner.UpperLeft;
+        [SerializeField] private protected Axis m_StartAxis = Axis.Horizontal;
+        [SerializeField] private protected Constraint m_Constraint = Constraint.Flexible;
+        [SerializeField] private protected int m_ConstraintCount = 2;
 
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
-
-        protected override string Signature()
+        private protected override string Signature()
         {
             return "c" + m_CellSize + m_Spacing + m_StartCorner + m_StartAxis + m_Constraint + m_ConstraintCount;
         }
@@ -271,12 +245,12 @@ namespace UnityEngine.UI
             int cols, rows;
             if (m_Constraint == Constraint.FixedColumnCount)
             {
-                cols = m_ConstraintCount;
+                cols = Mathf.Max(1, m_ConstraintCount);
                 rows = (n + cols - 1) / cols;
             }
             else if (m_Constraint == Constraint.FixedRowCount)
             {
-                rows = m_ConstraintCount;
+                rows = Mathf.Max(1, m_ConstraintCount);
                 cols = (n + rows - 1) / rows;
             }
             else if (m_StartAxis == Axis.Horizontal)

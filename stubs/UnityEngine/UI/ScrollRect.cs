@@ -27,21 +27,12 @@ namespace UnityEngine.UI
         private Vector2 m_PrevPosition;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
         private RectTransform viewRect
         {
             get { return m_Viewport != null ? m_Viewport : transform as RectTransform; }
         }
-
-        public virtual void StopMovement() { m_Velocity = Vector2.zero; }
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
@@ -81,7 +72,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Eases back inside the view and carries inertia between drags.</summary>
-        protected virtual void LateUpdate()
+        private void LateUpdate()
         {
             if (m_Content == null) return;
             float dt = Time.unscaledDeltaTime;
