@@ -12,7 +12,7 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
 
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
+        [SerializeField] private RectTransform m_Viewport = null;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
         [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
