@@ -112,6 +112,7 @@ namespace StandIn
         {
             PointerDown(path);
             Step(Math.Max(1, holdFrames));
+            if (s_pointer == null) return;
             Vector2 start = s_pointer.position;
             steps = Math.Max(1, steps);
             for (int i = 1; i <= steps && s_pointer != null; i++)
