@@ -212,7 +212,8 @@ namespace UnityEngine
             if (o != null) return o;
             foreach (AssetBundle b in GetAllLoadedAssetBundles())
                 if (b != this && b.Contains(n)) return b.LoadAsset(n, t);
-            return null;
+            // Art that a prefab names and no file holds is a blank placeholder named after it.
+            return AssetFiles.Placeholder(n, t);
         }
 
         public AssetBundleRequest LoadAssetAsync(string assetName) { return LoadAssetAsync(assetName, typeof(Object)); }
@@ -324,6 +325,17 @@ namespace StandIn
                 return Named(so, name);
             }
             return Named(new TextAsset(File.ReadAllBytes(path)), name);
+        }
+
+        /// <summary>A blank sprite, texture, clip, material or shader named after the asset; null for other types.</summary>
+        public static Object Placeholder(string name, Type type)
+        {
+            if (type == typeof(Sprite)) return Load(name + ".png", type, null);
+            if (typeof(Texture).IsAssignableFrom(type)) return Load(name + ".png", type, null);
+            if (type == typeof(AudioClip)) return Load(name + ".wav", type, null);
+            if (type == typeof(Material)) return Load(name + ".mat", type, null);
+            if (type == typeof(Shader)) return Load(name + ".shader", type, null);
+            return null;
         }
 
         private static Object Named(Object o, string name)
