@@ -55,8 +55,10 @@ namespace UnityEngine
     public partial class Material : Object
     {
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; name = source.name; }
-        public Shader shader { get; set; }
+        public Material(Material source) { shader = source.shader; name = source.name; CopyPropertiesFrom(source); }
+        private Shader m_shader;
+        /// <summary>A material always has a shader: a placeholder one named "Default" when none was given.</summary>
+        public Shader shader { get { return m_shader ?? (m_shader = Shader.Find("Default")); } set { m_shader = value; } }
     }
 
     public partial class ShaderVariantCollection : Object
