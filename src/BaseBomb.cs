@@ -1,8 +1,6 @@
 using System;
-using BuffMethod;
 using VelroVia;
 using UnityEngine;
-using Void = BuffMethod.Void;
 
 /// <summary>
 /// Base for every pooled bomb. ThrowBomb resets it for reuse, and Update runs the fuse, the flight

@@ -3,13 +3,6 @@ using System.Collections.Generic;
 using VelroVia;
 using UnityEngine;
 
-public enum GuidePass
-{
-    Start=0,
-    Ready=1,
-    Fight=2
-    
-}
 public class UITest : MonoBehaviour
 {
     public bool IsFirstPlay;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Test;
+using static Test;
 namespace VelroVia
 {
     /// <summary>
