@@ -175,18 +175,22 @@ namespace UnityEngine
             return m_files.Select(f => ("assets/" + f).ToLowerInvariant()).ToArray();
         }
 
-        public bool Contains(string assetName) { return FindFile(assetName) != null; }
+        public bool Contains(string assetName) { return FindFile(assetName, typeof(Object)) != null; }
 
-        private string FindFile(string assetName)
+        /// <summary>The listed file of that name whose kind gives the type; a full path names one file.</summary>
+        private string FindFile(string assetName, Type type)
         {
             string n = assetName.Replace('\\', '/');
+            string any = null;
             foreach (string f in m_files)
             {
-                if (string.Equals(Path.GetFileNameWithoutExtension(f), n, StringComparison.OrdinalIgnoreCase)) return f;
-                if (string.Equals(Path.GetFileName(f), n, StringComparison.OrdinalIgnoreCase)) return f;
                 if (string.Equals("assets/" + f, n, StringComparison.OrdinalIgnoreCase)) return f;
+                if (!string.Equals(Path.GetFileNameWithoutExtension(f), n, StringComparison.OrdinalIgnoreCase) &&
+                    !string.Equals(Path.GetFileName(f), n, StringComparison.OrdinalIgnoreCase)) continue;
+                if (AssetFiles.CanGive(f, type)) return f;
+                if (any == null) any = f;
             }
-            return null;
+            return type == typeof(Object) ? any : null;
         }
 
         public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Object)); }
@@ -196,7 +200,7 @@ namespace UnityEngine
         public Object LoadAsset(string assetName, Type type)
         {
             if (IsNull(this)) throw new InvalidOperationException("The AssetBundle has been unloaded.");
-            string file = FindFile(assetName);
+            string file = FindFile(assetName, type);
             if (file == null) return null;
             string key = file.ToLowerInvariant() + "|" + AssetFiles.Kind(file, type);
             Object o;
@@ -236,7 +240,7 @@ namespace UnityEngine
             List<Object> list = new List<Object>();
             foreach (string f in m_files)
             {
-                Object o = LoadAsset(f, type);
+                Object o = LoadAsset("assets/" + f, type);
                 if (o != null && type.IsInstanceOfType(o)) list.Add(o);
             }
             return list.ToArray();
@@ -276,6 +280,22 @@ namespace StandIn
 
         private static readonly string[] Images = { ".png", ".jpg", ".jpeg", ".tga", ".psd" };
         private static readonly string[] Sounds = { ".mp3", ".wav", ".ogg" };
+
+        /// <summary>Whether a file of this kind loads as the type (a prefab as any component).</summary>
+        internal static bool CanGive(string file, Type type)
+        {
+            if (type == typeof(Object)) return true;
+            string ext = Path.GetExtension(file).ToLowerInvariant();
+            if (Loaders.ContainsKey(ext)) return !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type);
+            if (Images.Contains(ext)) return type == typeof(Sprite) || typeof(Texture).IsAssignableFrom(type);
+            if (Sounds.Contains(ext)) return type == typeof(AudioClip);
+            if (ext == ".mat") return type == typeof(Material);
+            if (ext == ".shader") return type == typeof(Shader);
+            if (ext == ".shadervariants") return type == typeof(ShaderVariantCollection);
+            if (ext == ".prefab") return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsInterface;
+            if (ext == ".asset") return typeof(ScriptableObject).IsAssignableFrom(type);
+            return type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type);
+        }
 
         internal static string Kind(string file, Type requested)
         {
