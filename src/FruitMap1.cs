@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using VelroVia;
 
 /// <summary>
 /// 水果星的1-1地图

@@ -286,7 +286,7 @@ public class MainPanel : BaseView
 		_bossObj.SetActive(true);
 		// On any difficulty other than Ordinary the displayed maximum is doubled, for example 500
 		// HP shows as 1000.
-		_bossMaxHp = boss.HP * (StarMgr.Instance.Difficulty == StarDifficulty.Ordinary ? 1 : 2);
+		_bossMaxHp = boss.HP * (StarMgr.Instance.Difficulty == DifficultyType.Normal ? 1 : 2);
 		_bossLv.text = boss.Level.ToString();
 		_bossNameText.text = boss.Name;
 

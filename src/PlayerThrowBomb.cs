@@ -81,7 +81,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
         BulletMax = 3;
         BulletQuantity = 5;
 
-        if (MonoSingleton<StarMgr>.Instance.Difficulty == eDifficulty.Normal)
+        if (MonoSingleton<StarMgr>.Instance.Difficulty == DifficultyType.Normal)
         {
             Update_0 = this.Update_1;
             OnDrag_0 = this.OnDrag_1;

@@ -73,7 +73,7 @@ public class TaskMgr : Singleton<TaskMgr>, IEventListner
     public void TaskOver()
     {
         //只有简单模式才会存野生雏虫
-        if (StarMgr.Instance.Difficulty == StarMgr.StarDifficult.Easy)
+        if (StarMgr.Instance.Difficulty == DifficultyType.Easy)
         {
             //奖励角色
             int[] cats = AwarkRole();
