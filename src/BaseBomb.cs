@@ -145,7 +145,7 @@ public abstract class BaseBomb : MonoBehaviour, ITalent, IPitEnter, ITalentIncre
     /// <param name="bombManName">发出炸弹的人</param>
     /// <param name="callback">回调</param>
     /// /// <param name="isEnemy"> 是否是人类 </param>
-    public virtual void ThrowBomb(Vector2 direction, string bombManName, IExplodeEventCallback callback, int damage, TalentData[] datas, bool isEnemy)
+    public virtual void ThrowBomb(Vector2 direction, string bombManName, IExplodeEventCallback callback, int damage, TalentData[] datas = null, bool isEnemy = true)
     {
         ReSetValue();
         if (datas != null)

@@ -37,14 +37,14 @@ public class SettingPanel : BaseView,IFindComponent,IReferenceViewComponent
 
 	public void FindChildComponent()
 	{
-		ReturnBtn = FindChild<Button>(transform, "ReturnBtn");
-		IllustrationsBtn = FindChild<Button>(transform, "IllustrationsBtn");
-		NoteImg = FindChild<Image>(transform, "IllustrationsBtn/NoteImg");
-		MusicBtn = FindChild<Button>(transform, "music");
-		SoundBtn = FindChild<Button>(transform, "sound");
-		TeamBtn = FindChild<Button>( transform,"team" );
-		HelpBtn = FindChild<Button>( transform,"help" );
-		StoyBtn = FindChild<Button>( transform,"story" );
+		ReturnBtn = GameTool.FindChild<Button>(transform, "ReturnBtn");
+		IllustrationsBtn = GameTool.FindChild<Button>(transform, "IllustrationsBtn");
+		NoteImg = GameTool.FindChild<Image>(transform, "IllustrationsBtn/NoteImg");
+		MusicBtn = GameTool.FindChild<Button>(transform, "music");
+		SoundBtn = GameTool.FindChild<Button>(transform, "sound");
+		TeamBtn = GameTool.FindChild<Button>( transform,"team" );
+		HelpBtn = GameTool.FindChild<Button>( transform,"help" );
+		StoyBtn = GameTool.FindChild<Button>( transform,"story" );
 
 		TeamInfo = transform.FindChild( "team/infos" ).gameObject;
 	}

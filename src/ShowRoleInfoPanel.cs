@@ -35,15 +35,15 @@ public class ShowRoleInfoPanel : BaseView, IFindComponent, IReferenceViewCompone
 
 	public void FindChildComponent()
 	{
-		SkeRole = FindChild<SkeletonGraphic>(transform, "frame/skeRole");
-		NameText = FindChild<Text>(transform, "frame/infos/name");
-		AtkText = FindChild<Text>(transform, "frame/infos/atk");
-		HpText = FindChild<Text>(transform, "frame/infos/hp");
-		StarNameText = FindChild<Text>( transform, "frame/infos/starImg/Text" );
-		StarImg = FindChild<Image>(transform, "frame/infos/starImg");
-		Introduce = FindChild<Text>(transform, "frame/infos/introduce");
-		CloseBtn = FindChild<Button>(transform, "frame/closeBtn");
-		LvText = FindChild<Text>(transform, "frame/infos/lv/lv/Text");
+		SkeRole = GameTool.FindChild<SkeletonGraphic>(transform, "frame/skeRole");
+		NameText = GameTool.FindChild<Text>(transform, "frame/infos/name");
+		AtkText = GameTool.FindChild<Text>(transform, "frame/infos/atk");
+		HpText = GameTool.FindChild<Text>(transform, "frame/infos/hp");
+		StarNameText = GameTool.FindChild<Text>( transform, "frame/infos/starImg/Text" );
+		StarImg = GameTool.FindChild<Image>(transform, "frame/infos/starImg");
+		Introduce = GameTool.FindChild<Text>(transform, "frame/infos/introduce");
+		CloseBtn = GameTool.FindChild<Button>(transform, "frame/closeBtn");
+		LvText = GameTool.FindChild<Text>(transform, "frame/infos/lv/lv/Text");
 		Frame = transform.FindChild( "frame" );
 	}
 

@@ -203,7 +203,7 @@ public static class Tools
     /// 给带有动效的按钮控件添加点击事件
     /// </summary>
     /// <param name="btn"></param>
-    public static void AddAnimListener(this Button btn, Action listener, ButtonClickAnim.ButtonIdleAnimType idleClip, ButtonClickAnim.ButtonClickAnimType clickClip, float deley = -1)
+    public static void AddAnimListener(this Button btn, Action listener, ButtonClickAnim.ButtonIdleAnimType idleClip, ButtonClickAnim.ButtonClickAnimType clickClip = ButtonClickAnim.ButtonClickAnimType.Normal, float deley = -1)
     {
         btn.transition = Selectable.Transition.None;
         ButtonClickAnim anim = btn.GetComponent<ButtonClickAnim>();

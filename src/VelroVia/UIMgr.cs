@@ -208,7 +208,7 @@ namespace VelroVia
         /// </summary>
         /// <param name="viewName"></param>
         /// <param name="otherData"></param>
-        public void ShowUI(string viewName, Action handle)
+        public void ShowUI(string viewName, Action handle = null)
         {
             BaseView view = GetView(viewName);
             if (null != view)
