@@ -25,6 +25,9 @@ public static class Scenes
     public static void Start(string assets, string persistent, string firstScene)
     {
         Player.Init(assets, persistent);
+        // NetTime's web clock can't be reached from here: a loopback stand-in answers for it.
+        int timePort = TimeServer.Start();
+        Network.HostMap["www.hko.gov.hk"] = "127.0.0.1:" + timePort;
         Player.SceneBuilder = Build;
         Player.LoadScene(firstScene);
     }

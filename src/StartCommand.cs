@@ -1,4 +1,4 @@
-using DigitalRuby.SoundManagerNamespace;
+using VelroVia;
 using strange.extensions.command.impl;
 using UnityEngine;
 
@@ -6,7 +6,7 @@ public class StartCommand : Command
 {
     public override void Execute()
     {
-        AudioManager.Instance.Init();
+        MonoSingleton<SoundMgr>.Instance.Init();
         Debug.Log("Strangeioc Initialized!");
     }
 }
