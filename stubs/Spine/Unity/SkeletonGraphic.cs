@@ -1,43 +1,38 @@
 // Stand-in for spine-unity's SkeletonGraphic (the UI version of SkeletonAnimation): own code, the
-// members src/ calls. Here it is a plain MonoBehaviour that keeps its color and material; it builds
-// its Skeleton and AnimationState like SkeletonAnimation (see SkeletonRenderer.cs), starts
+// members src/ calls. A UI graphic (its color and material are the Graphic's); it builds its
+// Skeleton and AnimationState like SkeletonAnimation (see SkeletonRenderer.cs), starts
 // startingAnimation on track 0, and its Update advances the state by Time.deltaTime times
 // timeScale. Nothing is drawn.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Spine.Unity
 {
-    public class SkeletonGraphic : MonoBehaviour
+    public class SkeletonGraphic : MaskableGraphic
     {
         public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName = "default";
         public string startingAnimation;
         public bool startingLoop;
         public float timeScale = 1f;
-        [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private Material m_Material;
 
         [NonSerialized] private Skeleton m_skeleton;
         [NonSerialized] private Spine.AnimationState m_state;
 
-        public Color color { get { return m_Color; } set { m_Color = value; } }
+        private static Material s_defaultMaterial;
 
-        /// <summary>The material it would draw with (a placeholder with the Spine UI shader by default).</summary>
-        public Material material
+        /// <summary>Starts with a placeholder material with the Spine UI shader (a prefab may set its own).</summary>
+        public SkeletonGraphic()
         {
-            get
+            if (s_defaultMaterial == null)
             {
-                if (m_Material == null)
-                {
-                    Shader shader = new Shader();
-                    shader.name = "Spine/SkeletonGraphic";
-                    m_Material = new Material(shader);
-                    m_Material.name = "SkeletonGraphicDefault";
-                }
-                return m_Material;
+                Shader shader = new Shader();
+                shader.name = "Spine/SkeletonGraphic";
+                s_defaultMaterial = new Material(shader);
+                s_defaultMaterial.name = "SkeletonGraphicDefault";
             }
-            set { m_Material = value; }
+            material = s_defaultMaterial;
         }
 
         internal bool IsValid { get { return m_skeleton != null; } }
@@ -60,8 +55,9 @@ namespace Spine.Unity
             }
         }
 
-        protected virtual void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             Initialize(false);
         }
 
