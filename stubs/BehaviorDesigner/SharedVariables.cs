@@ -11,10 +11,10 @@ namespace BehaviorDesigner.Runtime
     public abstract class SharedVariable
     {
         /// <summary>The name it has in its tree (empty for a task's own value).</summary>
-        public string Name { get; set; }
+        internal string Name { get; set; }
 
-        public abstract object GetValue();
-        public abstract void SetValue(object value);
+        internal abstract object GetValue();
+        internal abstract void SetValue(object value);
 
         internal abstract Type ValueType { get; }
 
@@ -28,9 +28,9 @@ namespace BehaviorDesigner.Runtime
 
         public T Value { get { return mValue; } set { mValue = value; } }
 
-        public override object GetValue() { return mValue; }
+        internal override object GetValue() { return mValue; }
 
-        public override void SetValue(object value) { mValue = value == null ? default(T) : (T)value; }
+        internal override void SetValue(object value) { mValue = value == null ? default(T) : (T)value; }
 
         internal override Type ValueType { get { return typeof(T); } }
     }

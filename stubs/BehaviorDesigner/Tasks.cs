@@ -40,17 +40,13 @@ namespace BehaviorDesigner.Runtime.Tasks
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public class TaskCategoryAttribute : Attribute
     {
-        private readonly string m_category;
-        public TaskCategoryAttribute(string category) { m_category = category; }
-        public string Category { get { return m_category; } }
+        public TaskCategoryAttribute(string category) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Class, AllowMultiple = false)]
     public class TooltipAttribute : Attribute
     {
-        private readonly string m_tooltip;
-        public TooltipAttribute(string tooltip) { m_tooltip = tooltip; }
-        public string Tooltip { get { return m_tooltip; } }
+        public TooltipAttribute(string tooltip) { }
     }
 }
 

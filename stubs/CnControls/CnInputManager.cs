@@ -29,9 +29,9 @@ namespace CnControls
         }
 
         public string Name { get; private set; }
-        public bool IsPressed { get; private set; }
-        public int LastPressedFrame { get; private set; }
-        public int LastReleasedFrame { get; private set; }
+        internal bool IsPressed { get; private set; }
+        internal int LastPressedFrame { get; private set; }
+        internal int LastReleasedFrame { get; private set; }
 
         public void Press()
         {

@@ -31,14 +31,10 @@ namespace Spine
         public event AnimationState.TrackEntryEventDelegate Event;
 
         public Animation Animation { get { return m_animation; } }
-        public int TrackIndex { get { return m_trackIndex; } }
         public bool Loop { get; set; }
         public float TimeScale { get; set; }
-        public float Delay { get { return m_delay; } set { m_delay = value; } }
-        public float TrackTime { get { return (float)m_time; } set { m_time = value; } }
         /// <summary>Track time at which the entry ends (held forever by default).</summary>
         public float TrackEnd { get; set; }
-        public TrackEntry Next { get { return m_next; } }
 
         /// <summary>True once the entry has played its animation through at least once.</summary>
         public bool IsComplete { get { return m_time + 1e-5 >= m_animation.m_duration; } }
@@ -71,9 +67,9 @@ namespace Spine
         public event TrackEntryDelegate Complete;
         public event TrackEntryEventDelegate Event;
 
-        public float TimeScale { get; set; }
+        internal float TimeScale { get; set; }
 
-        public AnimationState(SkeletonData data)
+        internal AnimationState(SkeletonData data)
         {
             m_data = data;
             TimeScale = 1f;
@@ -97,7 +93,7 @@ namespace Spine
         }
 
         /// <summary>Plays the animation on the track now, ending what played there.</summary>
-        public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
+        internal TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
         {
             if (animation == null) throw new ArgumentNullException("animation");
             TrackEntry entry = NewEntry(trackIndex, animation, loop);
@@ -111,7 +107,7 @@ namespace Spine
         }
 
         /// <summary>Queues the animation after the track's last entry; an empty track plays it at once, after delay.</summary>
-        public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
+        internal TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
         {
             if (animation == null) throw new ArgumentNullException("animation");
             TrackEntry entry = NewEntry(trackIndex, animation, loop);
@@ -143,7 +139,7 @@ namespace Spine
         }
 
         /// <summary>Advances every track by delta seconds (times the time scales), raising the events.</summary>
-        public void Update(float delta)
+        internal void Update(float delta)
         {
             if (delta < 0) delta = 0;
             delta *= TimeScale;

@@ -9,21 +9,17 @@ namespace Spine
 {
     public class Bone
     {
-        private readonly BoneData m_data;
-        private readonly Bone m_parent;
+        internal readonly BoneData m_data;
         public float worldX;
         public float worldY;
 
         internal Bone(BoneData data, Bone parent)
         {
             m_data = data;
-            m_parent = parent;
             worldX = data.m_x + (parent == null ? 0f : parent.worldX);
             worldY = data.m_y + (parent == null ? 0f : parent.worldY);
         }
 
-        public BoneData Data { get { return m_data; } }
-        public Bone Parent { get { return m_parent; } }
         public float WorldX { get { return worldX; } }
         public float WorldY { get { return worldY; } }
 
@@ -36,9 +32,9 @@ namespace Spine
         private readonly List<Bone> m_bones = new List<Bone>();
         private string m_skin;
 
-        public float R = 1f, G = 1f, B = 1f, A = 1f;
+        internal float R = 1f, G = 1f, B = 1f, A = 1f;
 
-        public Skeleton(SkeletonData data)
+        internal Skeleton(SkeletonData data)
         {
             m_data = data;
             Dictionary<BoneData, Bone> made = new Dictionary<BoneData, Bone>();
@@ -58,7 +54,7 @@ namespace Spine
         public Bone FindBone(string boneName)
         {
             if (boneName == null) throw new ArgumentNullException("boneName");
-            foreach (Bone b in m_bones) if (b.Data.m_name == boneName) return b;
+            foreach (Bone b in m_bones) if (b.m_data.m_name == boneName) return b;
             return null;
         }
 

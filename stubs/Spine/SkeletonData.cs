@@ -9,15 +9,14 @@
 //     "animations": [
 //       { "name": "idle", "duration": 1.0 },
 //       { "name": "attack", "duration": 0.8,
-//         "events": [ { "name": "fire", "time": 0.4, "int": 0, "float": 0, "string": "" } ] }
+//         "events": [ { "name": "fire", "time": 0.4 } ] }
 //     ]
 //   }
 //
 // bones: in parent-first order; x and y are the bone's offset from its parent (no rotation or
 // scale), so a bone's world position is the sum along its chain. skins: the skin names that
 // Skeleton.SetSkin accepts ("default" is always there). animations: each with its length in
-// seconds and its events (name, time in seconds, optional int/float/string values). Every key is
-// optional except the names.
+// seconds and its events (name and time in seconds). Every key is optional except the names.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,7 +34,7 @@ namespace Spine
 
         public T[] Items { get { return m_items; } }
 
-        public int Count { get { return m_items.Length; } }
+        internal int Count { get { return m_items.Length; } }
     }
 
     public class BoneData
@@ -44,22 +43,15 @@ namespace Spine
         internal BoneData m_parent;
         internal float m_x, m_y;
 
-        public string Name { get { return m_name; } }
-        public BoneData Parent { get { return m_parent; } }
-        public float X { get { return m_x; } }
-        public float Y { get { return m_y; } }
     }
 
     public class EventData
     {
         public string name;
 
-        public EventData(string name) { this.name = name; }
+        internal EventData(string name) { this.name = name; }
 
         public string Name { get { return name; } }
-        public int Int { get; set; }
-        public float Float { get; set; }
-        public string String { get; set; }
     }
 
     /// <summary>An event key of an animation: raised through AnimationState when its time passes.</summary>
@@ -68,20 +60,13 @@ namespace Spine
         public EventData data;
         internal float m_time;
 
-        public Event(float time, EventData data)
+        internal Event(float time, EventData data)
         {
             m_time = time;
             this.data = data;
-            Int = data.Int;
-            Float = data.Float;
-            String = data.String;
         }
 
         public EventData Data { get { return data; } }
-        public float Time { get { return m_time; } }
-        public int Int { get; set; }
-        public float Float { get; set; }
-        public string String { get; set; }
 
         public override string ToString() { return data.name; }
     }
@@ -93,7 +78,7 @@ namespace Spine
         /// <summary>The animation's event keys, by time.</summary>
         internal readonly List<Event> m_events = new List<Event>();
 
-        public Animation(string name, float duration)
+        internal Animation(string name, float duration)
         {
             m_name = name;
             m_duration = duration;
@@ -112,8 +97,6 @@ namespace Spine
         internal readonly List<Animation> m_animations = new List<Animation>();
         private ExposedList<Animation> m_animationList;
 
-        public string Name { get; internal set; }
-
         public ExposedList<Animation> Animations
         {
             get
@@ -123,7 +106,7 @@ namespace Spine
             }
         }
 
-        public Animation FindAnimation(string animationName)
+        internal Animation FindAnimation(string animationName)
         {
             foreach (Animation a in m_animations) if (a.m_name == animationName) return a;
             return null;
@@ -135,7 +118,7 @@ namespace Spine
         internal static SkeletonData Read(string json, string name)
         {
             JsonObject root = JsonNode.Parse(json, null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).AsObject();
-            SkeletonData d = new SkeletonData { Name = name };
+            SkeletonData d = new SkeletonData();
             d.m_skins.Add("default");
             JsonArray bones = root["bones"] as JsonArray;
             if (bones != null)
@@ -170,13 +153,7 @@ namespace Spine
                     {
                         foreach (JsonNode e in events)
                         {
-                            EventData ed = new EventData(Str(e, "name"))
-                            {
-                                Int = (int)Num(e, "int"),
-                                Float = Num(e, "float"),
-                                String = Str(e, "string") ?? string.Empty
-                            };
-                            a.m_events.Add(new Event(Num(e, "time"), ed));
+                            a.m_events.Add(new Event(Num(e, "time"), new EventData(Str(e, "name"))));
                         }
                         a.m_events.Sort((x, y) => x.m_time.CompareTo(y.m_time));
                     }

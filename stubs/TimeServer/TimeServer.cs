@@ -20,7 +20,7 @@ namespace StandIn
         public static int Port { get; private set; }
 
         /// <summary>The body it answers with now.</summary>
-        public static string Body()
+        internal static string Body()
         {
             return "0=" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
