@@ -18,11 +18,11 @@ public static class Program
         }
         Scenes.Start(Scenes.FindAssets(), persistent, scene);
         string line;
-        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!StandIn.Player.QuitRequested && (line = Console.ReadLine()) != null)
         {
             Commands.Run(line.Trim());
         }
-        if (!Player.QuitRequested) Player.Quit();
+        if (!StandIn.Player.QuitRequested) StandIn.Player.Quit();
         return 0;
     }
 }

@@ -24,12 +24,12 @@ public static class Scenes
     /// <summary>Sets the paths, registers the scene builder and loads the first scene.</summary>
     public static void Start(string assets, string persistent, string firstScene)
     {
-        Player.Init(assets, persistent);
+        StandIn.Player.Init(assets, persistent);
         // NetTime's web clock can't be reached from here: a loopback stand-in answers for it.
         int timePort = TimeServer.Start();
         Network.HostMap["www.hko.gov.hk"] = "127.0.0.1:" + timePort;
-        Player.SceneBuilder = Build;
-        Player.LoadScene(firstScene);
+        StandIn.Player.SceneBuilder = Build;
+        StandIn.Player.LoadScene(firstScene);
     }
 
     public static void Build(string name)
@@ -37,17 +37,11 @@ public static class Scenes
         switch (name)
         {
             case "CheckUpdate":
-                Add(new GameObject("CheckAssets"), "CheckAssets");
+                new GameObject("CheckAssets").AddComponent<CheckAssets>();
                 break;
             default:
                 Debug.LogError("The host has no scene named " + name);
                 break;
         }
-    }
-
-    private static Component Add(GameObject go, string type)
-    {
-        try { return go.AddComponent(PrefabLoader.FindType(type)); }
-        catch (TypeLoadException e) { Debug.LogError(e.Message); return null; }
     }
 }

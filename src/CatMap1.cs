@@ -1,4 +1,5 @@
 using UnityEngine;
+using VelroVia;
 
 /// <summary>
 /// Map 1 of the cat planet: places the boss at the "boss" child and saves the player position while

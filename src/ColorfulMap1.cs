@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
+using VelroVia;
 
 /// <summary>
 /// Map 1 of the colorful planet: lamp effects, pit points for the boss, and a boss effect object

@@ -2,6 +2,7 @@ using CnControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using VelroVia;
 
 /// <summary>
 /// 控制Player的按钮

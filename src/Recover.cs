@@ -1,4 +1,5 @@
 using UnityEngine;
+using VelroVia;
 
 /// <summary>
 /// 血红蛋白，回血

@@ -595,7 +595,7 @@ public static class Tools
     /// </summary>
     /// <param name="talent"></param>
     /// <returns></returns>
-    public static TalentData[] DeserializeTalent(string talent)
+    public static TalentData[] DeserializeTalent(this string talent)
     {
         TalentData data;
         char cSplit = ',';

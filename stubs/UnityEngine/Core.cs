@@ -203,3 +203,56 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for Unity's ColorUtility: HTML colour strings ("#RRGGBB", "#RRGGBBAA", names).</summary>
+    public static class ColorUtility
+    {
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(1, 1, 1, 1);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            if (!htmlString.StartsWith("#"))
+            {
+                switch (htmlString.ToLowerInvariant())
+                {
+                    case "red": color = Color.red; return true;
+                    case "green": color = Color.green; return true;
+                    case "blue": color = Color.blue; return true;
+                    case "white": color = Color.white; return true;
+                    case "black": color = Color.black; return true;
+                    case "yellow": color = Color.yellow; return true;
+                    case "grey": case "gray": color = Color.gray; return true;
+                    case "clear": color = Color.clear; return true;
+                }
+                return false;
+            }
+            string h = htmlString.Substring(1);
+            if (h.Length == 3 || h.Length == 4)
+            {
+                System.Text.StringBuilder b = new System.Text.StringBuilder();
+                foreach (char c in h) b.Append(c).Append(c);
+                h = b.ToString();
+            }
+            if (h.Length != 6 && h.Length != 8) return false;
+            uint v;
+            if (!uint.TryParse(h, System.Globalization.NumberStyles.HexNumber, null, out v)) return false;
+            if (h.Length == 6) v = (v << 8) | 0xFF;
+            color = new Color(((v >> 24) & 0xFF) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+            return true;
+        }
+
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+        }
+
+        public static string ToHtmlStringRGBA(Color color)
+        {
+            Color32 c = color;
+            return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
+        }
+    }
+}
