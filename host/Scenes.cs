@@ -29,7 +29,7 @@ public static class Scenes
         int timePort = TimeServer.Start();
         Network.HostMap["www.hko.gov.hk"] = "127.0.0.1:" + timePort;
         StandIn.Player.SceneBuilder = Build;
-        StandIn.Player.LoadScene(firstScene);
+        if (firstScene != null) StandIn.Player.LoadScene(firstScene);
     }
 
     public static void Build(string name)
