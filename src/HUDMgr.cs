@@ -67,6 +67,7 @@ public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
         // Sliders attach themselves to this canvas, so it must exist before any RegisterHpSlider
         // call.
         HpSliderUi.Parent = Parent;
+        VelroVia.MonoSingleton<VelroVia.EventMgr>.Instance.RegistEvent(this);
     }
 
     private void Update()
