@@ -39,6 +39,7 @@ public static class Scenes
             case "CheckUpdate":
                 new GameObject("CheckAssets").AddComponent<CheckAssets>();
                 break;
+            case "Tests": TestsScene.Build(); break;
             default:
                 Debug.LogError("The host has no scene named " + name);
                 break;

@@ -42,7 +42,7 @@ public class UITest : MonoBehaviour
     {
         // Asset bundles and info load only after a one-second wait.
         yield return new WaitForSeconds(1);
-        ABMgr.Instance.OnInit();
+        ABMgr.Instance.OnInit(null);
         InfoMgr.Instance.Init(() =>
         {
             // The panel opens only after Init calls back, with an account whose role list is

@@ -206,6 +206,7 @@ public class DatabaseTest : MonoBehaviour
 		Debug.Log("ReadPictureAndStore");
 		string filePath = string.Empty;
 		filePath = "jar:file://" + Application.dataPath + "!/assets//sample.jpg";
+		StartCoroutine(LoadBinaryDataAndStoreSqlite(filePath, "ByteTable", "sample"));
 	}
 
 	void ReadTextAndStoreSqlite()
@@ -213,6 +214,7 @@ public class DatabaseTest : MonoBehaviour
 		Debug.Log("ReadTextAndStoreSqlite");
 		string filePath = string.Empty;
 		filePath = "jar:file://" + Application.dataPath + "!/assets//TestText.txt";
+		StartCoroutine(LoadTextAndStoreSqlite(filePath));
 	}
 
 	IEnumerator LoadTextAndStoreSqlite(string url)
@@ -240,6 +242,7 @@ public class DatabaseTest : MonoBehaviour
 		Debug.Log("ReadText");
 		string filePath = string.Empty;
 		filePath = "jar:file://" + Application.dataPath + "!/assets//TestText.txt";
+		StartCoroutine(LoadTextAndWrite(filePath));
 	}
 
 	IEnumerator LoadTextAndWrite(string url)
