@@ -64,6 +64,7 @@ namespace StandIn
             s_pendingDestroy.Clear();
             Coroutines.Clear();
             Invokes.Clear();
+            AssetBundle.ForgetAll();
             Errors.Clear();
             s_pendingScene = null;
             s_pendingSceneOp = null;
