@@ -49,10 +49,10 @@ public static class GameProcess
         foreach (Type t in game.GetTypes())
             for (Type b = t.BaseType; b != null; b = b.BaseType)
                 if (b.IsGenericType && b.Assembly == game && !b.ContainsGenericParameters) Clear(b, all);
-        MoneyMgrInstance.SetValue(null, null);
+        // Singletons of their own.
+        foreach (Type t in new[] { typeof(MoneyMgr), typeof(UIManager) })
+            t.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
-
-    private static readonly FieldInfo MoneyMgrInstance = typeof(MoneyMgr).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);
 
     private static void Clear(Type t, BindingFlags all)
     {
