@@ -16,7 +16,7 @@ public class EnemyFsmTests
     [Fact]
     public void EnemyPatrolsUntilTheHeroComesIntoSightThenChases()
     {
-        GameProcess.Boot();
+        World.Boot();
         // The battle's hero: RoleMgr's player root (its prefab belongs to the battle scene, J10)
         // and the Player in play.
         GameObject hero = new GameObject("PlayerRoot");

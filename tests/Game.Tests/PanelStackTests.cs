@@ -8,7 +8,7 @@ public class PanelStackTests
     [Fact]
     public void GameRootPushesTheBattlePanelAndClosingPopsIt()
     {
-        GameProcess.Start();
+        World.Start();
         new GameObject("GameRoot").AddComponent<GameRoot>();
         World.Step();
         BasePanel panel = Object.FindObjectOfType<BasePanel>();

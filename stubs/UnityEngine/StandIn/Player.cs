@@ -65,6 +65,7 @@ namespace StandIn
             Coroutines.Clear();
             Invokes.Clear();
             AssetBundle.ForgetAll();
+            Resources.ClearCache();
             Errors.Clear();
             s_pendingScene = null;
             s_pendingSceneOp = null;
