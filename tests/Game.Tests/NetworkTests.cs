@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using VelroVia;
+using Xunit;
+
+// J22: network messages, against a loopback listener that the test opens.
+public class NetworkTests
+{
+    private const ushort Ping = 301, Pong = 302;
+
+    private class NetView : BaseView
+    {
+        protected override BaseViewController CreateController() { return new NetController(); }
+    }
+
+    private class NetController : BaseViewController
+    {
+        public readonly List<string> Got = new List<string>();
+        public bool OnMainThread = true;
+        public readonly int MainThread = Thread.CurrentThread.ManagedThreadId;
+        public override ushort[] MsgIds { get { return new[] { Pong }; } }
+        public override void ReceiveMsg(MsgPackage msg)
+        {
+            OnMainThread &= Thread.CurrentThread.ManagedThreadId == MainThread;
+            Got.Add(msg.ID + ":" + Encoding.UTF8.GetString(msg.Datas));
+        }
+    }
+
+    private static byte[] Frame(ushort id, string body)
+    {
+        byte[] b = Encoding.UTF8.GetBytes(body);
+        var f = new List<byte>();
+        f.AddRange(BitConverter.GetBytes((ushort)12345));
+        f.AddRange(BitConverter.GetBytes(8 + b.Length));
+        f.AddRange(BitConverter.GetBytes(id));
+        f.AddRange(b);
+        return f.ToArray();
+    }
+
+    private static bool Wait(Func<bool> cond)
+    {
+        return World.StepUntil(() => { if (cond()) return true; Thread.Sleep(5); return false; }, 1000);
+    }
+
+    [Fact]
+    public void MessagesAreFramedSentReceivedAndDispatchedOnTheMainThread()
+    {
+        World.Start();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            // The view's controller registers its MsgIds when the view wakes, as the game's views do.
+            var go = new GameObject("NetView");
+            go.SetActive(false);
+            var view = go.AddComponent<NetView>();
+            typeof(BaseView).GetField("viewKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(view, "NetTestView");
+            go.SetActive(true);
+            var ctrl = (NetController)BaseMgr<ViewControlMgr>.Instance.Get("NetTestView");
+            Assert.True(MessageMgr.Instance.HasRegister(Pong, ctrl));
+
+            var states = new List<eNetWrokState>();
+            NetMgr.Instance.ConnectStateEvent += s => states.Add(s);
+            NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ((IPEndPoint)listener.LocalEndpoint).Port });
+            Assert.Equal(new[] { eNetWrokState.Success }, states);
+
+            using TcpClient server = listener.AcceptTcpClient();
+            NetworkStream stream = server.GetStream();
+            stream.ReadTimeout = 5000;
+
+            NetMgr.Instance.SendMsg(Ping, "héllo");
+            byte[] sent = new byte[14];
+            for (int n = 0; n < sent.Length; ) n += stream.Read(sent, n, sent.Length - n);
+            Assert.Equal(Frame(Ping, "héllo"), sent);
+
+            // Two frames in one write, then one frame split across two writes.
+            byte[] two = Frame(Pong, "a");
+            byte[] both = new byte[two.Length * 2];
+            two.CopyTo(both, 0);
+            Frame(Pong, "b").CopyTo(both, two.Length);
+            stream.Write(both, 0, both.Length);
+            Assert.True(Wait(() => ctrl.Got.Count == 2));
+            byte[] third = Frame(Pong, "ccc");
+            stream.Write(third, 0, 5);
+            stream.Flush();
+            Thread.Sleep(50);
+            World.Step(3);
+            Assert.Equal(2, ctrl.Got.Count);
+            stream.Write(third, 5, third.Length - 5);
+            Assert.True(Wait(() => ctrl.Got.Count == 3));
+
+            Assert.Equal(new[] { "302:a", "302:b", "302:ccc" }, ctrl.Got);
+            Assert.True(ctrl.OnMainThread);
+            Assert.Empty(StandIn.Player.Errors);
+        }
+        finally
+        {
+            NetWorkMgrStop();
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public void ConnectingWhereNoOneListensReachesTheErrorState()
+    {
+        World.Start();
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        var states = new List<eNetWrokState>();
+        NetMgr.Instance.ConnectStateEvent += s => states.Add(s);
+        NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = port });
+        Assert.Equal(new[] { eNetWrokState.Error }, states);
+        NetWorkMgrStop();
+    }
+
+    // NetMgr's OnDestroy is the game's way to close the connection.
+    private static void NetWorkMgrStop() { UnityEngine.Object.DestroyImmediate(NetMgr.Instance.gameObject); }
+}
