@@ -22,7 +22,7 @@ public class BundleTests
 
     /// <summary>Copies the bundles to the persistent folder and reads their table, as CheckAssets
     /// does (without the rest of the start, which may run once a process).</summary>
-    private static void StartChecked(string assets = null)
+    internal static void StartChecked(string assets = null)
     {
         if (assets == null) World.Start();
         else Scenes.Start(assets, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")), null);
@@ -31,6 +31,24 @@ public class BundleTests
         check.UPDATE_HANDLE += ok => { Assert.True(ok); MonoSingleton<ABMgr>.Instance.OnInit(null); done = true; };
         check.StartCoroutine(check.StartCheck());
         Assert.True(World.StepUntil(() => done, 600));
+    }
+
+    /// <summary>A temp copy of Assets; edit changes the lines of its bundle table.</summary>
+    internal static string CopyAssets(Action<List<string>> edit)
+    {
+        string from = Scenes.FindAssets();
+        string assets = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Assets");
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(assets, Path.GetRelativePath(from, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
+        string ini = Path.Combine(assets, "StreamingAssets", "allinfos.ini");
+        List<string> lines = File.ReadAllText(ini).Split("\r\n").ToList();
+        edit(lines);
+        File.WriteAllText(ini, string.Join("\r\n", lines));
+        return assets;
     }
 
     [Fact]
@@ -73,22 +91,15 @@ public class BundleTests
     {
         // A copy of Assets whose table gives the UI bundle and the alt_role bundle a dependency on
         // the Spine bundle.
-        string assets = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Assets");
-        foreach (string f in Directory.GetFiles(Scenes.FindAssets(), "*", SearchOption.AllDirectories))
+        string assets = CopyAssets(lines =>
         {
-            string to = Path.Combine(assets, Path.GetRelativePath(Scenes.FindAssets(), f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        string ini = Path.Combine(assets, "StreamingAssets", "allinfos.ini");
-        List<string> lines = File.ReadAllText(ini).Split("\r\n").ToList();
-        foreach (string path in new[] { Ui, Role })
-        {
-            int at = lines.IndexOf(path) + 2;
-            lines[at] = "1";
-            lines.Insert(at + 1, HashUtil.Get(Skel) + ".ab");
-        }
-        File.WriteAllText(ini, string.Join("\r\n", lines));
+            foreach (string path in new[] { Ui, Role })
+            {
+                int at = lines.IndexOf(path) + 2;
+                lines[at] = "1";
+                lines.Insert(at + 1, HashUtil.Get(Skel) + ".ab");
+            }
+        });
         StartChecked(assets);
 
         Sprite got = null;
