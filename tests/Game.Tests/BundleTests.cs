@@ -26,6 +26,8 @@ public class BundleTests
     {
         if (assets == null) World.Start();
         else Scenes.Start(assets, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")), null);
+        // Bundles that earlier worlds of this process left loaded are not this world's.
+        AssetBundle.UnloadAllAssetBundles(false);
         bool done = false;
         CheckUpdateMgr check = MonoSingleton<CheckUpdateMgr>.Instance;
         check.UPDATE_HANDLE += ok => { Assert.True(ok); MonoSingleton<ABMgr>.Instance.OnInit(null); done = true; };
