@@ -64,6 +64,8 @@ namespace StandIn
             s_pendingDestroy.Clear();
             Coroutines.Clear();
             Invokes.Clear();
+            AssetBundle.ForgetAll();
+            Resources.ClearCache();
             Errors.Clear();
             s_pendingScene = null;
             s_pendingSceneOp = null;
