@@ -147,7 +147,8 @@ public static class Tools
     {
         string framePath = "alt_ui_0.8@bomb_{0}.png";
         img.sprite = LoadMgr.Instance.LoadUISpriteSync(string.Format(framePath, type.ToString()));
-        if (clampImgSize)
+        // The thrower's first enable starts the bombs before the hero has a role (bomb 0, no icon).
+        if (clampImgSize && img.sprite != null)
             img.ClampImgSize();
     }
     /// <summary>
