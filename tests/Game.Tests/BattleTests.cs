@@ -85,4 +85,107 @@ public class BattleTests
         Assert.True(Mathf.Abs(Camera.main.transform.position.x - Hero.position.x) < 1.5f);
         Assert.Empty(StandIn.Player.Errors);
     }
+
+    private static BaseBomb ThrowAt(BombType type, Vector3 from, Vector2 dir, TalentData[] talents = null)
+    {
+        // As an enemy throws (SimpleMove.ThrowBomb): from the pool, by another owner's name.
+        BaseBomb bomb = PoolManager.Instance.GetInstance<BaseBomb>(type.ToString());
+        bomb.transform.position = from;
+        bomb.ThrowBomb(dir, "Role", null, 10, talents, true);
+        return bomb;
+    }
+
+    private static Move HeroMove { get { return Hero.GetComponent<Move>(); } }
+
+    [Fact]
+    public void J11_TheAttackJoystickAimsAndThrowsWithACooldownAndThreeBullets()
+    {
+        StartBattle();
+        PlayerThrowBomb thrower = PlayerThrowBomb.Instance;
+        Assert.Equal(3, thrower.BulletQuantity);
+        World.Step(40);
+        StandIn.Player.Drag("Main2/Attack", 100, 0);
+        Assert.Equal(2, thrower.BulletQuantity);
+        BaseBomb bomb = UnityEngine.Object.FindObjectsOfType<BaseBomb>().Single(b => b.BombManName == "Player");
+        Assert.Equal(BombMgr.CurrentBomb, bomb.CurrentType());
+        float x = bomb.transform.position.x;
+        World.Step(5);
+        Assert.True(bomb.transform.position.x > x, "the bomb does not fly along the aim");
+        // Within the cooldown a second release throws nothing.
+        StandIn.Player.Drag("Main2/Attack", 0, 100);
+        Assert.Equal(2, thrower.BulletQuantity);
+        // The charge refills the bullets, at most three.
+        World.Step(300);
+        Assert.Equal(3, thrower.BulletQuantity);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void J11_CrazyChargesAndThrowsWhileAiming()
+    {
+        StartBattle(DifficultyType.Crazy);
+        World.Step(60);
+        int before = UnityEngine.Object.FindObjectsOfType<BaseBomb>().Count(b => b.BombManName == "Player");
+        // Holding the aim slows the hero and throws each time the charge is full.
+        StandIn.Player.PointerDown("Main2/Attack");
+        StandIn.Player.Drag("Main2/Attack", 60, 60, 60, 1);
+        Assert.True(UnityEngine.Object.FindObjectsOfType<BaseBomb>().Count(b => b.BombManName == "Player") > before);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void J11_EachBombFollowsItsRuleAndExplodesFromThePool()
+    {
+        StartBattle();
+        Vector3 h = Hero.position + new Vector3(0, 0.5f);
+        int hp = Player.Instance.HP;
+
+        // PengPeng stops on contact and goes off at once; the blast hurts and stuns the hero.
+        BaseBomb peng = ThrowAt(BombType.PengPengBomb, h + new Vector3(3, 0), Vector2.left);
+        Assert.True(World.StepUntil(() => !peng.gameObject.activeSelf, 40), Logs);
+        // It stopped on the hero's own body, the skeleton: a crit (1.5 times the damage).
+        Assert.Same(HeroMove.Anim.transform, peng.TriggerWelp);
+        Assert.Equal(hp - BombMgr.MathDamage(10, 0, true, 0), Player.Instance.HP);
+        Assert.True(HeroMove.Buffs.ContainsKey(BuffType.Dizziness) && HeroMove.Buffs.ContainsKey(BuffType.Invincible));
+        Assert.True(HeroMove.OutOfControl);
+        Assert.True(World.StepUntil(() => !HeroMove.Buffs.ContainsKey(BuffType.Invincible), 200));
+
+        // Dizziness stops on the hero and goes off half a second later.
+        BaseBomb dizzy = ThrowAt(BombType.DizzinessBomb, h + new Vector3(3, 0), Vector2.left);
+        World.Step(30);
+        Assert.True(dizzy.gameObject.activeSelf);
+        Vector3 stopped = dizzy.transform.position;
+        World.Step(5);
+        Assert.Equal(stopped, dizzy.transform.position);
+        Assert.True(World.StepUntil(() => !dizzy.gameObject.activeSelf, 40));
+        Assert.True(HeroMove.Buffs.ContainsKey(BuffType.Dizziness));
+        Assert.True(World.StepUntil(() => !HeroMove.Buffs.ContainsKey(BuffType.Invincible), 200));
+
+        // Viscidity sticks to the hero and goes with him.
+        BaseBomb sticky = ThrowAt(BombType.ViscidityBomb, h + new Vector3(3, 0), Vector2.left);
+        Assert.True(World.StepUntil(() => sticky.transform.parent == HeroMove.Anim.transform, 40));
+        Assert.True(World.StepUntil(() => !sticky.gameObject.activeSelf, 60));
+
+        // Elastic bounces back off a wall at 60% of its speed.
+        BaseBomb elastic = ThrowAt(BombType.ElasticBomb, new Vector3(-38, 0), Vector2.left);
+        World.Step(45);
+        float ex = elastic.transform.position.x;
+        World.Step(5);
+        Assert.True(elastic.transform.position.x > ex, "the elastic bomb did not bounce");
+        Assert.Equal(elastic.FlightSpeedEnemy * 0.6f, elastic.FlightSpeed_P, 3);
+
+        // Airflow goes off in the hero's hand and turns another owner's bomb back to him.
+        World.Step(120);
+        BaseBomb incoming = ThrowAt(BombType.DizzinessBomb, Hero.position + PlayerThrowBomb.Instance.Offset + new Vector3(2, 0), Vector2.left);
+        EventMgr.Instance.DispatchEvent(eEventType.CatchBomb, BombType.AirflowBomb.ToString());
+        Assert.Equal(BombType.AirflowBomb, PlayerThrowBomb.Instance.Bomb);
+        StandIn.Player.Drag("Main2/Attack", 100, 0);
+        Assert.Equal("Player", incoming.BombManName);
+
+        // Talents: a wider blast and crits.
+        BaseBomb big = ThrowAt(BombType.ElasticBomb, h + new Vector3(0, 20), Vector2.up, new[] { new TalentData(TalentType.ExplodeRange, 1), new TalentData(TalentType.IncreaseCrit, 1) });
+        Assert.True(big.ExplodeRange_P > big.ExplodeRange);
+        Assert.True(BombMgr.MathDamage(100, 0, true, big.IncreaseCritRate) > 150);
+        Assert.Empty(StandIn.Player.Errors);
+    }
 }
