@@ -32,8 +32,6 @@ public class BattleTests
     private static void StartBattle(DifficultyType difficulty = DifficultyType.Normal)
     {
         ResetBattleStatics();
-        Log.Clear();
-        UnityEngine.Debug.Sink = (t, m) => { Log.Add(Time.frameCount + " " + t + " " + m + (t == LogType.Error ? Environment.StackTrace : "")); };
         World.Boot();
         // What the Battle scene holds: the main camera, an event system and the tip banner.
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().orthographic = true;
@@ -53,8 +51,7 @@ public class BattleTests
         Assert.True(World.StepUntil(() => Player.Instance.Gaming, 400), "the hero never landed: " + Logs);
     }
 
-    public static System.Collections.Generic.List<string> Log = new System.Collections.Generic.List<string>();
-    private static string Logs { get { return string.Join("\n", StandIn.Player.Errors) + "\n" + string.Join("\n", Log.Skip(Math.Max(0, Log.Count - 80))); } }
+    private static string Logs { get { return string.Join("\n", StandIn.Player.Errors); } }
 
     private static Transform Hero { get { return RoleMgr.Instance.CurrentPlyer; } }
 
@@ -103,6 +100,8 @@ public class BattleTests
         StartBattle();
         PlayerThrowBomb thrower = PlayerThrowBomb.Instance;
         Assert.Equal(3, thrower.BulletQuantity);
+        // The first-run role's bomb is random; a flying one, as a swap pickup gives it.
+        EventMgr.Instance.DispatchEvent(eEventType.CatchBomb, BombType.ElasticBomb.ToString());
         World.Step(40);
         StandIn.Player.Drag("Main2/Attack", 100, 0);
         Assert.Equal(2, thrower.BulletQuantity);
@@ -124,6 +123,7 @@ public class BattleTests
     public void J11_CrazyChargesAndThrowsWhileAiming()
     {
         StartBattle(DifficultyType.Crazy);
+        EventMgr.Instance.DispatchEvent(eEventType.CatchBomb, BombType.ElasticBomb.ToString());
         World.Step(60);
         int before = UnityEngine.Object.FindObjectsOfType<BaseBomb>().Count(b => b.BombManName == "Player");
         // Holding the aim slows the hero and throws each time the charge is full.
@@ -186,6 +186,107 @@ public class BattleTests
         BaseBomb big = ThrowAt(BombType.ElasticBomb, h + new Vector3(0, 20), Vector2.up, new[] { new TalentData(TalentType.ExplodeRange, 1), new TalentData(TalentType.IncreaseCrit, 1) });
         Assert.True(big.ExplodeRange_P > big.ExplodeRange);
         Assert.True(BombMgr.MathDamage(100, 0, true, big.IncreaseCritRate) > 150);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void J13_CoinsHealItemsBombSwapMarshPitAndTalents()
+    {
+        StartBattle();
+        // A coin dropped on the hero (as a dying enemy drops one) is picked up: wallet, HUD count.
+        int money = MoneyMgr.Instance.Current;
+        MoneyItem coin = PoolManager.Instance.GetInstance<MoneyItem>("MoneyItem");
+        coin.AwardMoney = 7;
+        coin.transform.position = Hero.position + new Vector3(0, -4);
+        // It pops out, grows in, settles; then the hero stands on it.
+        World.Step(90);
+        Assert.True(coin.gameObject.activeSelf);
+        coin.transform.position = Hero.position + new Vector3(0, 0.5f);
+        Assert.True(World.StepUntil(() => !coin.gameObject.activeSelf, 30), Logs);
+        Assert.Equal(money + 7, MoneyMgr.Instance.Current);
+
+        // The map's heal item (Recover) heals half the max HP when the hurt hero walks onto it.
+        HeroMove.Injured(60);
+        int hurt = Player.Instance.HP;
+        StandIn.Player.SetAxis("Vertical", 1);
+        Assert.True(World.StepUntil(() => Player.Instance.HP > hurt, 400), "the hero never reached the heal item at " + Hero.position);
+        StandIn.Player.SetAxis("Vertical", 0);
+        Assert.Equal(Mathf.Min(Player.Instance.MaxHp, hurt + Mathf.CeilToInt(Player.Instance.MaxHp * 0.5f)), Player.Instance.HP);
+        // An enemy's heal drop (Recover1) too.
+        HeroMove.Injured(60);
+        hurt = Player.Instance.HP;
+        GameObject drop = PoolManager.Instance.GetInstance("RecoverItem2");
+        drop.transform.position = Hero.position;
+        Assert.True(World.StepUntil(() => !drop.activeSelf, 30));
+        Assert.True(Player.Instance.HP > hurt);
+
+        // The bomb-swap pickup gives its bomb and takes the hero's.
+        BombType had = BombMgr.CurrentBomb;
+        SkillItem skill;
+        Assert.True(BombMgr.GetRandomSkillItem(out skill));
+        BombType offered = skill.Bomb;
+        // At the hero's feet (his body, not his skeleton's hit box).
+        skill.transform.position = Hero.position + new Vector3(0, -0.45f);
+        Assert.True(World.StepUntil(() => BombMgr.CurrentBomb == offered, 30));
+        Assert.Equal(offered, PlayerThrowBomb.Instance.Bomb);
+        Assert.Equal(had, skill.Bomb);
+
+        // The marsh slows; a bomb that falls into the pit is gone.
+        Hero.position = new Vector3(-37, 0);
+        World.Step(3);
+        Assert.True(HeroMove.Buffs.ContainsKey(BuffType.SlowDown));
+        BaseBomb lost = ThrowAt(BombType.ElasticBomb, new Vector3(-30, -6), Vector2.down);
+        Assert.True(World.StepUntil(() => !lost.gameObject.activeSelf, 40));
+        Assert.True(lost.ExplodeTime_P > 0.7f, "the bomb exploded instead of falling");
+
+        // Talents on the hero: a shield that takes a whole blast, rebirth; then a smaller hero.
+        SaveRoleInfo role = InfoMgr.Instance.GetSaveRoleFromOnlyId(InfoMgr.Instance.InBattle);
+        PropertyInfo talents = typeof(SaveRoleInfo).GetProperty("TalentDatas");
+        talents.SetValue(role, new[] { new TalentData(TalentType.Shield, 1), new TalentData(TalentType.Rebirth, 1) });
+        TalentMgr.ChangeTalent(role);
+        Assert.True(HeroMove.HaveShield && HeroMove.ShieldObj.activeSelf);
+        Assert.True(HeroMove.CanRebirth);
+        int hp = Player.Instance.HP;
+        BaseBomb shielded = ThrowAt(BombType.PengPengBomb, Hero.position + new Vector3(3, 1), Vector2.left);
+        Assert.True(World.StepUntil(() => !shielded.gameObject.activeSelf, 40));
+        Assert.Equal(hp, Player.Instance.HP);
+        Assert.False(HeroMove.HaveShield);
+        talents.SetValue(role, new[] { new TalentData(TalentType.Smaller, 1) });
+        TalentMgr.ChangeTalent(role);
+        Assert.True(Mathf.Abs(Hero.localScale.y) < 1);
+        Assert.False(HeroMove.CanRebirth);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    private static GameObject PauseFade { get { return StandIn.Player.FindPath("Main2").transform.Find("PauseFade").gameObject; } }
+
+    [Fact]
+    public void J15_PauseStopsTimeAndReturnCountsDownAndResumes()
+    {
+        StartBattle();
+        StandIn.Player.Click("Main2/Pause_Btn");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(World.StepUntil(() => StandIn.Player.FindPath("Pause") != null && StandIn.Player.FindPath("Pause").activeInHierarchy, 200), Logs);
+        Vector3 at = Hero.position;
+        StandIn.Player.SetAxis("Horizontal", 1);
+        World.Step(60);
+        StandIn.Player.SetAxis("Horizontal", 0);
+        Assert.Equal(at, Hero.position);
+
+        bool music = SoundMgr.Instance.MusicMute, sound = SoundMgr.Instance.SoundMute;
+        StandIn.Player.Click("Pause/music");
+        StandIn.Player.Click("Pause/sound");
+        World.Step(30);
+        Assert.Equal(!music, SoundMgr.Instance.MusicMute);
+        Assert.Equal(!sound, SoundMgr.Instance.SoundMute);
+
+        StandIn.Player.Click("Pause/ReturnBtn");
+        Assert.True(World.StepUntil(() => PauseFade.activeInHierarchy, 200), Logs);
+        Assert.Equal("3", PauseFade.GetComponentInChildren<Text>(true).text);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(World.StepUntil(() => Time.timeScale == 1f, 240));
+        Assert.False(StandIn.Player.AllObjects().Single(g => g.GetComponent<PausePanel>() != null).activeInHierarchy);
+        Assert.False(PauseFade.activeInHierarchy);
         Assert.Empty(StandIn.Player.Errors);
     }
 }
