@@ -341,7 +341,7 @@ namespace StandIn
                 JsonObject data = JsonNode.Parse(File.ReadAllText(path)).AsObject();
                 Type type = data.ContainsKey("type") ? PrefabLoader.FindType(data["type"].GetValue<string>()) : requested;
                 Object so = (Object)Activator.CreateInstance(type, true);
-                DataValues.Fill(so, data, reference);
+                DataValues.Fill(so, data, (n, t) => reference(n != null && n.StartsWith("asset:") ? n.Substring(6) : n, t));
                 return Named(so, name);
             }
             return Named(new TextAsset(File.ReadAllBytes(path)), name);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using VelroVia;
 using Xunit;
 
@@ -10,9 +9,10 @@ public class HelpViewTests
     [Fact]
     public void HelpOpensFromItsBundleAndReturnClosesItBehindTheTransition()
     {
-        // The boot scene copies the bundles and starts ABMgr, then asks for StartScene.
-        World.Start("CheckUpdate");
-        Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "StartScene", 600));
+        // Bundles read where the boot scene would have copied them (a second boot in one process
+        // would meet the talent tables that the first one filled).
+        World.Start();
+        MonoSingleton<ABMgr>.Instance.OnInit(ABPathTools.StreamingAssesPath() + "/");
 
         // As the battle scene readies the transition view, and Settings opens Help.
         MonoSingleton<UIMgr>.Instance.ShowUI("UiTransition");
