@@ -73,7 +73,7 @@ namespace VelroVia
         /// </summary>
         public void Over()
         {
-            m_currentUsedMs = Interval + 1;
+            RepeateTimes = 0;
         }
 
         /// <summary>

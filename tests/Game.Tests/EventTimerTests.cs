@@ -83,4 +83,16 @@ public class EventTimerTests
         World.Step(10);
         Assert.Equal(1, calls);
     }
+
+    [Fact]
+    public void TimerThatIsOverIsDroppedWithoutFiring()
+    {
+        World.Start();
+        int calls = 0;
+        TimerData t = MonoSingleton<TimerMgr>.Instance.AddTimer(100, 1, () => calls++);
+        World.Step(3);
+        t.Over();
+        World.Step(30);
+        Assert.Equal(0, calls);
+    }
 }
