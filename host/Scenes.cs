@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using StandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using Object = UnityEngine.Object;
 
 public static class Scenes
 {
@@ -32,12 +34,31 @@ public static class Scenes
         if (firstScene != null) StandIn.Player.LoadScene(firstScene);
     }
 
+    /// <summary>A main camera (tagged for Camera.main) and an event system.</summary>
+    private static void Cameras()
+    {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>().orthographic = true;
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+    }
+
     public static void Build(string name)
     {
         switch (name)
         {
             case "CheckUpdate":
                 new GameObject("CheckAssets").AddComponent<CheckAssets>();
+                break;
+            case "StartScene":
+                // The title view (its StartScene script, roles, prompt, fade and start button).
+                string title = Path.Combine(Application.dataPath, "Scenes", "StartScene.prefab");
+                Object.Instantiate(PrefabLoader.Load(File.ReadAllText(title), "StartScene", Resources.Load)).name = "StartScene";
+                Cameras();
+                break;
+            case "Battle":
+                new GameObject("SceneUp").AddComponent<SceneUp>();
+                Cameras();
                 break;
             default:
                 Debug.LogError("The host has no scene named " + name);

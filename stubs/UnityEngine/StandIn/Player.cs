@@ -528,6 +528,8 @@ namespace StandIn
             // A coroutine that another one waits on may finish in this pass; loop until none is ready.
             bool any = true;
             int guard = 0;
+            // A coroutine that yields WaitForEndOfFrame at the end of a frame waits for the next one.
+            HashSet<Coroutine> ended = new HashSet<Coroutine>();
             while (any && guard++ < 100)
             {
                 any = false;
@@ -537,6 +539,7 @@ namespace StandIn
                     if (Object.IsNull(co.m_owner) || !co.m_owner.gameObject.activeInHierarchy) { Finish(co); continue; }
                     if (!Ready(co, phase)) continue;
                     if (phase == Phase.Update && co.m_waitFrame == Time.frameCount && !(co.m_wait is Coroutine)) continue;
+                    if (phase == Phase.EndOfFrame && !ended.Add(co)) continue;
                     co.m_wait = null;
                     Advance(co);
                     if (phase != Phase.FixedUpdate) any = true;
