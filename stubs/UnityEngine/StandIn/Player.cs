@@ -65,6 +65,8 @@ namespace StandIn
             Coroutines.Clear();
             Invokes.Clear();
             Errors.Clear();
+            AssetBundle.ForgetAll();
+            Resources.ClearCache();
             s_pendingScene = null;
             s_pendingSceneOp = null;
             Time.ResetClock();
