@@ -39,7 +39,7 @@ public class BootTests
     private static StartScene Title()
     {
         bool ok = World.StepUntil(() => Scene == "StartScene" && Find("StartScene/StartBtn") != null, 900);
-        Assert.True(ok, Scene + string.Join("\n", StandIn.Player.Errors));
+        Assert.True(ok, "In " + Scene + ": " + string.Join("\n", StandIn.Player.Errors));
         World.Step(2);
         return UnityEngine.Object.FindObjectOfType<StartScene>();
     }
