@@ -67,6 +67,8 @@ namespace StandIn
             AssetBundle.ForgetAll();
             Resources.ClearCache();
             Errors.Clear();
+            AssetBundle.ForgetAll();
+            Resources.ClearCache();
             s_pendingScene = null;
             s_pendingSceneOp = null;
             Time.ResetClock();
@@ -530,8 +532,8 @@ namespace StandIn
             // A coroutine that another one waits on may finish in this pass; loop until none is ready.
             bool any = true;
             int guard = 0;
-            // A WaitForEndOfFrame yielded in this end-of-frame pass waits for the next frame's.
-            HashSet<Coroutine> resumed = new HashSet<Coroutine>();
+            // A coroutine that yields WaitForEndOfFrame at the end of a frame waits for the next one.
+            HashSet<Coroutine> ended = new HashSet<Coroutine>();
             while (any && guard++ < 100)
             {
                 any = false;
@@ -541,7 +543,7 @@ namespace StandIn
                     if (Object.IsNull(co.m_owner) || !co.m_owner.gameObject.activeInHierarchy) { Finish(co); continue; }
                     if (!Ready(co, phase)) continue;
                     if (phase == Phase.Update && co.m_waitFrame == Time.frameCount && !(co.m_wait is Coroutine)) continue;
-                    if (co.m_wait is WaitForEndOfFrame && !resumed.Add(co)) continue;
+                    if (phase == Phase.EndOfFrame && !ended.Add(co)) continue;
                     co.m_wait = null;
                     Advance(co);
                     if (phase != Phase.FixedUpdate) any = true;
