@@ -49,6 +49,10 @@ public static class Scenes
         {
             case "CheckUpdate":
                 new GameObject("CheckAssets").AddComponent<CheckAssets>();
+                // The StrangeIoC start: its context runs StartCommand once, and it keeps itself and
+                // the panel stack's Canvas, with the Battle panel on it, for the scenes after.
+                new GameObject("Canvas", typeof(Canvas));
+                new GameObject("SweetContextView").AddComponent<SweetContextView>();
                 break;
             case "StartScene":
                 // The title view (its StartScene script, roles, prompt, fade and start button).

@@ -19,6 +19,9 @@ public static class TestsScene
         new GameObject("UITest", typeof(UITest));
         new GameObject("FPS", typeof(FPS)).GetComponent<FPS>().isShow = true;
         new GameObject("DatabaseTest", typeof(DatabaseTest));
+        // The panel stack's own root: it pushes the Battle panel on the Canvas; its CloseBtn pops it.
+        new GameObject("Canvas", typeof(Canvas));
+        new GameObject("GameRoot", typeof(GameRoot));
 
         // The on-screen log that LogDebug fills; Test hides it at start and ShowLog shows it again.
         GameObject log = Ui("TestLog", null, typeof(Canvas));
