@@ -16,10 +16,18 @@ public class DebugSceneTests
 {
     private static Text TextAt(string path) { return StandIn.Player.FindPath(path).GetComponent<Text>(); }
 
+    /// <summary>The debug scene runs where the game has run once: its debug boot reads the bundles
+    /// after one second, while TestCheck's copy of them takes a frame a bundle.</summary>
+    private static void StartTests()
+    {
+        World.Boot();
+        World.Start("Tests", World.Persistent);
+    }
+
     [Fact]
     public void DebugBootWakesTheBundleScriptsThatShowViewsSendEventsAndLoadSpritesAndSounds()
     {
-        World.Start("Tests");
+        StartTests();
         // TestCheck copies the bundles; UITest reads the bundle table and the infos; then they wake.
         Assert.True(World.StepUntil(() => StandIn.Player.FindPath("Debug/testEvent") != null, 300));
 
@@ -60,7 +68,7 @@ public class DebugSceneTests
     public void OnScreenLogShowsTheUpdateCheckAndItsButtonAddsEnergy()
     {
         Test.TestText.Clear();
-        World.Start("Tests");
+        StartTests();
         PlayerPrefs.SetInt("CurrentPower", 3);
         Assert.True(World.StepUntil(() => Test.TestText.ToString().Contains("MyLog 更新完成"), 50));
         Assert.Null(StandIn.Player.FindPath("TestLog/Text"));
@@ -111,7 +119,7 @@ public class DebugSceneTests
     [Fact]
     public void SpaceHitsTheSpineboyAndEmptiesItsGaugeWhileTheRotatorTurns()
     {
-        World.Start("Tests");
+        StartTests();
         AttackSpineboy boy = StandIn.Player.FindPath("Spineboy").GetComponent<AttackSpineboy>();
         StandIn.Player.PressKey("Space");
         Assert.Equal("90/100", boy.healthText.text);

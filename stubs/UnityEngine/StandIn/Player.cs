@@ -66,9 +66,8 @@ namespace StandIn
             Invokes.Clear();
             AssetBundle.ForgetAll();
             Resources.ClearCache();
+            UnityEngine.Random.InitState(0);
             Errors.Clear();
-            AssetBundle.ForgetAll();
-            Resources.ClearCache();
             s_pendingScene = null;
             s_pendingSceneOp = null;
             Time.ResetClock();
