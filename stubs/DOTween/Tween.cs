@@ -1,6 +1,7 @@
 // Stand-in for DOTween's tweens (DG.Tweening.Tween / Tweener): own code, the members src/ calls.
 // Tweens really run: every frame (StandIn.Player.OnUpdate) each playing tween moves by the scaled
-// delta time, waits out its delay, starts (takes its start value from the target, fires OnStart),
+// delta time (the unscaled one when the project's Resources/DOTweenSettings asset sets
+// defaultTimeScaleIndependent, as DOTween's own settings do), waits out its delay, starts (takes its start value from the target, fires OnStart),
 // interpolates with its ease over its loops (Restart, Yoyo, Incremental; -1 loops forever), fires
 // OnComplete at the end and is then killed unless SetAutoKill(false). Playing backwards to the start
 // fires OnRewind. A tween whose target was destroyed is killed silently. Defaults as DOTween's:
@@ -37,6 +38,7 @@ namespace DG.Tweening
         internal bool m_killed;
         internal bool m_forwardSinceRewind = true;
         internal int m_createdFrame;
+        internal bool m_independent;
         /// <summary>Time into the tween, loops included, delay excluded.</summary>
         internal float m_position;
 
@@ -256,17 +258,21 @@ namespace DG.Tweening
     internal static class TweenRunner
     {
         private static readonly List<Tween> s_tweens = new List<Tween>();
+        private static DG.Tweening.Core.DOTweenSettings s_settings;
+        private static bool s_settingsRead;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
         {
             StandIn.Player.OnUpdate += Update;
-            StandIn.Player.OnReset += () => s_tweens.Clear();
+            StandIn.Player.OnReset += () => { s_tweens.Clear(); s_settingsRead = false; };
         }
 
         internal static T Add<T>(T t) where T : Tween
         {
             t.m_createdFrame = Time.frameCount;
+            if (!s_settingsRead) { s_settings = Resources.Load<DG.Tweening.Core.DOTweenSettings>("DOTweenSettings"); s_settingsRead = true; }
+            t.m_independent = s_settings != null && s_settings.defaultTimeScaleIndependent;
             t.m_delayComplete = t.m_delay <= 0;
             s_tweens.Add(t);
             return t;
@@ -279,10 +285,19 @@ namespace DG.Tweening
             {
                 // A tween made this frame starts moving on the next one.
                 if (t.m_killed || t.m_createdFrame == Time.frameCount) continue;
-                try { t.Update(dt); }
+                try { t.Update(t.m_independent ? Time.unscaledDeltaTime : dt); }
                 catch (Exception e) { t.Kill(); StandIn.Player.Report(e); }
             }
             s_tweens.RemoveAll(t => t.m_killed);
         }
+    }
+}
+
+namespace DG.Tweening.Core
+{
+    /// <summary>DOTween's settings asset (Resources/DOTweenSettings), read when the first tween is made.</summary>
+    public class DOTweenSettings : ScriptableObject
+    {
+        public bool defaultTimeScaleIndependent;
     }
 }

@@ -29,7 +29,7 @@ public class BattleTests
     }
 
     /// <summary>Boots, then opens Main2 and loads the chosen star as the hub's launch does, and lets the teleport finish.</summary>
-    private static void StartBattle(DifficultyType difficulty = DifficultyType.Normal)
+    internal static void StartBattle(DifficultyType difficulty = DifficultyType.Normal)
     {
         ResetBattleStatics();
         World.Boot();
@@ -41,6 +41,8 @@ public class BattleTests
         tip.transform.Find("Text").gameObject.AddComponent<Text>().gameObject.AddComponent<Outline>();
         tip.AddComponent<TipUI>();
         Camera.main.gameObject.AddComponent<CameraFollow>();
+        // Its Start makes the HUD manager (the Battle scene starts with it, before any view).
+        World.Step();
         UIMgr.Instance.ShowUI("UiTransition");
         // The star selection's choice (J5): the first-run role goes to battle, Play or Crazy.
         InfoMgr.Instance.InBattle = InfoMgr.Instance.GetAllSaveRoles()[0].OnlyId;
