@@ -44,6 +44,8 @@ public class BattleTests
         // Its Start makes the HUD manager (the Battle scene starts with it, before any view).
         World.Step();
         UIMgr.Instance.ShowUI("UiTransition");
+        // The loading screen's fades (SceneUp opens it with the scene): the results' Back and Restart go through them.
+        UIMgr.Instance.ShowUI("Loading");
         // The star selection's choice (J5): the first-run role goes to battle, Play or Crazy.
         InfoMgr.Instance.InBattle = InfoMgr.Instance.GetAllSaveRoles()[0].OnlyId;
         StarMgr.Instance.Difficulty = difficulty;

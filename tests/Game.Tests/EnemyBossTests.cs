@@ -1,59 +1,217 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using VelroVia;
 using Xunit;
-using Xunit.Abstractions;
 
+// J12, J14, J16 on the first star's real battle (BattleTests.StartBattle): enemies through the
+// portal, the boss after the task count, the results with Back and Restart.
 public class EnemyBossTests
 {
-    private readonly ITestOutputHelper _out;
-    public EnemyBossTests(ITestOutputHelper o) { _out = o; }
     private static string Logs { get { return string.Join("\n", StandIn.Player.Errors); } }
     private static Transform Hero { get { return RoleMgr.Instance.CurrentPlyer; } }
+    private static int Kills { get { return Singleton<TaskMgr>.Instance.Current; } }
 
-    [Fact]
-    public void Explore()
+    private static bool Active(string path)
     {
-        BattleTests.StartBattle();
-        int money0 = MoneyMgr.Instance.Current;
-        for (int k = 0; k < 10; k++)
-        {
-            SimpleMove enemy = null;
-            bool ok = World.StepUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<SimpleMove>().FirstOrDefault(e => !e.IsDead)) != null, 900);
-            _out.WriteLine(k + " spawned " + ok + " task " + Singleton<TaskMgr>.Instance.Current + " " + Logs);
-            if (!ok) return;
-            World.Step(70);
-            while (!enemy.IsDead) enemy.Injured(int.MaxValue);
-        }
-        World.Step(200);
-        _out.WriteLine("boss " + (UnityEngine.Object.FindObjectOfType<Boss1>() != null) + " task " + Singleton<TaskMgr>.Instance.Current + " " + Logs);
-        Boss1 boss = null;
-        bool b = World.StepUntil(() => (boss = UnityEngine.Object.FindObjectOfType<Boss1>()) != null && boss.gameObject.activeInHierarchy, 600);
-        _out.WriteLine("boss active " + b + " hp " + (boss != null ? boss.HP : -1) + " bossbar " + StandIn.Player.FindPath("Main2/BossSlider").activeInHierarchy + " " + Logs);
-        for (int i = 0; i < 20; i++)
-        {
-            Player.Instance.HP = Player.Instance.MaxHp;
-            World.Step(60);
-            _out.WriteLine("boss at " + boss.transform.position + " hp " + boss.HP + " minions " + UnityEngine.Object.FindObjectsOfType<SimpleMove>().Length + " bombs " + UnityEngine.Object.FindObjectsOfType<BaseBomb>().Count(x => x.gameObject.activeSelf));
-        }
-        boss.Injured(boss.HP - 10);
-        Hero.position = boss.transform.position + new Vector3(5, 0);
-        World.Step(60);
-        for (int i = 0; i < 20 && !boss.IsDead; i++)
+        GameObject g = StandIn.Player.FindPath(path);
+        return g != null && g.activeInHierarchy;
+    }
+
+    private static string TextOf(string path) { return StandIn.Player.FindPath(path).GetComponent<Text>().text; }
+
+    private static StateID State(SimpleMove enemy)
+    {
+        return ((FSMSystem)typeof(SimpleMove).GetField("fsm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enemy)).CurrentState.ID;
+    }
+
+    private static SimpleMove NextEnemy()
+    {
+        SimpleMove enemy = null;
+        Assert.True(World.StepUntil(() => (enemy = Object.FindObjectsOfType<SimpleMove>().FirstOrDefault(e => !e.IsDead)) != null, 900), "no enemy came: " + Logs);
+        return enemy;
+    }
+
+    /// <summary>The hero throws at the target (the attack joystick) until it dies; he is kept out of harm.</summary>
+    private static void Bomb(Transform target, System.Func<bool> dead)
+    {
+        Hero.GetComponent<Move>().EnterBuff(BuffType.Invincible, 60);
+        for (int i = 0; i < 60 && !dead(); i++)
         {
             Player.Instance.HP = Player.Instance.MaxHp;
-            Vector3 d = boss.transform.position + new Vector3(0, 1) - Hero.position;
+            Vector3 d = target.position + new Vector3(0, 1) - Hero.position - PlayerThrowBomb.Instance.Offset;
             StandIn.Player.Drag("Main2/Attack", d.x * 10, d.y * 10);
             World.Step(40);
         }
-        _out.WriteLine("boss dead " + boss.IsDead + " unlock " + string.Join(",", InfoMgr.Instance.WaitForUnLockStar) + " money " + money0 + "->" + MoneyMgr.Instance.Current + " " + Logs);
-        int frames = 0;
-        World.StepUntil(() => { frames++; return StandIn.Player.FindPath("Account2") != null && StandIn.Player.FindPath("Account2").activeInHierarchy; }, 900);
-        _out.WriteLine("account after " + frames + " money " + MoneyMgr.Instance.Current + " " + Logs);
+        Assert.True(dead(), "the hero's bombs did not kill " + target.name + " " + (target.GetComponent<SimpleMove>() != null ? target.GetComponent<SimpleMove>().HP + " " + target.position + " hero " + Hero.position : ""));
+    }
+
+    /// <summary>Counts the battle's end events as any listener hears them.</summary>
+    private class Ends : IEventListner
+    {
+        public int GameOver, BossDead;
+        public eEventType[] ListenEvts { get { return new[] { eEventType.GameOver, eEventType.BossDead }; } }
+        public void ReceiveEvent(eEventType evt, params string[] parms) { if (evt == eEventType.GameOver) GameOver++; else BossDead++; }
+    }
+
+    private static int LootCount()
+    {
+        return Object.FindObjectsOfType<BaseItem>().Count(i => i.gameObject.activeInHierarchy && (i is SkillItem || i is Recover1 || i is MoneyItem));
+    }
+
+    [Fact]
+    public void J12_EnemiesComeThroughThePortalChaseHitTheHeroDieToHisBombsWithLootAndRespawn()
+    {
+        BattleTests.StartBattle();
+        Transform point = StarMgr.Instance.CurrentStar.CurrentMap.EnemyPoints[0];
+        Assert.True(World.StepUntil(() => point.GetComponentInChildren<Appear>() != null, 200), "no portal: " + Logs);
+        SimpleMove enemy = NextEnemy();
+        Assert.Same(point, enemy.transform.parent);
+        Assert.Null(point.GetComponentInChildren<Appear>());
+        Assert.Contains(enemy.EnemyRole.ID, InfoMgr.Instance.GetStarInfo(StarType.Fruit).WildWhelpID);
+        // Far off the hero it patrols; within sight it chases him on the path queue's routes and bombs him.
+        World.Step(60);
+        Assert.Equal(StateID.Patrol, State(enemy));
+        Hero.position = enemy.transform.position + new Vector3(12, 0);
+        World.Step(2);
+        Assert.Equal(StateID.Chase, State(enemy));
+        Assert.True(World.StepUntil(() => State(enemy) == StateID.Attack, 300));
+        Assert.True(Vector2.Distance(enemy.transform.position, Hero.position) < 12);
+        int hp = Player.Instance.HP;
+        Assert.True(World.StepUntil(() => Player.Instance.HP < hp, 300), "the enemy's bombs never hit the hero");
+
+        // The hero's own bombs kill it; it drops its loot and goes, the task counts it, another comes.
+        EventMgr.Instance.DispatchEvent(eEventType.CatchBomb, BombType.PengPengBomb.ToString());
+        int enemyHp = enemy.HP, loot = LootCount();
+        Bomb(enemy.transform, () => enemy.IsDead);
+        Assert.True(enemy.HP < enemyHp);
+        Assert.Equal(1, Kills);
+        Assert.True(World.StepUntil(() => enemy == null, 200));
+        Assert.Equal(loot + 1, LootCount());
+        SimpleMove next = NextEnemy();
+        Assert.NotSame(enemy, next);
+        Assert.Same(point, next.transform.parent);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void J14_TheTaskCountBringsTheBossWhoMovesThrowsSummonsAndDiesThenGameOverAfterSevenSecondsOnce()
+    {
+        BattleTests.StartBattle();
+        Ends ends = new Ends();
+        EventMgr.Instance.RegistEvent(ends);
+        int max = Singleton<TaskMgr>.Instance.MaxCount;
+        while (Kills < max)
+        {
+            SimpleMove enemy = NextEnemy();
+            World.Step(70);
+            // As the pit takes them (a reborn enemy goes twice).
+            while (!enemy.IsDead) enemy.ByPitStaryIn();
+        }
+        World.Step();
+        Assert.Contains("Boss", TipUI.Instance.GetComponentInChildren<Text>().text);
+        Assert.True(Active("Main2/BossSlider"), "no boss bar: " + Logs);
+        Assert.True(Active("Main2/redFade"));
+        RoleInfo info = InfoMgr.Instance.GetBossInfo(StarType.Fruit);
+        Assert.Equal(info.Name, TextOf("Main2/BossSlider/name"));
+        Assert.False(Player.Instance.Gaming);
+        Boss1 boss = StandIn.Player.AllObjects().Select(g => g.GetComponent<Boss1>()).First(b => b != null);
+        Assert.True(World.StepUntil(() => boss.gameObject.activeInHierarchy && Player.Instance.Gaming, 400));
+        World.Step(2);
+        Assert.Equal(info.HP, boss.HP);
+        Assert.Contains(info.HP.ToString(), TextOf("Main2/BossSlider/hpText"));
+
+        // Its tree: walk from the map's boss node to one of its points, throw four sticky bombs, summon.
+        Transform node = StarMgr.Instance.CurrentStar.CurrentMap.transform.Find("Boss");
+        Assert.True(World.StepUntil(() => Object.FindObjectsOfType<ViscidityBomb>().Count(b => b.gameObject.activeSelf && b.BombManName == "Role") == 4, 600), Logs);
+        Assert.Contains(node.Find("points").Cast<Transform>(), p => Vector2.Distance(p.position, boss.transform.position) < 0.5f);
+        Assert.True(World.StepUntil(() => Object.FindObjectsOfType<SimpleMove>().Any(e => e.SearchDistance == 99f), 600), "no summon: " + Logs);
+
+        // Near death, the hero's bombs finish it: the next star waits to unlock, the coins fly to
+        // him, GameOver comes once, 7 s after.
+        boss.Injured(boss.HP - 10);
+        Hero.position = boss.transform.position + new Vector3(5, 0);
+        World.Step(30);
+        int money = MoneyMgr.Instance.Current;
+        Bomb(boss.transform, () => boss.IsDead);
+        Assert.Equal(1, ends.BossDead);
+        Assert.Contains(StarType.Colorful, InfoMgr.Instance.WaitForUnLockStar);
+        Assert.DoesNotContain(Object.FindObjectsOfType<SimpleMove>(), e => !e.IsDead);
+        World.Step(360);
+        Assert.Equal(0, ends.GameOver);
+        Assert.True(MoneyMgr.Instance.Current - money >= Singleton<TaskMgr>.Instance.AwardMoney, "the boss's coins did not reach the hero");
+        Assert.True(World.StepUntil(() => ends.GameOver > 0, 120));
+        World.Step(300);
+        Assert.Equal(1, ends.GameOver);
+        Assert.True(Active("Account2"));
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void J16_ResultsShowTheMoneyAndCaughtRolesOnceBackGoesHomeRestartChecksEnergyAndReplays()
+    {
+        BattleTests.StartBattle(DifficultyType.Easy);
+        Ends ends = new Ends();
+        EventMgr.Instance.RegistEvent(ends);
+        int money = MoneyMgr.Instance.Current;
+        MoneyItem coin = PoolManager.Instance.GetInstance<MoneyItem>("MoneyItem");
+        coin.AwardMoney = 7;
+        coin.transform.position = Hero.position + new Vector3(0, -4);
+        World.Step(90);
+        coin.transform.position = Hero.position + new Vector3(0, 0.5f);
+        Assert.True(World.StepUntil(() => !coin.gameObject.activeSelf, 30));
+        // Easy keeps a wild role for every five kills.
+        while (Kills < 5)
+        {
+            SimpleMove enemy = NextEnemy();
+            World.Step(70);
+            while (!enemy.IsDead) enemy.ByPitStaryIn();
+        }
+        int roles = InfoMgr.Instance.GetAllSaveRoles().Length;
+        // The hero falls into the pit: GameOver, the results.
+        Hero.position = new Vector3(-30, -9);
+        Assert.True(World.StepUntil(() => Active("Account2"), 900), Logs);
         World.Step(120);
-        _out.WriteLine(StandIn.Player.Screen());
+        Assert.Equal(1, ends.GameOver);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.StartsWith(" 掉落+7", TextOf("Account2/frame/contain/Money/MoneyText"));
+        Assert.Equal("+" + (MoneyMgr.Instance.Current - money), TextOf("Account2/frame/contain/Money/num"));
+        Assert.Equal(roles + 1, InfoMgr.Instance.GetAllSaveRoles().Length);
+        Assert.Equal("奖励崽崽：1", TextOf("Account2/frame/contain/Whelp/Text"));
+        SaveRoleInfo caught = InfoMgr.Instance.GetAllSaveRoles().OrderBy(r => r.OnlyId).Last();
+        AccountRole shown = Object.FindObjectsOfType<AccountRole>().Single();
+        Assert.Equal(caught.Nickname, shown.Name.text);
+
+        // Restart: refused without fuel, then the star replays.
+        EnergySystemMgr.Instance.CurrentPower = 0;
+        StandIn.Player.Click("Account2/frame/reStartBtn");
+        World.Step(30);
+        Assert.True(Active("Account2"));
+        EnergySystemMgr.Instance.CurrentPower = 3;
+        BaseStar played = StarMgr.Instance.CurrentStar;
+        StandIn.Player.Click("Account2/frame/reStartBtn");
+        Assert.True(World.StepUntil(() => StarMgr.Instance.CurrentStar != played && StarMgr.Instance.CurrentStar != null, 600), Logs);
+        Assert.True(World.StepUntil(() => Player.Instance.Gaming && !Player.Instance.IsDead, 600), Logs);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Active("Account2"));
+        Assert.Equal(0, Kills);
+        Assert.Equal(Player.Instance.MaxHp, Player.Instance.HP);
+        Assert.True(Active("Main2"));
+
+        // The second run's results are its own; Back returns to the hub.
+        Hero.position = new Vector3(-30, -9);
+        Assert.True(World.StepUntil(() => Active("Account2"), 900), Logs);
+        World.Step(120);
+        Assert.Equal(2, ends.GameOver);
+        Assert.False(Active("Account2/frame/contain/Money"));
+        Assert.False(Active("Account2/frame/contain/Whelp"));
+        StandIn.Player.Click("Account2/frame/backBtn");
+        Assert.True(World.StepUntil(() => Active("InitialShip"), 600), Logs);
+        World.Step(60);
+        Assert.False(Active("Main2"));
+        Assert.Null(StarMgr.Instance.CurrentStar);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(StandIn.Player.Errors);
     }
 }
