@@ -1,0 +1,85 @@
+using UnityEngine;
+using UnityEngine.UI;
+using VelroVia;
+using Xunit;
+
+// J17: the tutorial (view Guide) from a first play to Over, and its progress across starts.
+public class TutorialTests
+{
+    private static GameObject Find(string path) { return StandIn.Player.FindPath(path); }
+
+    private static string Dialog { get { return Find("_UIMgr/Top/Guide/DialogBg/DialogText").GetComponent<Text>().text; } }
+
+    private static GuideMgr Guide { get { return Singleton<GuideMgr>.Instance; } }
+
+    /// <summary>As a player: boots, waits out the title's guard, taps start and waits for the hub's Guide.</summary>
+    private static void ToHub(string persistent = null)
+    {
+        World.Boot(persistent);
+        World.Step(80);
+        StandIn.Player.Click("StartScene/StartBtn");
+        Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide") != null, 900), string.Join("\n", StandIn.Player.Errors));
+    }
+
+    /// <summary>Waits until the page's dialogue is typed in full and its click delay has passed.</summary>
+    private static void ClickThrough(string page, string next)
+    {
+        Assert.NotNull(Find("Guide/GuideItems/" + page));
+        World.Step(120);
+        StandIn.Player.Click("_UIMgr/Top/Guide/Bg");
+        Assert.True(World.StepUntil(() => next == null ? Find("Guide/Bg") == null : Find("Guide/GuideItems/" + next) != null, 300), page);
+    }
+
+    [Fact]
+    public void FirstPlayTypesStartClicksThroughToTheShipAndTheGameEventsLeadToOver()
+    {
+        ToHub();
+        Assert.True(World.StepUntil(() => Find("Guide/GuideItems/Start0") != null, 600));
+        Assert.NotNull(Find("_UIMgr/Top/Guide/SkipBtn"));
+        // The dialogue is typed one character at a time.
+        Assert.True(World.StepUntil(() => Dialog.Length > 0, 60));
+        string typed = Dialog;
+        Assert.StartsWith(typed, Find("Guide/GuideItems/Start0").GetComponent<GuideItem>().Dialog);
+        World.Step(6);
+        Assert.True(Dialog.Length > typed.Length);
+
+        ClickThrough("Start0", "Start1");
+        Assert.Null(Find("_UIMgr/Top/Guide/SkipBtn"));
+        // Start1 points at the ship: the click passes through the backdrop to it, and the part ends.
+        ClickThrough("Start1", null);
+        Assert.Equal(GuidePass.SeeEnemy, Guide.CurPart);
+        Assert.Equal((int)GuidePass.SeeEnemy, SaveMgr.GetIntFromLocal("GuidePart"));
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
+    [Fact]
+    public void SkipSavesTheNextPartALaterStartWaitsThereAndAnOverPlayerNeverSeesTheGuide()
+    {
+        ToHub();
+        Assert.True(World.StepUntil(() => Find("Guide/SkipBtn") != null, 600));
+        World.Step(60);
+        StandIn.Player.Click("Guide/SkipBtn");
+        Assert.True(World.StepUntil(() => Find("Guide/Bg") == null, 120));
+        Assert.Equal((int)GuidePass.SeeEnemy, SaveMgr.GetIntFromLocal("GuidePart"));
+        string persistent = World.Persistent;
+        StandIn.Player.Quit();
+
+        // A later start opens the Guide at the saved part, which waits for its event.
+        ToHub(persistent);
+        World.Step(120);
+        Assert.Equal(GuidePass.SeeEnemy, Guide.CurPart);
+        Assert.False(Guide.Over);
+        Assert.Null(Find("Guide/Bg"));
+        SaveMgr.SaveInt2Local("GuidePart", (int)GuidePass.Over);
+        StandIn.Player.Quit();
+
+        World.Boot(persistent);
+        World.Step(80);
+        StandIn.Player.Click("StartScene/StartBtn");
+        Assert.True(World.StepUntil(() => Find("_UIMgr/Bottom/InitialShip/Btn/PlayBtn") != null, 900));
+        World.Step(300);
+        Assert.True(Guide.Over);
+        Assert.Null(Find("_UIMgr/Top/Guide"));
+        Assert.Empty(StandIn.Player.Errors);
+    }
+}
