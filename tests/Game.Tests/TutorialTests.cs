@@ -49,6 +49,35 @@ public class TutorialTests
         ClickThrough("Start1", null);
         Assert.Equal(GuidePass.SeeEnemy, Guide.CurPart);
         Assert.Equal((int)GuidePass.SeeEnemy, SaveMgr.GetIntFromLocal("GuidePart"));
+
+        // An enemy's skeleton carries CheckVisible (SimpleMove.InitEnemy); in the camera's view it raises SeeEnemy.
+        GameObject enemy = new GameObject("Role");
+        enemy.transform.position = Camera.main.transform.position + new Vector3(3f, 1f, 10f);
+        enemy.AddComponent<CheckVisible>();
+        Assert.True(World.StepUntil(() => Find("Guide/GuideItems/SeeEnemy0") != null, 60));
+        Assert.Null(enemy.GetComponent<CheckVisible>());
+        // The part stops the game's time until it is clicked away.
+        Assert.Equal(0f, Time.timeScale);
+        Assert.NotNull(Find("Guide/CtrlTip"));
+        ClickThrough("SeeEnemy0", null);
+        Assert.Equal(1f, Time.timeScale);
+
+        // The hero hit (Move.Injured), a role caught (TaskMgr.TaskOver), a merge shown (MianBaoJiEvent.OnShow).
+        string[] pages = { "BeInjured0", "AwareRole0", "CompoundSuccess0" };
+        eEventType[] evts = { eEventType.BeInjured, eEventType.AwareRole, eEventType.CompoundSuccess };
+        for (int i = 0; i < pages.Length; i++)
+        {
+            // An event of a later part is ignored until its part comes up.
+            if (i + 1 < evts.Length) EventMgr.Instance.DispatchEvent(evts[i + 1]);
+            World.Step(2);
+            Assert.Null(Find("Guide/Bg"));
+            EventMgr.Instance.DispatchEvent(evts[i]);
+            Assert.True(World.StepUntil(() => Find("Guide/GuideItems/" + pages[i]) != null, 60), pages[i]);
+            ClickThrough(pages[i], null);
+        }
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Guide.Over || Guide.CurPart == GuidePass.Over);
+        Assert.Equal((int)GuidePass.Over, SaveMgr.GetIntFromLocal("GuidePart"));
         Assert.Empty(StandIn.Player.Errors);
     }
 
