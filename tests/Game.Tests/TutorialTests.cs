@@ -1,4 +1,6 @@
+using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VelroVia;
 using Xunit;
@@ -18,6 +20,10 @@ public class TutorialTests
         World.Boot(persistent);
         World.Step(80);
         StandIn.Player.Click("StartScene/StartBtn");
+        Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
+        // What the Battle scene holds besides SceneUp: the tip banner, which the star selection uses.
+        string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
+        UnityEngine.Object.Instantiate(StandIn.PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
         Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide") != null, 900), string.Join("\n", StandIn.Player.Errors));
     }
 
@@ -47,6 +53,7 @@ public class TutorialTests
         Assert.Null(Find("_UIMgr/Top/Guide/SkipBtn"));
         // Start1 points at the ship: the click passes through the backdrop to it, and the part ends.
         ClickThrough("Start1", null);
+        Assert.True(World.StepUntil(() => Find("_UIMgr/Bottom/SelectStar2/Btn/PlayBtn") != null, 300));
         Assert.Equal(GuidePass.SeeEnemy, Guide.CurPart);
         Assert.Equal((int)GuidePass.SeeEnemy, SaveMgr.GetIntFromLocal("GuidePart"));
 
