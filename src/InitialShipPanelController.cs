@@ -12,9 +12,7 @@ public class InitialShipPanelController : BaseViewController
 
 	public override eEventType[] ListenEvts
 	{
-		// UpdateShowNote is handled in ReceiveEvent but is not in this list, so that case only
-		// runs if the event reaches this controller by another route.
-		get { return new eEventType[] { eEventType.GoToStar, eEventType.Loading }; }
+		get { return new eEventType[] { eEventType.GoToStar, eEventType.Loading, eEventType.UpdateShowNote }; }
 	}
 
 	public InitialShipPanel MyView

@@ -281,11 +281,9 @@ public class SelectStarPanel2 : BaseView
     }
     public void UpdateRolesInfo(int offset)
     {
-        // With fewer roles than the 3 slots the upper bound goes negative, and Clamp then returns
-        // it, so the offset becomes negative.
-        _ShowRoleOffset = Mathf.Clamp(offset + _ShowRoleOffset, 0, _currentRoleInfos.Length - _iconImgs.Length);
+        _ShowRoleOffset = Mathf.Clamp(offset + _ShowRoleOffset, 0, Mathf.Max(0, _currentRoleInfos.Length - _iconImgs.Length));
         RoleInfo info = null;
-        for (int i = 0; i < _iconImgs.Length; i++)
+        for (int i = 0; i < _iconImgs.Length && i < _currentRoleInfos.Length; i++)
         {
             info = _currentRoleInfos[i + _ShowRoleOffset];
             Tools.LoadRoleSprite(_iconImgs[i], info.ID, true);
