@@ -520,12 +520,12 @@ public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
         switch (evt)
         {
             case eEventType.GameOver:
-                // _playerSliders is null before RegisterHpSlider and after UnRegisterHpSlider, and
-                // these events dereference it without a check.
+                // _playerSliders is null before RegisterHpSlider and after UnRegisterHpSlider; a
+                // launch (GoToStar) comes before the hero registers his bar.
                 _playerSliders.gameObject.SetActive(false);
                 break;
             case eEventType.GoToStar:
-                _playerSliders.gameObject.SetActive(true);
+                if (_playerSliders != null) _playerSliders.gameObject.SetActive(true);
                 break;
         }
     }
