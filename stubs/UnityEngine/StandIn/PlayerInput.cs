@@ -28,7 +28,9 @@ namespace StandIn
 
         /// <summary>
         /// The first active object at the path: the '/'-joined names from a root object, or from any
-        /// object below a root. A name also matches the same name with "(Clone)" after it.
+        /// object below a root. A name also matches the same name with "(Clone)" after it; a name
+        /// with "#N" after it below the first part is the N-th active child of that name (from 1),
+        /// as copies made from one prefab share their name.
         /// </summary>
         public static GameObject FindPath(string path)
         {
@@ -51,15 +53,21 @@ namespace StandIn
         private static GameObject Match(GameObject go, string[] parts, int i)
         {
             if (Object.IsNull(go) || !go.activeInHierarchy) return null;
-            if (go.name != parts[i] && go.name != parts[i] + "(Clone)") return null;
+            if (!Named(go, parts[i].Split('#')[0])) return null;
             if (i == parts.Length - 1) return go;
+            string[] next = parts[i + 1].Split('#');
+            int seen = 0;
             foreach (Transform c in go.transform.Children.ToList())
             {
+                // "name#N": only the N-th active child of that name goes on.
+                if (next.Length == 2 && c.gameObject.activeInHierarchy && Named(c.gameObject, next[0]) && ++seen != int.Parse(next[1])) continue;
                 GameObject found = Match(c.gameObject, parts, i + 1);
                 if (found != null) return found;
             }
             return null;
         }
+
+        private static bool Named(GameObject go, string name) { return go.name == name || go.name == name + "(Clone)"; }
 
         private static GameObject Require(string path)
         {
