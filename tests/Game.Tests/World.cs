@@ -36,8 +36,9 @@ public static class World
 
     public static bool StepUntil(Func<bool> condition, int maxFrames = 3000) { return StandIn.Player.StepUntil(condition, maxFrames); }
 
-    /// <summary>Static classes whose state the boot and the battle build.</summary>
-    private static readonly Type[] StaticState = { typeof(TalentMgr), typeof(BombMgr), typeof(StarMgr), typeof(HpSliderUi) };
+    /// <summary>Static classes whose state the boot, the battle and the hub's screens build.</summary>
+    private static readonly Type[] StaticState = { typeof(TalentMgr), typeof(BombMgr), typeof(StarMgr), typeof(HpSliderUi),
+        typeof(DialogBoxPanel), typeof(ShowRoleInfoPanelController), typeof(BaseDragRole) };
 
     private static void ResetStatics()
     {

@@ -158,7 +158,9 @@ namespace UnityEngine
             if (playAutomatically && clip != null) Play();
         }
 
-        private void OnDisable() { s_enabled.Remove(this); }
+        // A disabled or deactivated Animation stops its states and rewinds them, as Unity's does, so
+        // a clip cut short plays from its start next time.
+        private void OnDisable() { s_enabled.Remove(this); Stop(); }
 
         private static void UpdateAll()
         {
