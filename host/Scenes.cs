@@ -62,6 +62,9 @@ public static class Scenes
                 break;
             case "Battle":
                 new GameObject("SceneUp").AddComponent<SceneUp>();
+                // The tip banner (TipUI keeps itself for the scenes after).
+                string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
+                Object.Instantiate(PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
                 Cameras();
                 break;
             case "Tests": TestsScene.Build(); break;
