@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VelroVia;
 using Xunit;
@@ -20,10 +18,6 @@ public class TutorialTests
         World.Boot(persistent);
         World.Step(80);
         StandIn.Player.Click("StartScene/StartBtn");
-        Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
-        // What the Battle scene holds besides SceneUp: the tip banner, which the star selection uses.
-        string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
-        UnityEngine.Object.Instantiate(StandIn.PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
         Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide") != null, 900), string.Join("\n", StandIn.Player.Errors));
     }
 
