@@ -63,21 +63,28 @@ public class TutorialTests
         ClickThrough("SeeEnemy0", null);
         Assert.Equal(1f, Time.timeScale);
 
-        // The hero hit (Move.Injured), a role caught (TaskMgr.TaskOver), a merge shown (MianBaoJiEvent.OnShow).
-        string[] pages = { "BeInjured0", "AwareRole0", "CompoundSuccess0" };
-        eEventType[] evts = { eEventType.BeInjured, eEventType.AwareRole, eEventType.CompoundSuccess };
-        for (int i = 0; i < pages.Length; i++)
-        {
-            // An event of a later part is ignored until its part comes up.
-            if (i + 1 < evts.Length) EventMgr.Instance.DispatchEvent(evts[i + 1]);
-            World.Step(2);
-            Assert.Null(Find("Guide/Bg"));
-            EventMgr.Instance.DispatchEvent(evts[i]);
-            Assert.True(World.StepUntil(() => Find("Guide/GuideItems/" + pages[i]) != null, 60), pages[i]);
-            ClickThrough(pages[i], null);
-        }
+        // An event of a later part is ignored until its part comes up.
+        EventMgr.Instance.DispatchEvent(eEventType.CompoundSuccess);
+        World.Step(2);
+        Assert.Null(Find("Guide/Bg"));
+        // The hero hit, raised as Move.Injured raises it.
+        EventMgr.Instance.DispatchEvent(eEventType.BeInjured, new string[0]);
+        Assert.True(World.StepUntil(() => Find("Guide/GuideItems/BeInjured0") != null, 60));
+        ClickThrough("BeInjured0", null);
+        // An easy battle's end with five kills catches a role (TaskMgr.TaskOver).
+        StarMgr.CurrentStarType = StarType.Fruit;
+        StarMgr.Instance.Difficulty = DifficultyType.Easy;
+        for (int i = 0; i < 5; i++) Singleton<TaskMgr>.Instance.OnEnemyDead();
+        Singleton<TaskMgr>.Instance.TaskOver();
+        Assert.Equal(2, InfoMgr.Instance.GetAllSaveRoles().Length);
+        Assert.True(World.StepUntil(() => Find("Guide/GuideItems/AwareRole0") != null, 60));
+        ClickThrough("AwareRole0", null);
+        // A merge shown, raised as MianBaoJiEvent.OnShow raises it; its page is the last.
+        EventMgr.Instance.DispatchEvent(eEventType.CompoundSuccess);
+        Assert.True(World.StepUntil(() => Find("Guide/GuideItems/CompoundSuccess0") != null, 60));
+        ClickThrough("CompoundSuccess0", null);
         Assert.Equal(1f, Time.timeScale);
-        Assert.True(Guide.Over || Guide.CurPart == GuidePass.Over);
+        Assert.Equal(GuidePass.Over, Guide.CurPart);
         Assert.Equal((int)GuidePass.Over, SaveMgr.GetIntFromLocal("GuidePart"));
         Assert.Empty(StandIn.Player.Errors);
     }
