@@ -2,12 +2,13 @@
 """Builds the plain asset bundles of the repo's Assets/ (see DESIGN.md, "Data").
 
 Rules:
-- one bundle for every directory under Assets/Art/ab/ (not ab itself), listing every file beneath
-  it, recursively; bundle path = the directory's path, lowercased ("assets/art/ab/configs");
-- one bundle for every file under Assets/Art/ab/prefabs/ and Assets/Art/ab/sounds/ (the folders
-  that ProjConfigObj packs one file a bundle), bundle path = the file's path without its extension,
-  lowercased; files of one folder that share that stem (a sound prefab and its clip) share the
-  bundle;
+- one bundle for every directory under Assets/Art/ab/ (not ab itself, nor prefabs, prefabs/Scenes
+  and sounds), listing every file beneath it, recursively; bundle path = the directory's path,
+  lowercased ("assets/art/ab/configs");
+- one bundle for every file directly in Assets/Art/ab/sounds/, Assets/Art/ab/prefabs/,
+  prefabs/Scenes/ and prefabs/ui/ (what the loaders name one by one), bundle path = the file's path
+  without its extension, lowercased; files of one folder that share that stem (a sound prefab and
+  its clip) share the bundle;
 - inside a bundle, files are sorted by path without extension, a .prefab before its namesakes
   (the stand-in's LoadAsset takes the first file whose name matches);
 - bundle file = sha1(bundle path) + ".ab" in Assets/StreamingAssets, one listed file a line
@@ -25,7 +26,19 @@ import os
 import sys
 
 SEPARATOR = "#"
-ALONE_DIRS = ("prefabs", "sounds")
+# Folders whose files are each a bundle (the loaders name them one by one): sounds, the prefabs
+# that LoadMgr.LoadGameObject loads, the star and map scenes, and the UI folder's sprite holders.
+WHOLE_SKIP = ("art/ab/prefabs", "art/ab/sounds", "art/ab/prefabs/scenes")
+
+
+def alone(parts):
+    """parts: a file's path below Assets/, split (Art/ab/<top>/...)."""
+    top = parts[2].lower()
+    if top == "sounds":
+        return len(parts) == 4
+    if top == "prefabs":
+        return len(parts) == 4 or (len(parts) == 5 and parts[3].lower() in ("scenes", "ui"))
+    return False
 
 
 def sha1(data):
@@ -61,8 +74,9 @@ def main():
         for f in sorted(files):
             if not f.startswith("."):
                 all_files.append(rel(os.path.join(d, f)))
-        if d != ab_root:
-            r = rel(d)
+        r = rel(d)
+        # The folders packed one file a bundle are no bundles themselves.
+        if d != ab_root and r.lower() not in WHOLE_SKIP:
             add(("assets/" + r).lower(), [])
 
     # Directory bundles: every file beneath.
@@ -74,7 +88,7 @@ def main():
     groups = {}
     for f in all_files:
         parts = f.split("/")  # Art/ab/<top>/...
-        if len(parts) > 3 and parts[2].lower() in ALONE_DIRS:
+        if alone(parts):
             groups.setdefault(("assets/" + os.path.splitext(f)[0]).lower(), []).append(f)
     for bpath, files in groups.items():
         add(bpath, files)
