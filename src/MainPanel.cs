@@ -331,8 +331,7 @@ public class MainPanel : BaseView
 	{
 		_cordonObj.SetActive(true);
 		_bossAppearAnim.gameObject.SetActive(true);
-		// The skeleton asset name is built from StarType.Fruit, not from the star parameter.
-		Tools.LoadAssetFormInfo(_bossAppearAnim, "BossAppear_" + StarType.Fruit, "default");
+		Tools.LoadAssetFormInfo(_bossAppearAnim, "BossAppear_" + star, "default");
 		_bossAppearAnim.AnimationState.SetAnimation(0, "animation", false).Complete += (entry) =>
 		{
 			_bossAppearAnim.gameObject.SetActive(false);

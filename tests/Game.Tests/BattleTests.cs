@@ -29,10 +29,16 @@ public class BattleTests
     }
 
     /// <summary>Boots, then opens Main2 and loads the chosen star as the hub's launch does, and lets the teleport finish.</summary>
-    internal static void StartBattle(DifficultyType difficulty = DifficultyType.Normal)
+    internal static void StartBattle(DifficultyType difficulty = DifficultyType.Normal, StarType star = StarType.Def)
     {
         ResetBattleStatics();
         World.Boot();
+        // Another star: unlocked and chosen as the star selection does (J5).
+        if (star != StarType.Def)
+        {
+            InfoMgr.Instance.UnlockStars.Add((int)star);
+            InfoMgr.Instance.LastSelectStar = star;
+        }
         // What the Battle scene holds: the main camera, an event system and the tip banner.
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().orthographic = true;
         new GameObject("EventSystem").AddComponent<EventSystem>();

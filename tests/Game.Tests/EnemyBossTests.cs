@@ -148,6 +148,66 @@ public class EnemyBossTests
         Assert.Empty(StandIn.Player.Errors);
     }
 
+    [Theory]
+    [InlineData(StarType.Colorful)]
+    [InlineData(StarType.Cat)]
+    public void J14_TheOtherStarsBossesComeWithTheirMapsBandActOnTheirTreesAndDieToTheHerosBombs(StarType star)
+    {
+        BattleTests.StartBattle(star: star);
+        Assert.Equal(star, StarMgr.CurrentStarType);
+        Ends ends = new Ends();
+        EventMgr.Instance.RegistEvent(ends);
+        int max = Singleton<TaskMgr>.Instance.MaxCount;
+        while (Kills < max)
+        {
+            SimpleMove enemy = NextEnemy();
+            World.Step(70);
+            while (!enemy.IsDead) enemy.ByPitStaryIn();
+        }
+        World.Step();
+        Assert.True(Active("Main2/BossSlider"), "no boss bar: " + Logs);
+        Assert.True(Active("Main2/redFade"));
+        // The warning band plays this star's own data.
+        Assert.Equal("BossAppear_" + star, StandIn.Player.FindPath("Main2/redFade/bossSke").GetComponent<Spine.Unity.SkeletonGraphic>().skeletonDataAsset.name);
+        RoleInfo info = InfoMgr.Instance.GetBossInfo(star);
+        Assert.Equal(info.Name, TextOf("Main2/BossSlider/name"));
+        BaseBoss boss = StandIn.Player.AllObjects().Select(g => g.GetComponent<BaseBoss>()).First(b => b != null);
+        Assert.IsType(star == StarType.Colorful ? typeof(Boss2) : typeof(Boss3), boss);
+        Assert.True(World.StepUntil(() => boss.gameObject.activeInHierarchy && Player.Instance.Gaming, 400));
+        World.Step(2);
+        Assert.Equal(info.HP, boss.HP);
+
+        // On its tree it walks (Boss2 to one of the map's pit points, Boss3 to the hero) and throws four sticky bombs.
+        Hero.GetComponent<Move>().EnterBuff(BuffType.Invincible, 60);
+        Vector3 from = boss.transform.position;
+        Assert.True(World.StepUntil(() => Object.FindObjectsOfType<ViscidityBomb>().Count(b => b.gameObject.activeSelf && b.BombManName == "Role") == 4, 900), Logs);
+        Assert.True(Vector2.Distance(from, boss.transform.position) > 1, "the boss did not move");
+        if (boss is Boss2)
+        {
+            Transform pits = StarMgr.Instance.CurrentStar.CurrentMap.transform.Find("Boss/pitPoints");
+            Assert.Contains(pits.Cast<Transform>(), p => Vector2.Distance(p.position, boss.transform.position) < 0.5f);
+            Assert.True(StarMgr.Instance.CurrentStar.CurrentMap.transform.Find("Boss/tx").gameObject.activeSelf);
+        }
+
+        // The hero's bombs finish it: BossDead, the next star queued (the Cat is the last to unlock), GameOver once 7 s after.
+        boss.HP = 10;
+        Hero.position = boss.transform.position + new Vector3(5, 0);
+        World.Step(30);
+        EventMgr.Instance.DispatchEvent(eEventType.CatchBomb, BombType.PengPengBomb.ToString());
+        int money = MoneyMgr.Instance.Current;
+        Bomb(boss.transform, () => boss.IsDead);
+        Assert.Equal(1, ends.BossDead);
+        if (star == StarType.Colorful) Assert.Contains(StarType.Cat, InfoMgr.Instance.WaitForUnLockStar);
+        else Assert.Empty(InfoMgr.Instance.WaitForUnLockStar);
+        World.Step(360);
+        Assert.Equal(0, ends.GameOver);
+        Assert.True(MoneyMgr.Instance.Current - money >= Singleton<TaskMgr>.Instance.AwardMoney, "the boss's coins did not reach the hero");
+        Assert.True(World.StepUntil(() => ends.GameOver > 0, 120));
+        World.Step(300);
+        Assert.Equal(1, ends.GameOver);
+        Assert.Empty(StandIn.Player.Errors);
+    }
+
     [Fact]
     public void J16_ResultsShowTheMoneyAndCaughtRolesOnceBackGoesHomeRestartChecksEnergyAndReplays()
     {
