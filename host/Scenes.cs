@@ -35,7 +35,14 @@ public static class Scenes
     }
 
     /// <summary>A main camera (tagged for Camera.main) and an event system.</summary>
-    private static void Cameras()
+    /// <summary>A scene's view that no bundle holds, from Assets/Scenes/NAME.prefab.</summary>
+    public static void View(string name)
+    {
+        string file = Path.Combine(Application.dataPath, "Scenes", name + ".prefab");
+        Object.Instantiate(PrefabLoader.Load(File.ReadAllText(file), name, Resources.Load)).name = name;
+    }
+
+    public static void Cameras()
     {
         GameObject camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
@@ -56,15 +63,13 @@ public static class Scenes
                 break;
             case "StartScene":
                 // The title view (its StartScene script, roles, prompt, fade and start button).
-                string title = Path.Combine(Application.dataPath, "Scenes", "StartScene.prefab");
-                Object.Instantiate(PrefabLoader.Load(File.ReadAllText(title), "StartScene", Resources.Load)).name = "StartScene";
+                View("StartScene");
                 Cameras();
                 break;
             case "Battle":
                 new GameObject("SceneUp").AddComponent<SceneUp>();
                 // The tip banner (TipUI keeps itself for the scenes after).
-                string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
-                Object.Instantiate(PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
+                View("TipUI");
                 Cameras();
                 break;
             case "Tests": TestsScene.Build(); break;

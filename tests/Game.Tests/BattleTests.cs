@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VelroVia;
@@ -13,25 +11,9 @@ using Xunit;
 // into it once the loading screen is opaque (InitialShipPanelController, case Loading).
 public class BattleTests
 {
-    /// <summary>Static state of the battle that World's reset leaves: joysticks, buffers, the thrower.</summary>
-    private static void ResetBattleStatics()
-    {
-        const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        foreach (Type t in new[] { typeof(JoystickMgr), typeof(BuffMgr), typeof(PlayerThrowBomb), typeof(MainPanel) })
-            foreach (FieldInfo f in t.GetFields(all))
-            {
-                object v = f.GetValue(null);
-                if (v is IDictionary) ((IDictionary)v).Clear();
-                else if (v is IList) ((IList)v).Clear();
-                else if (v is Model.DoubleMap<Transform, Buffor>) f.SetValue(null, new Model.DoubleMap<Transform, Buffor>());
-                else if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            }
-    }
-
     /// <summary>Boots, then opens Main2 and loads the chosen star as the hub's launch does, and lets the teleport finish.</summary>
     internal static void StartBattle(DifficultyType difficulty = DifficultyType.Normal, StarType star = StarType.Def)
     {
-        ResetBattleStatics();
         World.Boot();
         // Another star: unlocked and chosen as the star selection does (J5).
         if (star != StarType.Def)
@@ -40,12 +22,8 @@ public class BattleTests
             InfoMgr.Instance.LastSelectStar = star;
         }
         // What the Battle scene holds: the main camera, an event system and the tip banner.
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().orthographic = true;
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        GameObject tip = new GameObject("TipUI");
-        new GameObject("Text").transform.SetParent(tip.transform);
-        tip.transform.Find("Text").gameObject.AddComponent<Text>().gameObject.AddComponent<Outline>();
-        tip.AddComponent<TipUI>();
+        Scenes.Cameras();
+        Scenes.View("TipUI");
         Camera.main.gameObject.AddComponent<CameraFollow>();
         // Its Start makes the HUD manager (the Battle scene starts with it, before any view).
         World.Step();

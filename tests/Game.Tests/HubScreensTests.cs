@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -29,12 +28,6 @@ public class HubScreensTests
         World.Step(70);
         StandIn.Player.Click("StartScene/StartBtn");
         Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
-        // The tip banner that the Battle scene holds.
-        if (TipUI.Instance == null)
-        {
-            string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
-            UnityEngine.Object.Instantiate(StandIn.PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
-        }
         Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide/SkipBtn") != null, 900));
         StandIn.Player.Click("_UIMgr/Top/Guide/SkipBtn");
         Assert.True(World.StepUntil(() => Find("InitialShip/Btn/CompoundBtn") != null && Find("_UIMgr/TopMost/Loading") == null, 900));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -29,21 +28,11 @@ public class HubTests
     /// <summary>Boots as the player does, skips the first play's tutorial, waits for the network clock.</summary>
     private static void ToHub(string persistent = null)
     {
-        // A new process starts with no dialog up and no role dragged (an earlier world may have
-        // quit with its box still closing).
-        DialogBoxPanel.IsInShow = false;
-        BaseDragRole.Dragging = false;
         World.Start("CheckUpdate", persistent);
         Assert.True(World.StepUntil(() => Find("StartScene/StartBtn") != null, 900), string.Join("\n", StandIn.Player.Errors));
         World.Step(70);
         StandIn.Player.Click("StartScene/StartBtn");
         Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
-        // What the Battle scene holds besides SceneUp: the tip banner.
-        if (TipUI.Instance == null)
-        {
-            string tip = Path.Combine(Application.dataPath, "Scenes", "TipUI.prefab");
-            UnityEngine.Object.Instantiate(StandIn.PrefabLoader.Load(File.ReadAllText(tip), "TipUI", Resources.Load)).name = "TipUI";
-        }
         if (persistent == null)
         {
             Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide/SkipBtn") != null, 900));

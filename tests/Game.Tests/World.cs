@@ -36,9 +36,10 @@ public static class World
 
     public static bool StepUntil(Func<bool> condition, int maxFrames = 3000) { return StandIn.Player.StepUntil(condition, maxFrames); }
 
-    /// <summary>Static classes whose state the boot, the battle and the hub's screens build.</summary>
+    /// <summary>Static classes whose state the boot, the battle (joysticks, buffers, the thrower) and the hub's screens build.</summary>
     private static readonly Type[] StaticState = { typeof(TalentMgr), typeof(BombMgr), typeof(StarMgr), typeof(HpSliderUi),
-        typeof(DialogBoxPanel), typeof(ShowRoleInfoPanelController), typeof(BaseDragRole) };
+        typeof(DialogBoxPanel), typeof(ShowRoleInfoPanelController), typeof(BaseDragRole),
+        typeof(JoystickMgr), typeof(BuffMgr), typeof(PlayerThrowBomb), typeof(MainPanel) };
 
     private static void ResetStatics()
     {
@@ -51,6 +52,7 @@ public static class World
                 object v = f.GetValue(null);
                 if (v is IDictionary) ((IDictionary)v).Clear();
                 else if (v is IList && !((IList)v).IsFixedSize) ((IList)v).Clear();
+                else if (v is Model.DoubleMap<UnityEngine.Transform, Buffor>) ((Model.DoubleMap<UnityEngine.Transform, Buffor>)v).Clear();
                 else if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType.IsArray || typeof(Delegate).IsAssignableFrom(f.FieldType)))
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
             }
