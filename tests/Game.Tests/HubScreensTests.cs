@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VelroVia;
 using Xunit;
@@ -23,11 +22,7 @@ public class HubScreensTests
     /// <summary>Boots as the player does and skips the first play's tutorial.</summary>
     private static void ToHub()
     {
-        World.Start("CheckUpdate");
-        Assert.True(World.StepUntil(() => Find("StartScene/StartBtn") != null, 900), string.Join("\n", StandIn.Player.Errors));
-        World.Step(70);
-        StandIn.Player.Click("StartScene/StartBtn");
-        Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
+        World.ToBattleScene();
         Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide/SkipBtn") != null, 900));
         StandIn.Player.Click("_UIMgr/Top/Guide/SkipBtn");
         Assert.True(World.StepUntil(() => Find("InitialShip/Btn/CompoundBtn") != null && Find("_UIMgr/TopMost/Loading") == null, 900));

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VelroVia;
 using Xunit;
@@ -28,11 +27,7 @@ public class HubTests
     /// <summary>Boots as the player does, skips the first play's tutorial, waits for the network clock.</summary>
     private static void ToHub(string persistent = null)
     {
-        World.Start("CheckUpdate", persistent);
-        Assert.True(World.StepUntil(() => Find("StartScene/StartBtn") != null, 900), string.Join("\n", StandIn.Player.Errors));
-        World.Step(70);
-        StandIn.Player.Click("StartScene/StartBtn");
-        Assert.True(World.StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
+        World.ToBattleScene(persistent);
         if (persistent == null)
         {
             Assert.True(World.StepUntil(() => Find("_UIMgr/Top/Guide/SkipBtn") != null, 900));

@@ -31,6 +31,16 @@ public static class World
         Assert.True(StepUntil(() => SceneManager.GetActiveScene().name != "CheckUpdate", 600), "the boot never left CheckUpdate: " + string.Join("\n", StandIn.Player.Errors));
     }
 
+    /// <summary>Boots and, as a player, waits out the title's guard and taps start until the Battle scene loads.</summary>
+    public static void ToBattleScene(string persistent = null)
+    {
+        Start("CheckUpdate", persistent);
+        Assert.True(StepUntil(() => StandIn.Player.FindPath("StartScene/StartBtn") != null, 900), string.Join("\n", StandIn.Player.Errors));
+        Step(70);
+        StandIn.Player.Click("StartScene/StartBtn");
+        Assert.True(StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
+    }
+
     /// <summary>Runs frames of 1/60 s.</summary>
     public static void Step(int frames = 1) { StandIn.Player.Step(frames); }
 
