@@ -135,6 +135,9 @@ public class EnergySystemMgr : MonoSingleton<EnergySystemMgr>
                     _amount -= IntervalInSec*p;
                 }
             }
+            // The time the stamina was counted up to (the banked seconds not yet spent), so the
+            // next start counts only what came after.
+            SaveMgr.SaveStringLocal("EnergyTime", current.AddSeconds(-_amount).ToBinary().ToString());
         }
 
         _lastDateTime = current;

@@ -190,7 +190,7 @@ public class HubTests
     }
 
     [Fact]
-    public void EnergyRefusesALaunchWhenEmptyAndRefillsOneEachSixMinutesOfNetworkTimeAcrossRuns()
+    public void EnergyRefusesALaunchWhenEmptyAndRefillsOneEachSixMinutesOfNetworkTimeOnceAcrossRuns()
     {
         ToHub();
         string persistent = World.Persistent;
@@ -212,6 +212,11 @@ public class HubTests
         Answer(false);
         Assert.Equal(2u, EnergySystemMgr.Instance.CurrentPower);
         Assert.Empty(StandIn.Player.Errors);
+
+        // A start right after: those minutes were counted once.
+        StandIn.Player.Quit();
+        ToHub(persistent);
+        Assert.Equal(2u, EnergySystemMgr.Instance.CurrentPower);
     }
 
     [Fact]
