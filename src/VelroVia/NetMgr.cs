@@ -26,19 +26,17 @@ namespace VelroVia
 
         private void OnDestroy()
         {
+            NetWorkMgr.Instance.ConnectStateEvent -= ConnectState;
+            NetWorkMgr.Instance.ReceiveMsgEvent -= ReceiveMsgEvent;
             NetWorkMgr.Instance.Dispose();
         }
 
         public void OnInit(IpData data, bool isIpv6 = false)
         {
-            NetWorkMgr.Instance.ConnectStateEvent += (eNetWrokState state) =>
-            {
-                print(state);
-                if (ConnectStateEvent != null)
-                {
-                    ConnectStateEvent(state);
-                }
-            };
+            // Subscribed once, so a retry after an error connects like a first connect.
+            NetWorkMgr.Instance.ConnectStateEvent -= ConnectState;
+            NetWorkMgr.Instance.ConnectStateEvent += ConnectState;
+            NetWorkMgr.Instance.ReceiveMsgEvent -= ReceiveMsgEvent;
             NetWorkMgr.Instance.ReceiveMsgEvent += ReceiveMsgEvent;
 
             // 连接
@@ -53,6 +51,15 @@ namespace VelroVia
         public void SendMsg(ushort msgId, string content)
         {
             NetWorkMgr.Instance.SendMsg(msgId, Encoding.UTF8.GetBytes(content));
+        }
+
+        private void ConnectState(eNetWrokState state)
+        {
+            print(state);
+            if (ConnectStateEvent != null)
+            {
+                ConnectStateEvent(state);
+            }
         }
 
         private void ReceiveMsgEvent(MsgPackage msg)

@@ -11,7 +11,7 @@ using Xunit;
 // J22: network messages, against a loopback listener that the test opens.
 public class NetworkTests
 {
-    private const ushort Ping = 301, Pong = 302;
+    private const ushort Ping = 301, Pong = 302, Score = 303;
 
     private class NetView : BaseView
     {
@@ -23,7 +23,7 @@ public class NetworkTests
         public readonly List<string> Got = new List<string>();
         public bool OnMainThread = true;
         public readonly int MainThread = Thread.CurrentThread.ManagedThreadId;
-        public override ushort[] MsgIds { get { return new[] { Pong }; } }
+        public override ushort[] MsgIds { get { return new[] { Pong, Score }; } }
         public override void ReceiveMsg(MsgPackage msg)
         {
             OnMainThread &= Thread.CurrentThread.ManagedThreadId == MainThread;
@@ -47,12 +47,24 @@ public class NetworkTests
         return World.StepUntil(() => { if (cond()) return true; Thread.Sleep(5); return false; }, 1000);
     }
 
+    private static int ClosedPort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     [Fact]
-    public void MessagesAreFramedSentReceivedAndDispatchedOnTheMainThread()
+    public void AfterAnErrorTheRetryConnectsOnceAndMessagesAreFramedSentReceivedAndDispatchedOnTheMainThread()
     {
         World.Start();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        var errors = new List<string>();
+        Action<LogType, string> sink = Debug.Sink;
+        Debug.Sink = (t, text) => { if (t == LogType.Error && !text.StartsWith("网络连接出错")) errors.Add(text); sink(t, text); };
         try
         {
             // The view's controller registers its MsgIds when the view wakes, as the game's views do.
@@ -66,8 +78,10 @@ public class NetworkTests
 
             var states = new List<eNetWrokState>();
             NetMgr.Instance.ConnectStateEvent += s => states.Add(s);
+            // No one listens: Error; the retry on the open port connects once.
+            NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ClosedPort() });
             NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ((IPEndPoint)listener.LocalEndpoint).Port });
-            Assert.Equal(new[] { eNetWrokState.Success }, states);
+            Assert.Equal(new[] { eNetWrokState.Error, eNetWrokState.Success }, states);
 
             using TcpClient server = listener.AcceptTcpClient();
             NetworkStream stream = server.GetStream();
@@ -82,7 +96,7 @@ public class NetworkTests
             byte[] two = Frame(Pong, "a");
             byte[] both = new byte[two.Length * 2];
             two.CopyTo(both, 0);
-            Frame(Pong, "b").CopyTo(both, two.Length);
+            Frame(Score, "b").CopyTo(both, two.Length);
             stream.Write(both, 0, both.Length);
             Assert.True(Wait(() => ctrl.Got.Count == 2));
             byte[] third = Frame(Pong, "ccc");
@@ -94,31 +108,23 @@ public class NetworkTests
             stream.Write(third, 5, third.Length - 5);
             Assert.True(Wait(() => ctrl.Got.Count == 3));
 
-            Assert.Equal(new[] { "302:a", "302:b", "302:ccc" }, ctrl.Got);
+            World.Step(10);
+            Assert.Equal(new[] { "302:a", "303:b", "302:ccc" }, ctrl.Got);
             Assert.True(ctrl.OnMainThread);
+            Assert.Empty(errors);
             Assert.Empty(StandIn.Player.Errors);
+
+            // A destroyed NetMgr hears no later connection.
+            NetWorkMgrStop();
+            NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ClosedPort() });
+            Assert.Equal(2, states.Count);
         }
         finally
         {
+            Debug.Sink = sink;
             NetWorkMgrStop();
             listener.Stop();
         }
-    }
-
-    [Fact]
-    public void ConnectingWhereNoOneListensReachesTheErrorState()
-    {
-        World.Start();
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-
-        var states = new List<eNetWrokState>();
-        NetMgr.Instance.ConnectStateEvent += s => states.Add(s);
-        NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = port });
-        Assert.Equal(new[] { eNetWrokState.Error }, states);
-        NetWorkMgrStop();
     }
 
     // NetMgr's OnDestroy is the game's way to close the connection.
