@@ -226,6 +226,8 @@ public class CompoundPanel2 : BaseView,IFindComponent
         {
             case 0:
                 _light.SetActive(false);
+                _compoundTxt.gameObject.SetActive(false);
+                _probabilitysText.gameObject.SetActive(false);
                 break;
             case 1:
                 _light.SetActive(true);

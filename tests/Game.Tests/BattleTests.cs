@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using VelroVia;
 using Xunit;
 
-// J10, J11, J13, J15: a quick battle on the first star, entered the way the hub's confirm leads
+// J10, J11, J13, J15 (with J7's collection from Pause): a quick battle on the first star, entered the way the hub's confirm leads
 // into it once the loading screen is opaque (InitialShipPanelController, case Loading).
 public class BattleTests
 {
@@ -267,6 +267,15 @@ public class BattleTests
         World.Step(30);
         Assert.Equal(!music, SoundMgr.Instance.MusicMute);
         Assert.Equal(!sound, SoundMgr.Instance.SoundMute);
+
+        // The collection opens above the pause view, and its Return comes back to it.
+        StandIn.Player.Click("Pause/IllustrationsBtn");
+        Assert.True(World.StepUntil(() => StandIn.Player.FindPath("Illustrations/ReturnBtn") != null, 300), Logs);
+        World.Step(30);
+        Assert.True(World.OnTop("Illustrations/ReturnBtn", "Illustrations"));
+        StandIn.Player.Click("Illustrations/ReturnBtn");
+        Assert.True(World.StepUntil(() => StandIn.Player.FindPath("Illustrations") == null, 120), Logs);
+        Assert.True(World.StepUntil(() => World.OnTop("Pause/ReturnBtn", "Pause"), 120));
 
         StandIn.Player.Click("Pause/ReturnBtn");
         Assert.True(World.StepUntil(() => PauseFade.activeInHierarchy, 200), Logs);

@@ -11,7 +11,7 @@ public class HubScreensTests
 {
     private const string Compound = "_UIMgr/Bottom/Compound2";
     private const string Setting = "_UIMgr/Bottom/Setting";
-    private const string Book = "_UIMgr/Medium/Illustrations";
+    private const string Book = "_UIMgr/Top/Illustrations";
     private const string Dialog = "_UIMgr/TopMost/DialogBox";
     private const string Cards = Compound + "/selectRole/verticalScroll/Viewport/show/";
 
@@ -113,6 +113,9 @@ public class HubScreensTests
         StandIn.Player.Click(Compound + "/mianbaojiAnim/FadeBg");
         Assert.True(World.StepUntil(() => Find(Compound + "/mianbaoji") != null && Find(Compound + "/mianbaojiAnim") == null, 60));
         Assert.Equal(-1, CompoundRole.InShowID[0]);
+        // Empty slots show no price or chance.
+        Assert.Null(Find(Compound + "/mianbaoji/compound_txt"));
+        Assert.Null(Find(Compound + "/mianbaoji/base/light/probabilitys"));
 
         StandIn.Player.Click(Compound + "/btn/returnBtn");
         Assert.True(World.StepUntil(() => Find("InitialShip/Btn/AboutBtn/ShowNewRole") != null && Find(Compound) == null, 300));
@@ -184,6 +187,7 @@ public class HubScreensTests
         StandIn.Player.Click(entry + "/frame");
         Assert.True(World.StepUntil(() => ShowRoleInfoPanelController.Showing, 120));
         Assert.Equal(caught.Info.Name, TextOf("ShowRoleInfo/frame/infos/name"));
+        Assert.True(World.OnTop("ShowRoleInfo/frame/closeBtn", "ShowRoleInfo"));
         Assert.Equal("攻击：" + caught.Info.Attack, TextOf("ShowRoleInfo/frame/infos/atk"));
         Assert.Null(Find(entry + "/Note"));
         Assert.Empty(InfoMgr.Instance.WarnningWhelps);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using VelroVia;
 using Xunit;
@@ -39,6 +41,15 @@ public static class World
         Step(70);
         StandIn.Player.Click("StartScene/StartBtn");
         Assert.True(StepUntil(() => SceneManager.GetActiveScene().name == "Battle", 300));
+    }
+
+    /// <summary>Whether a finger on the object's centre touches the view first (the topmost raycast target there is inside it).</summary>
+    public static bool OnTop(string path, string view)
+    {
+        UnityEngine.Vector3 p = StandIn.Player.FindPath(path).transform.position;
+        List<RaycastResult> hits = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = new UnityEngine.Vector2(p.x, p.y) }, hits);
+        return hits.Count > 0 && hits[0].gameObject.transform.IsChildOf(StandIn.Player.FindPath(view).transform);
     }
 
     /// <summary>Runs frames of 1/60 s.</summary>
