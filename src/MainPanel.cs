@@ -284,9 +284,9 @@ public class MainPanel : BaseView
 	public void ShowBossSlider(RoleInfo boss)
 	{
 		_bossObj.SetActive(true);
-		// On any difficulty other than Ordinary the displayed maximum is doubled, for example 500
-		// HP shows as 1000.
-		_bossMaxHp = boss.HP * (StarMgr.Instance.Difficulty == DifficultyType.Normal ? 1 : 2);
+		// On any difficulty other than Normal the boss is given three times its base HP, and the
+		// maximum follows it, for example 500 HP shows as 1500.
+		_bossMaxHp = boss.HP * (StarMgr.Instance.Difficulty == DifficultyType.Normal ? 1 : 3);
 		_bossLv.text = boss.Level.ToString();
 		_bossNameText.text = boss.Name;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -98,7 +99,7 @@ public class EnemyBossTests
     [Fact]
     public void J14_TheTaskCountBringsTheBossWhoMovesThrowsSummonsAndDiesThenGameOverAfterSevenSecondsOnce()
     {
-        BattleTests.StartBattle();
+        BattleTests.StartBattle(DifficultyType.Easy);
         Ends ends = new Ends();
         EventMgr.Instance.RegistEvent(ends);
         int max = Singleton<TaskMgr>.Instance.MaxCount;
@@ -119,8 +120,10 @@ public class EnemyBossTests
         Boss1 boss = StandIn.Player.AllObjects().Select(g => g.GetComponent<Boss1>()).First(b => b != null);
         Assert.True(World.StepUntil(() => boss.gameObject.activeInHierarchy && Player.Instance.Gaming, 400));
         World.Step(2);
-        Assert.Equal(info.HP, boss.HP);
-        Assert.Contains(info.HP.ToString(), TextOf("Main2/BossSlider/hpText"));
+        // Off Normal the boss has three times his HP, and a full bar shows it.
+        Assert.Equal(info.HP * 3, boss.HP);
+        Assert.Equal(boss.HP + "/" + boss.HP, TextOf("Main2/BossSlider/hpText"));
+        Assert.Equal(boss.HP, StandIn.Player.FindPath("Main2/BossSlider/Slider").GetComponent<Slider>().maxValue);
 
         // Its tree: walk from the map's boss node to one of its points, throw four sticky bombs, summon.
         Transform node = StarMgr.Instance.CurrentStar.CurrentMap.transform.Find("Boss");
@@ -134,12 +137,18 @@ public class EnemyBossTests
         Hero.position = boss.transform.position + new Vector3(5, 0);
         World.Step(30);
         int money = MoneyMgr.Instance.Current;
+        HashSet<MoneyItem> coins = new HashSet<MoneyItem>();
+        System.Action seen = () => coins.UnionWith(Object.FindObjectsOfType<MoneyItem>());
+        StandIn.Player.OnLateUpdate += seen;
         Bomb(boss.transform, () => boss.IsDead);
         Assert.Equal(1, ends.BossDead);
         Assert.Contains(StarType.Colorful, InfoMgr.Instance.WaitForUnLockStar);
         Assert.DoesNotContain(Object.FindObjectsOfType<SimpleMove>(), e => !e.IsDead);
         World.Step(360);
+        StandIn.Player.OnLateUpdate -= seen;
         Assert.Equal(0, ends.GameOver);
+        // Every coin that flew out reached the hero: none was destroyed to make room in the pool.
+        Assert.DoesNotContain(coins, c => c == null || c.gameObject.activeSelf);
         Assert.True(MoneyMgr.Instance.Current - money >= Singleton<TaskMgr>.Instance.AwardMoney, "the boss's coins did not reach the hero");
         Assert.True(World.StepUntil(() => ends.GameOver > 0, 120));
         World.Step(300);
