@@ -7,8 +7,9 @@ using UnityEngine.UI;
 using VelroVia;
 using Xunit;
 
-// J10, J11, J13, J15 (with J7's collection from Pause): a quick battle on the first star, entered the way the hub's confirm leads
-// into it once the loading screen is opaque (InitialShipPanelController, case Loading).
+// J10, J11, J13, J15 (with J7's collection from Pause): a quick battle on the first star, entered
+// the way the hub's confirm leads into it once the loading screen is opaque
+// (InitialShipPanelController, case Loading).
 public class BattleTests
 {
     /// <summary>Boots, then opens Main2 and loads the chosen star as the hub's launch does, and lets the teleport finish.</summary>
