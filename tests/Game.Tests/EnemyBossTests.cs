@@ -56,6 +56,22 @@ public class EnemyBossTests
         public void ReceiveEvent(eEventType evt, params string[] parms) { if (evt == eEventType.GameOver) GameOver++; else BossDead++; }
     }
 
+    /// <summary>Counts the battle's end events while the pit takes the enemies (a reborn one goes twice) until the task count brings the boss.</summary>
+    private static Ends ToTheBoss()
+    {
+        Ends ends = new Ends();
+        EventMgr.Instance.RegistEvent(ends);
+        int max = Singleton<TaskMgr>.Instance.MaxCount;
+        while (Kills < max)
+        {
+            SimpleMove enemy = NextEnemy();
+            World.Step(70);
+            while (!enemy.IsDead) enemy.ByPitStaryIn();
+        }
+        World.Step();
+        return ends;
+    }
+
     private static int LootCount()
     {
         return Object.FindObjectsOfType<BaseItem>().Count(i => i.gameObject.activeInHierarchy && (i is SkillItem || i is Recover1 || i is MoneyItem));
@@ -100,17 +116,7 @@ public class EnemyBossTests
     public void J14_TheTaskCountBringsTheBossWhoMovesThrowsSummonsAndDiesThenGameOverAfterSevenSecondsOnce()
     {
         BattleTests.StartBattle(DifficultyType.Easy);
-        Ends ends = new Ends();
-        EventMgr.Instance.RegistEvent(ends);
-        int max = Singleton<TaskMgr>.Instance.MaxCount;
-        while (Kills < max)
-        {
-            SimpleMove enemy = NextEnemy();
-            World.Step(70);
-            // As the pit takes them (a reborn enemy goes twice).
-            while (!enemy.IsDead) enemy.ByPitStaryIn();
-        }
-        World.Step();
+        Ends ends = ToTheBoss();
         Assert.Contains("Boss", TipUI.Instance.GetComponentInChildren<Text>().text);
         Assert.True(Active("Main2/BossSlider"), "no boss bar: " + Logs);
         Assert.True(Active("Main2/redFade"));
@@ -164,16 +170,7 @@ public class EnemyBossTests
     {
         BattleTests.StartBattle(star: star);
         Assert.Equal(star, StarMgr.CurrentStarType);
-        Ends ends = new Ends();
-        EventMgr.Instance.RegistEvent(ends);
-        int max = Singleton<TaskMgr>.Instance.MaxCount;
-        while (Kills < max)
-        {
-            SimpleMove enemy = NextEnemy();
-            World.Step(70);
-            while (!enemy.IsDead) enemy.ByPitStaryIn();
-        }
-        World.Step();
+        Ends ends = ToTheBoss();
         Assert.True(Active("Main2/BossSlider"), "no boss bar: " + Logs);
         Assert.True(Active("Main2/redFade"));
         // The warning band plays this star's own data.
