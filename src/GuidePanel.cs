@@ -136,7 +136,7 @@ public class GuidePanel : BaseView
         }
 
         /// 如果退出
-        if (_waitForClose)
+        if (_waitForClose || newPass == null)
         {
             CurrentPage = null;
             Bg.gameObject.SetActive(false);

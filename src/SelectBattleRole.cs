@@ -82,12 +82,12 @@ public class SelectBattleRole : BaseDragRole
                 UpdateDragImgPos(Input.GetTouch(0).position);
             else
             {
-                BaseDragRole.Dragging = false;
                 if (_selfDragging)
                 {
                     OnPointerUp(new PointerEventData(EventSystem.current));
                     _selfDragging = false;
                 }
+                BaseDragRole.Dragging = false;
             }
         }
     }

@@ -144,9 +144,9 @@ public class UIStarMoveEvent : MonoBehaviour
 
 	public void MoveStar(float x, float y)
 	{
-        // Dead zone: |x+y| ≤ 0.1 counts as no input. On the first such frame after moving,
+        // Dead zone: |x|+|y| ≤ 0.1 counts as no input. On the first such frame after moving,
         // AutoPlay snaps to a star.
-        if (Mathf.Abs(x + y) <= .1f)
+        if (Mathf.Abs(x) + Mathf.Abs(y) <= .1f)
         {
             if (lastMove)
             {

@@ -31,6 +31,13 @@ public class UITest : MonoBehaviour
 
     void Awake()
     {
+        // The inspector's choices are copied to their statics.
+        FirstPlay = IsFirstPlay;
+        UnlockAllRole = IsUnlockAllRole;
+        SetEnergySystem = IsSetEnergySystem;
+        EnergySystemSettingS = EnergySystemSetting;
+        GuidePartS = GuideParts;
+        EnemyFor3 = Is3Enemy;
         // The scene switch is requested in Awake, before any Start runs.
         if (LoadCheckUpdateScene)
         {
