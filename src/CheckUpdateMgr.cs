@@ -345,9 +345,15 @@ public class CheckUpdateMgr : MonoSingleton<CheckUpdateMgr>
     private void SaveFile(string path, byte[] datas)
     {
         FileStream _fs = File.Create(path, datas.Length);
-        _fs.Write(datas, 0, datas.Length);
-        _fs.Flush();
-        _fs.Close();
-        _fs.Dispose();
+        try
+        {
+            _fs.Write(datas, 0, datas.Length);
+            _fs.Flush();
+        }
+        finally
+        {
+            _fs.Close();
+            _fs.Dispose();
+        }
     }
 }

@@ -36,10 +36,10 @@ public static class FileHelper
 		DirectoryInfo source = new DirectoryInfo(srcDir);
 		DirectoryInfo target = new DirectoryInfo(tgtDir);
 
-		// Rejects a target path that begins with the source path, including source itself. This
-		// check runs before the source's existence is checked, so it throws even when the source
-		// is missing.
-		if (target.FullName.StartsWith(source.FullName, StringComparison.CurrentCultureIgnoreCase))
+		// Rejects a target inside the source, including source itself (a sibling whose name only
+		// begins with the source's name is not inside it). This check runs before the source's
+		// existence is checked, so it throws even when the source is missing.
+		if ((target.FullName + Path.DirectorySeparatorChar).StartsWith(source.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.CurrentCultureIgnoreCase))
 		{
 			throw new Exception("父目录不能拷贝到子目录！");
 		}
@@ -58,15 +58,15 @@ public static class FileHelper
 
 		for (int i = 0; i < files.Length; i++)
 		{
-			// Joins with a backslash and overwrites existing files.
-			File.Copy(files[i].FullName, target.FullName + @"\" + files[i].Name, true);
+			// Joins with the platform's separator and overwrites existing files.
+			File.Copy(files[i].FullName, Path.Combine(target.FullName, files[i].Name), true);
 		}
 
 		DirectoryInfo[] dirs = source.GetDirectories();
 
 		for (int j = 0; j < dirs.Length; j++)
 		{
-			CopyDirectory(dirs[j].FullName, target.FullName + @"\" + dirs[j].Name);
+			CopyDirectory(dirs[j].FullName, Path.Combine(target.FullName, dirs[j].Name));
 		}
 	}
 

@@ -37,9 +37,10 @@ public class BombInfo : ISerializationCallbackReceiver
         Type = Type_B.ToString().EnumParse<BombType>();
         // The flag is inverted: a stored 0 means hidden and any other value means shown.
         IsHide = IsHideNum_B == 0;
-        // If Color_B is not a valid HTML color string, the out parameter overwrites BombColor
-        // rather than keeping the white default.
-        ColorUtility.TryParseHtmlString(Color_B, out BombColor);
+        // If Color_B is not a valid HTML color string, BombColor keeps the white default.
+        Color color;
+        if (ColorUtility.TryParseHtmlString(Color_B, out color))
+            BombColor = color;
     }
 }
 
@@ -264,11 +265,14 @@ public class TalentData
     #region 比较
 
     /// <summary>
-    /// A null on either side makes the member access throw, and the catch turns that into false. So
-    /// two nulls also compare unequal, and Equals(null) is false.
+    /// Two nulls compare equal and a null against an instance unequal, so Equals(null) is false.
     /// </summary>
     public static bool operator == (TalentData left, TalentData right)
     {
+        if (ReferenceEquals(left, null) || ReferenceEquals(right, null))
+        {
+            return ReferenceEquals(left, right);
+        }
         try
         {
             if (left.Talents != right.Talents)
@@ -298,12 +302,11 @@ public class TalentData
     }
 
     /// <summary>
-    /// Falls back to reference hashing, so two instances that are equal under == can still get
-    /// different hashes.
+    /// From the talent and its level, so two instances that are equal under == hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return (int)Talents * 397 ^ Levels;
     }
 
     #endregion

@@ -211,8 +211,8 @@ public static class Tools
         if (anim == null)
 		{
             anim = btn.gameObject.AddComponent<ButtonClickAnim>();
-            anim.AddListener(listener, idleClip, clickClip, deley);
         }
+        anim.AddListener(listener, idleClip, clickClip, deley);
     }
     /// <summary>
     /// 根据talentData 生成TalentUi数组，
@@ -433,6 +433,7 @@ public static class Tools
             }
             sr.transform.localScale = jsonObj.otherInfos[index].shadeScale;
             sr.transform.localPosition = jsonObj.otherInfos[index].shadePos;
+            return true;
         }
         return false;
     }
@@ -683,7 +684,7 @@ public static class Tools
     {
 			var md5 = new System.Security.Cryptography. MD5CryptoServiceProvider();
         var result = md5 .ComputeHash(System.Text.Encoding  .Default .GetBytes (strText ));
-        return System.Text.Encoding  .Default .GetString (result );
+        return BitConverter.ToString(result).Replace("-", "").ToLower();
     }
 
     /// <summary>
@@ -700,7 +701,7 @@ public static class Tools
 
         for (int i = 0; i < s.Length; i++)
         {
-            pwd += s[i].ToString("X");
+            pwd += s[i].ToString("X2");
         }
 
         return pwd;
@@ -716,6 +717,11 @@ public static class SkeletonGraphicReferencesMgr
     static Dictionary<SkeletonGraphic, GameObject> allGraphics = new Dictionary<SkeletonGraphic, GameObject>();
     public static void AddOrUpdateGraphics(SkeletonGraphic graphic, BundleInfo bundleInfo)
     {
+        // Graphics destroyed since (with their scenes) are dropped; a failed load has no asset to hold.
+        foreach (SkeletonGraphic destroyed in allGraphics.Keys.Where(g => g == null).ToList())
+            allGraphics.Remove(destroyed);
+        if (graphic.skeletonDataAsset == null)
+            return;
         GameObject obj = new GameObject(graphic.skeletonDataAsset.name);
         obj.transform.SetParent(graphic.transform);
 

@@ -132,6 +132,9 @@ public class DatabaseTest : MonoBehaviour
 			// The error text is added to the on-screen label as well as the log.
 			m_ShowData += e.Message;
 			Debug.Log(e.Message);
+		}
+		finally
+		{
 			dbcon.Close();
 		}
 		Singleton<SQLiteHelper>.Instance.CloseConnection();
@@ -166,6 +169,7 @@ public class DatabaseTest : MonoBehaviour
 			showText += reader[0];
 			showText += reader[1];
 		}
+		Singleton<SQLiteHelper>.Instance.CloseConnection();
 		return showText;
 	}
 
@@ -181,8 +185,8 @@ public class DatabaseTest : MonoBehaviour
 	{
 		if (!Singleton<SQLiteHelper>.Instance.SetCurrentDatabaseConnection(DatabaseFileName.TestDb))
 			return;
-		// Writes the blob into the Byte column of rows whose File equals 'test'.
-		Singleton<SQLiteHelper>.Instance.UpdateBlob(tableName, "Byte", content, "File", "=", "'test'");
+		// Writes the blob into the Byte column of rows whose File equals fileName.
+		Singleton<SQLiteHelper>.Instance.UpdateBlob(tableName, "Byte", content, "File", "=", string.Format("'{0}'", fileName.Replace("'", "''")));
 		Singleton<SQLiteHelper>.Instance.CloseConnection();
 	}
 
@@ -264,7 +268,7 @@ public class DatabaseTest : MonoBehaviour
 	{
 		Debug.Log("WriteText");
 		string filePath = string.Empty;
-		filePath = "jar:file://" + Application.dataPath + "!/assets//WriteText.txt";
+		filePath = Application.persistentDataPath + "/WriteText.txt";
 		FileStream fs;
 		//第一步创建文件
 		FileInfo fi = new FileInfo(filePath);
@@ -274,6 +278,8 @@ public class DatabaseTest : MonoBehaviour
 		}
 		fs = fi.Create();
 		//第二步写文本
+		byte[] bBegin = Encoding.UTF8.GetBytes(testBegin);
+		fs.Write(bBegin, 0, bBegin.Length);
 		fs.Write(bStream, 0, bStream.Length);
 		fs.Close();
 		fs.Dispose();

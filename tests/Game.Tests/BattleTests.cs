@@ -244,6 +244,9 @@ public class BattleTests
         TalentMgr.ChangeTalent(role);
         Assert.True(Mathf.Abs(Hero.localScale.y) < 1);
         Assert.False(HeroMove.CanRebirth);
+        // A missing talent compares equal to null.
+        TalentData none = null;
+        Assert.True(none == null);
         Assert.Empty(StandIn.Player.Errors);
     }
 

@@ -38,12 +38,12 @@ public class BootTests
     [Fact]
     public void FirstRunCopiesTheBundlesAndALaterRunReplacesOnlyTheChangedOne()
     {
-        // A copy of Assets, so one bundle can change in its StreamingAssets.
+        // A copy of Assets (by the game's FileHelper), so one bundle can change in its StreamingAssets.
         string root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         string assets = Path.Combine(root, "Assets");
         string repo = Path.GetDirectoryName(Scenes.FindAssets());
-        Copy(Path.Combine(repo, "Assets"), assets);
-        Copy(Path.Combine(repo, "ProjectSettings"), Path.Combine(root, "ProjectSettings"));
+        FileHelper.CopyDirectory(Path.Combine(repo, "Assets"), assets);
+        FileHelper.CopyDirectory(Path.Combine(repo, "ProjectSettings"), Path.Combine(root, "ProjectSettings"));
         string streaming = Path.Combine(assets, "StreamingAssets");
         string persistent = Path.Combine(root, "persistent");
 
@@ -75,15 +75,6 @@ public class BootTests
         foreach (string f in Directory.GetFiles(persistent, "*.ab"))
             if (Path.GetFileName(f) != changed) Assert.Equal(old, File.GetLastWriteTimeUtc(f));
         Assert.Empty(StandIn.Player.Errors);
-    }
-
-    private static void Copy(string from, string to)
-    {
-        Directory.CreateDirectory(to);
-        foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-            Directory.CreateDirectory(d.Replace(from, to));
-        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            File.Copy(f, f.Replace(from, to));
     }
 
     [Fact]

@@ -46,6 +46,13 @@ public class TweenSpineTests
         Assert.True(World.StepUntil(() => calls == 2, 10));
         World.Step(30);
         Assert.Equal(2, calls);
+
+        // A later call on the button, which has its ButtonClickAnim now, sets the new listener.
+        int later = 0;
+        go.GetComponent<Button>().AddAnimListener(() => later++, ButtonClickAnim.ButtonIdleAnimType.Normal1, ButtonClickAnim.ButtonClickAnimType.Normal, 0);
+        StandIn.Player.Click("Canvas/Go");
+        Assert.True(World.StepUntil(() => later == 1, 10));
+        Assert.Equal(2, calls);
         Assert.Empty(StandIn.Player.Errors);
     }
 
