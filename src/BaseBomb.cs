@@ -152,6 +152,12 @@ public abstract class BaseBomb : MonoBehaviour, ITalent, IPitEnter, ITalentIncre
         {
             AddTalent(datas);
         }
+        else if (Datas != null)
+        {
+            // A throw without talents drops those of the pooled bomb's last throw.
+            RemoveTalent();
+            Datas = null;
+        }
         // Clears the victim from the last use, because this pooled object is reused.
         TriggerWelp = null;
 
@@ -179,9 +185,8 @@ public abstract class BaseBomb : MonoBehaviour, ITalent, IPitEnter, ITalentIncre
 
         moveDir = direction;
         // Hit triggers stay off until the trail delay runs out, so a bomb cannot hit someone at
-        // the moment it is thrown. When the delay is under 0.01 the else branch never turns
-        // canTrigger on.
-        canTrigger = false;
+        // the moment it is thrown. With a delay under 0.01, or no trail, they are on at once.
+        canTrigger = TrailRenderer == null || DalyStartTrail_P < 0.01f;
 
         if (TrailRenderer != null)
         {

@@ -26,7 +26,7 @@ public class DizzinessBomb : BaseBomb
         }
         // OnTriggerStay is used so that a target already overlapping when the trail delay ends
         // still counts.
-        if ((collision.gameObject.layer & LayerMask.NameToLayer("Player")) == LayerMask.NameToLayer("Player"))
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
             if (BombManName != collision.name && !BuffMgr.CheckBbfforHaveBuff(collision.transform.parent,BuffType.Invincible))
             {

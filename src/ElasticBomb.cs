@@ -43,7 +43,7 @@ public class ElasticBomb : BaseBomb
            
             return;
         }
-        if ((collision.gameObject.layer & LayerMask.NameToLayer("Player")) == LayerMask.NameToLayer("Player"))
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
             if (BombManName != collision.name)
             {

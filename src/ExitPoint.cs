@@ -58,9 +58,8 @@ public class ExitPoint : MonoBehaviour
 
         //玩家才触发
         int layer = LayerMask.NameToLayer("Root");
-        // A bitwise AND against a layer index, not a mask, combined with a name check for
-        // "Player".
-        if ((collision.gameObject.layer & layer) == layer &&
+        // The Root layer, combined with a name check for "Player".
+        if (collision.gameObject.layer == layer &&
             collision.name.Contains("Player"))
         {
             canTrigger = false;

@@ -41,9 +41,9 @@ public class MoneyItem : BaseItem
         //吸引金币
         int level = 0;
         canAttract = TalentMgr.GetTalentState(TalentType.AttractMoney, out level);
+        IsSee = false;
         if (canAttract)
         {
-            IsSee = false;
             attackDis = TalentMgr.Infos.GetAttractDistance(level);
         }
 
@@ -79,7 +79,7 @@ public class MoneyItem : BaseItem
         if (MonoSingleton<Player>.Instance.IsDead)
             return;
 
-        if ((collideObj.layer & RootLayer) == RootLayer && collideObj.CompareTag("Player"))
+        if (collideObj.layer == RootLayer && collideObj.CompareTag("Player"))
         {
             MoneyMgr.Instance.Income(AwardMoney);
 
@@ -116,6 +116,8 @@ public class MoneyItem : BaseItem
     private void OnDestroy()
     {
         DestroyMoney();
+        if (null != showTweener)
+            showTweener.Kill();
     }
 
     /// <summary>

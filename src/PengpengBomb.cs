@@ -37,7 +37,7 @@ public class PengPengBomb : BaseBomb
             canMove = false;
             return;
         }
-        if ((collision.gameObject.layer & LayerMask.NameToLayer("Player")) == LayerMask.NameToLayer("Player"))
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
             if (BombManName != collision.name && !BuffMgr.CheckBbfforHaveBuff(collision.transform.parent,BuffType.Invincible))
             {

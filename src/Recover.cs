@@ -42,7 +42,7 @@ public class Recover : BaseItem
             return;
 
         // Skipped when HP is already full, so the item stays on the map.
-        if ((collideObj.layer & RootLayer) == RootLayer && collideObj.CompareTag("Player")
+        if (collideObj.layer == RootLayer && collideObj.CompareTag("Player")
             && MonoSingleton<Player>.Instance.HP < MonoSingleton<Player>.Instance.MaxHp)
         {
             MonoSingleton<Player>.Instance.Recover(RecoverHp * 0.01f);

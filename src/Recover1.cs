@@ -27,7 +27,7 @@ public class Recover1 : BaseItem
         if (MonoSingleton<Player>.Instance.IsDead)
             return;
 
-        if ((collideObj.layer & LayerHelper.RootLayerIndex) == LayerHelper.RootLayerIndex && collideObj.CompareTag("Player")
+        if (collideObj.layer == LayerHelper.RootLayerIndex && collideObj.CompareTag("Player")
             && MonoSingleton<Player>.Instance.HP < MonoSingleton<Player>.Instance.MaxHp)
         {
             MonoSingleton<Player>.Instance.Recover(RecoverHp * 0.01f);

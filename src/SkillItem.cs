@@ -54,8 +54,9 @@ public class SkillItem : BaseItem, IPitEnter
         //注册中心探测
         MonoSingleton<HUDMgr>.Instance.RegisterGameObject(gameObject, PointType.Prop);
 
-        // A new infinite yoyo tween is created on every SetBomb call, including each swap.
-        doScale = _sr.transform.DOScale(Vector3.one * 4f, 0.5f).SetLoops(-1, LoopType.Yoyo);
+        // The infinite yoyo tween is created on the first SetBomb only; swaps keep it.
+        if (null == doScale)
+            doScale = _sr.transform.DOScale(Vector3.one * 4f, 0.5f).SetLoops(-1, LoopType.Yoyo);
 
         collider = GetComponent<Collider2D>();
     }

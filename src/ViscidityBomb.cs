@@ -43,7 +43,7 @@ public class ViscidityBomb : BaseBomb
         }
         if (canViscidity)
         {
-            if ((collision.gameObject.layer & LayerMask.NameToLayer("Player")) == LayerMask.NameToLayer("Player"))
+            if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
             {
                 if (BombManName != collision.name && !BuffMgr.CheckBbfforHaveBuff(collision.transform.parent, BuffType.Invincible))
                 {

@@ -171,10 +171,14 @@ public class BattleTests
         StandIn.Player.Drag("Main2/Attack", 100, 0);
         Assert.Equal("Player", incoming.BombManName);
 
-        // Talents: a wider blast and crits.
+        // Talents: a wider blast and crits; the pooled bomb thrown again without talents has neither.
         BaseBomb big = ThrowAt(BombType.ElasticBomb, h + new Vector3(0, 20), Vector2.up, new[] { new TalentData(TalentType.ExplodeRange, 1), new TalentData(TalentType.IncreaseCrit, 1) });
         Assert.True(big.ExplodeRange_P > big.ExplodeRange);
         Assert.True(BombMgr.MathDamage(100, 0, true, big.IncreaseCritRate) > 150);
+        Assert.True(World.StepUntil(() => !big.gameObject.activeSelf, 150));
+        Assert.Same(big, ThrowAt(BombType.ElasticBomb, h + new Vector3(0, 20), Vector2.up));
+        Assert.Equal(0f, big.IncreaseCritRate);
+        Assert.Equal(1f, big.TalentExplodeRangeRate);
         Assert.Empty(StandIn.Player.Errors);
     }
 
@@ -219,6 +223,11 @@ public class BattleTests
         Assert.True(World.StepUntil(() => BombMgr.CurrentBomb == offered, 30));
         Assert.Equal(offered, PlayerThrowBomb.Instance.Bomb);
         Assert.Equal(had, skill.Bomb);
+        // Its icon still pulses from its own size to 4 (one tween, not one more a swap).
+        Transform icon = skill.transform.Find("icon");
+        float least = 4;
+        for (int i = 0; i < 60; i++, World.Step()) least = Mathf.Min(least, icon.localScale.x);
+        Assert.True(least < 1.1f, "the icon pulses from " + least);
 
         // The marsh slows; a bomb that falls into the pit is gone.
         Hero.position = new Vector3(-37, 0);

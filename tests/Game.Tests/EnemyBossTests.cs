@@ -156,6 +156,11 @@ public class EnemyBossTests
         // Every coin that flew out reached the hero: none was destroyed to make room in the pool.
         Assert.DoesNotContain(coins, c => c == null || c.gameObject.activeSelf);
         Assert.True(MoneyMgr.Instance.Current - money >= Singleton<TaskMgr>.Instance.AwardMoney, "the boss's coins did not reach the hero");
+        // A coin the pool hands out again (no attract talent) stays where it falls.
+        MoneyItem again = PoolManager.Instance.GetInstance<MoneyItem>("MoneyItem");
+        again.transform.position = Hero.position + new Vector3(0, -6);
+        World.Step(40);
+        Assert.True(Vector2.Distance(again.transform.position, Hero.position) > 3);
         Assert.True(World.StepUntil(() => ends.GameOver > 0, 120));
         World.Step(300);
         Assert.Equal(1, ends.GameOver);

@@ -31,6 +31,8 @@ public class ExplosionTests
 
         Transform near = Barrier("Near", 6.5f);
         Transform far = Barrier("Far", -2f);
+        // On its way, an object on layer 11 (its index holds the Player layer's bits): no target.
+        Barrier("Other", 3f).gameObject.layer = 11;
         // As PlayerThrowBomb throws: from the pool by the bomb type's name.
         GameObject go = MonoSingleton<PoolManager>.Instance.GetInstance(BombType.DizzinessBomb.ToString());
         go.transform.position = Vector3.zero;
