@@ -216,7 +216,8 @@ namespace VelroVia
                 if (head_line_index < startLine) continue;
 
                 //文件的第一列是每个段落的key，和正常文件一样
-                string[] line_values = line_str_txt.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                // Empty cells are kept, so each value stays at its column's index.
+                string[] line_values = line_str_txt.Split(separator);
                 string key = line_values[0];
 
                 List<string> value = new List<string>();
@@ -271,8 +272,7 @@ namespace VelroVia
         public static int GetInt(string mainKey, string subKey)
         {
             int val;
-            // A failed parse leaves 0. float.TryParse here uses the current culture's number
-            // format.
+            // A failed parse leaves 0.
             int.TryParse(Get(mainKey, subKey), out val);
             return val;
         }
@@ -280,7 +280,8 @@ namespace VelroVia
         public static float GetFloat(string mainKey, string subKey)
         {
             float val;
-            float.TryParse(Get(mainKey, subKey), out val);
+            // Config.txt writes decimals with a dot, whatever the device's language.
+            float.TryParse(Get(mainKey, subKey), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val);
             return val;
         }
 

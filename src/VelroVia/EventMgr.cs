@@ -24,15 +24,23 @@ namespace VelroVia
                 return;
             }
 
+            // A dispatch from inside a listener leaves the flag as the outer dispatch set it, and a
+            // listener that throws does not leave it set.
+            bool _outerMoveNexting = HashSetMoveNexting;
             HashSetMoveNexting = true;
 
             HashSet<IEventListner> _listeners = m_listeners[evt];
-            foreach (var item in _listeners)
+            try
             {
-                item.ReceiveEvent(evt, parms);
+                foreach (var item in _listeners)
+                {
+                    item.ReceiveEvent(evt, parms);
+                }
             }
-
-            HashSetMoveNexting = false;
+            finally
+            {
+                HashSetMoveNexting = _outerMoveNexting;
+            }
         }
 
         /// <summary>

@@ -91,10 +91,11 @@ namespace VelroVia
             String uiPath = ABPathTools.UIABPath() + _abName;
             ABMgr.Instance.LoadBundleAsync(uiPath, (info) =>
             {
-                GameObject go = info.Instantiate(_abName);
+                // A holder loaded meanwhile (by LoadUISpriteSync) is used rather than a second one.
+                GameObject go = m_assets.ContainsKey(_abName) ? m_assets[_abName] : info.Instantiate(_abName);
                 go.transform.SetParent(transform);
                 go.name = _abName;
-                m_assets.Add(_abName, go);
+                m_assets[_abName] = go;
 
                 SpriteData spd = go.GetComponent<SpriteData>();
                 Sprite spaData = spd.GetSprite(_assetName);

@@ -34,16 +34,16 @@ namespace VelroVia
             m_receivers.TryGetValue( msg.ID , out list );
             if ( list == null )
             {
-                // In this branch the package is not handed back to the pool.
                 Debug.LogErrorFormat("{0}没有注册者", msg.ID);
+                PoolMgr.Instance.Release_MsgPackage( msg );
                 return;
             }
-            // The count is read once, so receivers added to this id during dispatch are not called
-            // in this pass; a receiver removed during dispatch shortens the list and can raise an
-            // out-of-range error.
-            for (int i = 0, len = list.Count; i < len; i++)
+            // The receivers are copied first, so those added to this id during dispatch are not
+            // called in this pass, and one that unregisters during dispatch does not shift the rest.
+            IMsgReceiver[] receivers = list.ToArray();
+            for (int i = 0, len = receivers.Length; i < len; i++)
             {
-                list[i].ReceiveMsg(msg);
+                receivers[i].ReceiveMsg(msg);
             }
             // The package goes back to the pool only after every receiver has run, so receivers
             // must not keep msg or its Datas past ReceiveMsg.

@@ -32,8 +32,10 @@ namespace VelroVia
         private void InitLoadList(string abName)
         {
             m_tempAbName = abName;
-            // An unknown name leaves m_needLoad as it was. It stays null until a known name has
-            // been seen.
+            // An unknown name leaves m_needLoad null, so no earlier list is loaded for it, and the
+            // count of a new load starts at 0.
+            m_needLoad = null;
+            m_hasLoadCount = 0;
             if (m_allBundles.ContainsKey(abName))
             {
                 m_needLoad = new List<string>();
@@ -74,12 +76,13 @@ namespace VelroVia
 
         public override void LoadAsync(string abName, System.Action<BundleInfo> handle)
         {
-            // A LoadAsync made while another is running is ignored, and so is its handle.
+            // A LoadAsync made while another is running is ignored, and so is its handle. One for
+            // an unknown name loads nothing and leaves the loader free.
             if (!m_asyncLoading)
             {
                 m_handle = handle;
                 InitLoadList(abName);
-                m_asyncLoading = true;
+                m_asyncLoading = m_needLoad != null;
             }
         }
 
@@ -88,7 +91,8 @@ namespace VelroVia
             get
             {
                 // The async list empties as loading finishes, so a finished load reports 100.
-                if (m_needLoad.Count == 0)
+                // Before any load, or for an unknown name, there is no list and this reports 0.
+                if (m_needLoad != null && m_needLoad.Count == 0)
                 {
                     return 100;
                 }

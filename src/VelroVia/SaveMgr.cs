@@ -107,10 +107,12 @@ namespace VelroVia
                 return;
             }
             BinaryFormatter _bf = new BinaryFormatter();
-            FileStream _fs = File.Open(path, FileMode.Create);
-            _bf.Serialize(_fs, dataClass);
-            _fs.Flush();
-            _fs.Close();
+            using (FileStream _fs = File.Open(path, FileMode.Create))
+            {
+                _bf.Serialize(_fs, dataClass);
+                _fs.Flush();
+                _fs.Close();
+            }
         }
 
         /// <summary>
@@ -123,11 +125,13 @@ namespace VelroVia
                 return default(T);
             }
 
-            FileStream _fs = File.Open(path, FileMode.Open);
-            BinaryFormatter _bf = new BinaryFormatter();
-            T _class =  (T)_bf.Deserialize(_fs);
-            _fs.Close();
-            return _class;
+            using (FileStream _fs = File.Open(path, FileMode.Open))
+            {
+                BinaryFormatter _bf = new BinaryFormatter();
+                T _class =  (T)_bf.Deserialize(_fs);
+                _fs.Close();
+                return _class;
+            }
         }
 
         #endregion

@@ -24,6 +24,7 @@ namespace VelroVia
         /// </summary>
         public AsyncOperation LoadSettingSceneAsync(string sceneName)
         {
+            CurrentScene = sceneName;
             AsyncOperation _asyncOp = SceneManager.LoadSceneAsync(sceneName);
             return _asyncOp;
         }

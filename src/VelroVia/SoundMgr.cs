@@ -215,9 +215,8 @@ namespace VelroVia
         {
           if (!asource.IsPause)
           {
-            // AudioSource.Play(ulong) reads the delay as a sample count. The forced branch passes
-            // the same value to PlayDelayed, which reads seconds.
-            asource.audio.Play(asource.delay);
+            // The delay is in seconds here as in the forced branch.
+            asource.audio.PlayDelayed(asource.delay);
           }
           else
           {
@@ -228,7 +227,7 @@ namespace VelroVia
       else
       {
         asource.audio.PlayDelayed((float)asource.delay);
-        asource.audio.PlayScheduled(0);
+        asource.audio.PlayScheduled(AudioSettings.dspTime + asource.delay);
       }
     }
 

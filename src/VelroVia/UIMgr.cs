@@ -146,7 +146,7 @@ namespace VelroVia
             // logged.
             if (view == null || string.IsNullOrEmpty(view.ViewKey))
             {
-                LogDebug.LogFormat("不能注册,viewkey不能为空==>{0}", view.name);
+                LogDebug.LogFormat("不能注册,viewkey不能为空==>{0}", null == view ? "null" : view.name);
                 return;
             }
             if (m_views.ContainsKey(view.ViewKey))
@@ -181,7 +181,7 @@ namespace VelroVia
         {
             if (null == view || string.IsNullOrEmpty(view.ViewKey))
             {
-                LogDebug.LogFormat("不能移除,viewkey不能为空==>{0}", view.name);
+                LogDebug.LogFormat("不能移除,viewkey不能为空==>{0}", null == view ? "null" : view.name);
                 return;
             }
 

@@ -196,6 +196,18 @@ public class BootTests
             SoundMgr.Instance.MusicMute = false;
             SoundMgr.Instance.SoundMute = false;
         }
+        // A delay is in seconds, replayed or started anew.
+        SoundMgr.Instance.PlayMusic("clip_mybg", 1ul, 1f, true, true);
+        World.Step(30);
+        Assert.Equal(0f, music.time);
+        SoundMgr.Instance.Stop("clip_mybg");
+        World.Step(1);
+        SoundMgr.Instance.PlayMusic("clip_mybg", 1ul);
+        Assert.True(World.StepUntil(() => Sound("clip_mybg") != null, 60));
+        World.Step(30);
+        Assert.Equal(0f, Sound("clip_mybg").audio.time);
+        World.Step(40);
+        Assert.True(Sound("clip_mybg").audio.time > 0f);
         Assert.Empty(StandIn.Player.Errors);
     }
 }

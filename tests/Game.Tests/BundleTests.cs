@@ -57,6 +57,9 @@ public class BundleTests
     public void LoadersLoadSyncAndAsyncAndIdleBundlesUnloadUnlessRetained()
     {
         StartChecked();
+        // A sync load overtakes an async one of the same holder, which then gets that holder.
+        Sprite third = null;
+        LoadMgr.Instance.LoadUISpriteAsync("alt_role@3.png", sp => third = sp);
         Sprite role = LoadMgr.Instance.LoadUISpriteSync("alt_role@2.png");
         Assert.Equal("2.png", role.name);
         Assert.True(Loaded(Ui));
@@ -64,7 +67,8 @@ public class BundleTests
         SkeletonDataAsset whelp = null;
         LoadMgr.Instance.LoadSkeletonDataAssetAsync("Whelp1_SkeletonData", (d, info) => whelp = d);
         Assert.False(Loaded(Skel));
-        Assert.True(World.StepUntil(() => whelp != null, 10));
+        Assert.True(World.StepUntil(() => whelp != null && third != null, 10));
+        Assert.Equal("3.png", third.name);
 
         MonoSingleton<ShaderMgr>.Instance.ParseShader();
         Assert.True(World.StepUntil(() => Loaded(Shaders), 10));
@@ -86,6 +90,8 @@ public class BundleTests
         Assert.False(Loaded(Shaders));
         Assert.False(Loaded(Ui));
         Assert.Empty(StandIn.Player.Errors);
+        // A bundle that is not in the table loads nothing and is never complete.
+        Assert.False(ABMgr.Instance.LoadBundleAsync("assets/art/ab/none", info => { }).IsComplete);
     }
 
     [Fact]

@@ -9,6 +9,7 @@ public class EventTimerTests
     private class Listener : IEventListner
     {
         public readonly List<string> Heard = new List<string>();
+        public Listener Joins;
         public eEventType[] ListenEvts { get { return new[] { eEventType.Test1, eEventType.Test2 }; } }
 
         public void ReceiveEvent(eEventType evt, params string[] parms)
@@ -16,6 +17,8 @@ public class EventTimerTests
             Heard.Add(evt + ":" + string.Join(",", parms));
             // A listener may dispatch while the bus is dispatching.
             if (evt == eEventType.Test1) EventMgr.Instance.DispatchEvent(eEventType.Test2, "nested");
+            // ...and register another one after that.
+            if (evt == eEventType.Test1 && Joins != null) EventMgr.Instance.RegistEvent(Joins);
         }
     }
 
@@ -23,15 +26,18 @@ public class EventTimerTests
     public void EventsReachRegisteredListenersUntilTheyUnregister()
     {
         World.Start();
-        Listener l = new Listener();
+        Listener l = new Listener(), late = new Listener();
+        l.Joins = late;
         EventMgr.Instance.RegistEvent(l);
         EventMgr.Instance.DispatchEvent(eEventType.Test1, "a", "b");
         Assert.Equal(new[] { "Test1:a,b", "Test2:nested" }, l.Heard);
+        Assert.Empty(late.Heard);
 
         EventMgr.Instance.UnRegistEvent(l);
         World.Step(2);
         EventMgr.Instance.DispatchEvent(eEventType.Test1);
         Assert.Equal(2, l.Heard.Count);
+        Assert.Equal(new[] { "Test1:", "Test2:nested" }, late.Heard);
     }
 
     [Fact]

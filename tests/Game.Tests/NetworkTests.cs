@@ -31,6 +31,14 @@ public class NetworkTests
         }
     }
 
+    /// <summary>Unregisters itself while it handles a Score.</summary>
+    private class Once : IMsgReceiver
+    {
+        public int Got;
+        public ushort[] MsgIds { get { return new[] { Score }; } }
+        public void ReceiveMsg(MsgPackage msg) { Got++; MessageMgr.Instance.UnRegistEvent(this); }
+    }
+
     private static byte[] Frame(ushort id, string body)
     {
         byte[] b = Encoding.UTF8.GetBytes(body);
@@ -67,6 +75,9 @@ public class NetworkTests
         Debug.Sink = (t, text) => { if (t == LogType.Error && !text.StartsWith("网络连接出错")) errors.Add(text); sink(t, text); };
         try
         {
+            // Once is registered for Score ahead of the controller.
+            var once = new Once();
+            MessageMgr.Instance.RegistEvent(once);
             // The view's controller registers its MsgIds when the view wakes, as the game's views do.
             var go = new GameObject("NetView");
             go.SetActive(false);
@@ -110,6 +121,7 @@ public class NetworkTests
 
             World.Step(10);
             Assert.Equal(new[] { "302:a", "303:b", "302:ccc" }, ctrl.Got);
+            Assert.Equal(1, once.Got);
             Assert.True(ctrl.OnMainThread);
             Assert.Empty(errors);
             Assert.Empty(StandIn.Player.Errors);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -23,13 +24,14 @@ public class ReaderTests
     [Fact]
     public void ConfigReaderReadsCsvWithAndWithoutHeadLine()
     {
-        string csv = "*comment\nid,name,hp\n1,cat,10\n2,dog,20\n";
+        string csv = "*comment\nid,name,hp\n1,cat,10\n2,dog,20\n3,,30\n";
         var withHead = new ConfigReader(Encoding.UTF8.GetBytes(csv)).ReadCsvWithHeadLine();
         Assert.Equal("dog", withHead["2"]["name"]);
         Assert.Equal("10", withHead["1"]["hp"]);
 
         var noHead = new ConfigReader(Encoding.UTF8.GetBytes(csv)).ReadCsvNoHeadLine(',', 2);
         Assert.Equal(new[] { "1", "cat", "10" }, noHead["1"]);
+        Assert.Equal(new[] { "3", "", "30" }, noHead["3"]);
         Assert.False(noHead.ContainsKey("id"));
     }
 
@@ -38,12 +40,17 @@ public class ReaderTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "Config.txt"), "*server list\n[Net]\nport=7001\nname=\"east\";\n");
+        File.WriteAllText(Path.Combine(dir, "Config.txt"), "*server list\n[Net]\nport=7001\nname=\"east\";\ntimeout=1.5\n");
         World.Start(null, dir);
         Assert.Equal(7001, Configuration.GetInt("Net", "port"));
         Assert.Equal("east", Configuration.GetContent("Net", "name"));
         Assert.Equal("Net.host", Configuration.Get("Net", "host"));
         Assert.Equal(0, Configuration.GetChildCount("Audio"));
+        // On a device whose language writes decimals with a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(1.5f, Configuration.GetFloat("Net", "timeout")); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
