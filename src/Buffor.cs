@@ -97,8 +97,9 @@ public abstract class Buffor : MonoBehaviour, ITalent
     {
         if (HashSetMoveNexting)
             yield return wfs;
-        // A second RemoveBuff for the same type in one frame starts another coroutine, and its
-        // Buffs[buffType] lookup throws after the first has removed the entry.
+        // A second RemoveBuff for the same type in one frame starts another coroutine, which finds
+        // the entry already removed by the first.
+        if (!Buffs.ContainsKey(buffType)) yield break;
         BuffExit(Buffs[buffType]);
         Buffs.Remove(buffType);
         yield break;

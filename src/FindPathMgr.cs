@@ -105,14 +105,14 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 		MapStartPosition = Parent.TransformPoint(MapStartPosition);
 		MapEndPosition = Parent.TransformPoint(MapEndPosition);
 
-		int startX = (int)MapStartPosition.x;
-		int startY = (int)MapStartPosition.y;
+		float startX = MapStartPosition.x;
+		float startY = MapStartPosition.y;
 
-		int endX = (int)MapEndPosition.x;
-		int endY = (int)MapEndPosition.y;
+		float endX = MapEndPosition.x;
+		float endY = MapEndPosition.y;
 
-		// Corners are truncated to int before sizing. For example, start -10, end 10 and Tilesize
-		// 0.5 give 40 columns.
+		// Cells are laid from the exact start corner, where FindClosestNode counts them from. For
+		// example, start -10, end 10 and Tilesize 0.5 give 40 columns.
 		int x = (int)((endX - startX) / Tilesize);
 		int y = (int)((endY - startY) / Tilesize);
 
@@ -250,7 +250,7 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 		// cached, but the search arrays are resized to it.
 		Node[,] localMap = null;
 		string path = PathManager.FindPathMap.GetFullPath();
-		path = ChangePath(path, (int)VelroVia.StarMgr.Instance.CurrentStar.StarName, MapID);
+		path = ChangePath(path, (int)VelroVia.StarMgr.Instance.CurrentStar.StarName, id);
 		if (!File.Exists(path)) return null;
 
 		MapJson data = VelroVia.SaveMgr.LoadJson<MapJson>(path);

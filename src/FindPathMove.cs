@@ -41,8 +41,8 @@ public class FindPathMove : Action {
 			Move();
 		}
 
-		// This distance includes z, while Move keeps the owner's own z.
-		if (Vector3.Distance(Owner.transform.position, Target.Value.position) <= ArriveDistance) {
+		// This distance leaves out z, as Move keeps the owner's own z.
+		if (Vector2.Distance(Owner.transform.position, Target.Value.position) <= ArriveDistance) {
 			return TaskStatus.Success;
 		}
 
@@ -69,18 +69,18 @@ public class FindPathMove : Action {
 	}
 
     private void Move() {
-	    moveTimerDelta += Time.fixedDeltaTime;
-		// Step length is speed times fixedDeltaTime, e.g. 5 × 0.02 = 0.1 units.
-		_checkDis = Time.fixedDeltaTime * MoveSpeed.Value;
+	    moveTimerDelta += Time.deltaTime;
+		// Step length is speed times the frame's deltaTime, e.g. 5 × 0.02 = 0.1 units.
+		_checkDis = Time.deltaTime * MoveSpeed.Value;
 
 		_tempDistance = Vector3.Distance(transform.position, Path[0]);
 
-        // Drops waypoints within one step plus 0.1; the last one only once closer than 0.2.
+        // Drops waypoints within one step plus 0.1; the last one only once within ArriveDistance.
         while (_tempDistance < (_checkDis+0.1f)) {
 			{
-                //当前距离小于0.2  则目标为终点  反之为路径
+                //当前距离小于ArriveDistance  则目标为终点  反之为路径
                 if (Path.Count == 1) {
-					if (_tempDistance < 0.2f) {
+					if (_tempDistance < ArriveDistance) {
 						
 						moveTimerDelta = 0f;
 						Path.RemoveAt(0);

@@ -263,6 +263,7 @@ public class Move : Buffor, IPitStaryIn, ITalentRecover, ITalentRebirth, ITalent
             break;
         case TalentType.Shield:
             HaveShield = false;
+            ShieldObj.SetActive(HaveShield);
             ShieldTimer = 0f;
             UpdateTalent -= UpdateShield;
             break;

@@ -18,14 +18,14 @@ public class RandomTransforms : Action
         }
 
         // With one entry equal to Result the loop below could never pick a different one.
-        if(ResIncludeOri && Transforms.Value.Count == 1 && Transforms.Value[0]==Result.Value)
+        if(!ResIncludeOri && Transforms.Value.Count == 1 && Transforms.Value[0]==Result.Value)
         {
             return TaskStatus.Failure;
         }
         int temp = 0;
         Transform tr = Result.Value;
-        // Repicks until the result differs from the previous Result.
-        while (tr==Result.Value)
+        // Repicks until the result differs from the previous Result, unless it may stay the same.
+        while (tr==Result.Value && (temp == 0 || !ResIncludeOri))
         {
             Result.Value = Transforms.Value[UnityEngine.Random.Range(0, Transforms.Value.Count)];
             temp++;

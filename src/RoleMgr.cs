@@ -169,10 +169,11 @@ public class RoleMgr : MonoSingleton<RoleMgr>,IEventListner
         switch (evt)
         {
             case eEventType.GameOver:
-                // A GameOver sent by others during the death camera stops it, but the time scale
-                // stays at 0.5.
+                // A GameOver sent by others during the death camera stops it; the results it opens
+                // set the time scale.
                 if (showingDeadCamera)
                 {
+                    showingDeadCamera = false;
                     if (deadCameraCoroutine != null)
                         StopCoroutine(deadCameraCoroutine);
                     CameraFollow.Instance.OnValidate();

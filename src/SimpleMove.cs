@@ -358,8 +358,8 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         moveTimerDelta += Time.fixedDeltaTime;
         if(Path.Count == 1)
         {
-            // The last waypoint gets a step of zero, so the enemy snaps to it once within 0.2 and
-            // never overshoots the end.
+            // The last waypoint is dropped only within 0.2, with no step added, so the enemy walks
+            // on until it is that close to the end.
             _checkDis = 0;
         }
         else
@@ -390,7 +390,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         if (Path.Count < 1)
             return;
         ignoreZ = new Vector3(Path[0].x, Path[0].y, transform.position.z);
-        tarPos = Vector3.MoveTowards(transform.position, ignoreZ, _checkDis);
+        tarPos = Vector3.MoveTowards(transform.position, ignoreZ, Time.fixedDeltaTime * _moveSpeed);
 
         // Facing only flips when there is at least 0.3 of horizontal gap, so near-vertical
         // movement does not make it flicker.
@@ -413,8 +413,8 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
     public void Recover(int rhp)
     {
         HP += rhp;
-        // Healing never goes above base role HP, even though spawn HP can be twice that.
-        HP = Mathf.Clamp(HP, 0, EnemyRole.HP);
+        // Healing never goes above the spawn HP, twice the base role HP off Easy.
+        HP = Mathf.Clamp(HP, 0, EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2));
         HUDMgr.Instance.ShowNum("+ " + rhp, transform.position, 1, ShowNumType.Recover);
     }
 
@@ -493,6 +493,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
                 break;
             case TalentType.Shield:
                 HaveShield = false;
+                ShieldObj.SetActive(HaveShield);
                 ShieldTimer = 0;
                 UpdateTalent -= UpdateShield;
                 break;
@@ -506,7 +507,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         if (MonoSingleton<Player>.Instance.IsDead) return;
         if (!MonoSingleton<Player>.Instance.Gaming) return;
 
-        if (RecovePerSec > 0 && HP < EnemyRole.HP)
+        if (RecovePerSec > 0 && HP < EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2))
         {
             _recovetimer += Time.deltaTime;
             if (_recovetimer > 3f)

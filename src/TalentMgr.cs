@@ -103,9 +103,8 @@ public static class TalentMgr
             }
             for (int i = 0; i < talents.Length; i++)
             {
-                // Int Random.Range excludes MaxLv, so the roll is 1 to MaxLv-1; with MaxLv of 1
-                // the range is empty and Unity returns 1.
-                talents[i] = new TalentData(types[i], Random.Range(1, infos2[types[i]].MaxLv));
+                // Int Random.Range excludes its upper bound, so MaxLv + 1 rolls 1 to MaxLv.
+                talents[i] = new TalentData(types[i], Random.Range(1, infos2[types[i]].MaxLv + 1));
             }
         }
         return talents;

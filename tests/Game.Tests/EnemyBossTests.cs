@@ -90,6 +90,16 @@ public class EnemyBossTests
         // Far off the hero it patrols; within sight it chases him on the path queue's routes and bombs him.
         World.Step(60);
         Assert.Equal(StateID.Patrol, State(enemy));
+        // A route's last waypoint, off the grid's cells, is walked to the end.
+        Vector3 to = enemy.transform.position + new Vector3(1, 0.5f);
+        enemy.Path = new List<Vector3> { to };
+        Assert.True(World.StepUntil(() => enemy.Path.Count == 0, 60));
+        Assert.True(Vector2.Distance(enemy.transform.position, to) < 0.2f, "stopped short at " + enemy.transform.position);
+        // Healing adds to the doubled HP of a Normal battle.
+        int full = enemy.HP;
+        enemy.Injured(10);
+        enemy.Recover(4);
+        Assert.Equal(full - 6, enemy.HP);
         Hero.position = enemy.transform.position + new Vector3(12, 0);
         World.Step(2);
         Assert.Equal(StateID.Chase, State(enemy));
@@ -109,6 +119,19 @@ public class EnemyBossTests
         SimpleMove next = NextEnemy();
         Assert.NotSame(enemy, next);
         Assert.Same(point, next.transform.parent);
+
+        // A map laid half a cell off the whole units: a route keeps to the cells its ends lie in.
+        GameObject laid = new GameObject("PathFinder");
+        laid.SetActive(false);
+        laid.transform.position = new Vector3(0.5f, 0.5f);
+        SweetPathFinder finder = laid.AddComponent<SweetPathFinder>();
+        finder.MapID = 9;
+        finder.MapStartPosition = new Vector2(-20, -20);
+        finder.MapEndPosition = new Vector2(20, 20);
+        laid.SetActive(true);
+        List<Vector3> route = null;
+        FindPathMgr.Instance.FindPath(new Vector3(0.7f, 0.7f), new Vector3(0.7f, 5.7f), r => route = r);
+        Assert.All(route, p => Assert.InRange(p.x, 0.2f, 1.2f));
         Assert.Empty(StandIn.Player.Errors);
     }
 
@@ -130,6 +153,16 @@ public class EnemyBossTests
         Assert.Equal(info.HP * 3, boss.HP);
         Assert.Equal(boss.HP + "/" + boss.HP, TextOf("Main2/BossSlider/hpText"));
         Assert.Equal(boss.HP, StandIn.Player.FindPath("Main2/BossSlider/Slider").GetComponent<Slider>().maxValue);
+        // Paused while he walks, he stands still.
+        Vector3 at = boss.transform.position;
+        Assert.True(World.StepUntil(() => boss.transform.position != at, 600));
+        StandIn.Player.Click("Main2/Pause_Btn");
+        Assert.True(World.StepUntil(() => Active("Pause"), 200));
+        at = boss.transform.position;
+        World.Step(30);
+        Assert.Equal(at, boss.transform.position);
+        StandIn.Player.Click("Pause/ReturnBtn");
+        Assert.True(World.StepUntil(() => Time.timeScale == 1f, 400));
 
         // Its tree: walk from the map's boss node to one of its points, throw four sticky bombs, summon.
         Transform node = StarMgr.Instance.CurrentStar.CurrentMap.transform.Find("Boss");
