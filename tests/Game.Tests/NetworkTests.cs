@@ -57,11 +57,13 @@ public class NetworkTests
     }
 
     [Fact]
-    public void AfterAnErrorTheRetryConnectsOnceAndMessagesAreFramedSentReceivedAndDispatchedOnTheMainThread()
+    public void AfterAnErrorTheRetryConnectsOnceAndMessagesAreFramedSentReceivedAndDispatchedOnTheMainThreadAndALostLinkIsAnError()
     {
         World.Start();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        var listener6 = new TcpListener(IPAddress.IPv6Loopback, 0);
+        listener6.Start();
         var errors = new List<string>();
         Action<LogType, string> sink = Debug.Sink;
         Debug.Sink = (t, text) => { if (t == LogType.Error && !text.StartsWith("网络连接出错")) errors.Add(text); sink(t, text); };
@@ -77,7 +79,8 @@ public class NetworkTests
             Assert.True(MessageMgr.Instance.HasRegister(Pong, ctrl));
 
             var states = new List<eNetWrokState>();
-            NetMgr.Instance.ConnectStateEvent += s => states.Add(s);
+            bool statesOnMainThread = true;
+            NetMgr.Instance.ConnectStateEvent += s => { states.Add(s); statesOnMainThread &= Thread.CurrentThread.ManagedThreadId == ctrl.MainThread; };
             // No one listens: Error; the retry on the open port connects once.
             NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ClosedPort() });
             NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ((IPEndPoint)listener.LocalEndpoint).Port });
@@ -114,16 +117,30 @@ public class NetworkTests
             Assert.Empty(errors);
             Assert.Empty(StandIn.Player.Errors);
 
+            // The server closes the link: Error. Then over IPv6, and a reset link: Error.
+            server.Close();
+            Assert.True(Wait(() => states.Count == 3));
+            NetMgr.Instance.OnInit(new IpData { ip = "::1", port = ((IPEndPoint)listener6.LocalEndpoint).Port }, true);
+            Assert.Equal(eNetWrokState.Success, states[3]);
+            using Socket server6 = listener6.AcceptSocket();
+            server6.LingerState = new LingerOption(true, 0);
+            server6.Close();
+            Assert.True(Wait(() => states.Count == 5));
+            World.Step(10);
+            Assert.Equal(new[] { eNetWrokState.Error, eNetWrokState.Success, eNetWrokState.Error, eNetWrokState.Success, eNetWrokState.Error }, states);
+            Assert.True(statesOnMainThread);
+
             // A destroyed NetMgr hears no later connection.
             NetWorkMgrStop();
             NetMgr.Instance.OnInit(new IpData { ip = "127.0.0.1", port = ClosedPort() });
-            Assert.Equal(2, states.Count);
+            Assert.Equal(5, states.Count);
         }
         finally
         {
             Debug.Sink = sink;
             NetWorkMgrStop();
             listener.Stop();
+            listener6.Stop();
         }
     }
 

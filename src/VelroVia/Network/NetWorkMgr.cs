@@ -24,16 +24,29 @@ namespace VelroVia.Network
         //接收后包装的消息体容器
         private Queue<MsgPackage> m_msgPakages = new Queue<MsgPackage>();
 
+        // socket线程和主线程共用上面两个容器和m_socket 用它加锁
+        private readonly object m_lock = new object();
+
+        // 连接断开了(服务端关闭 收发出错) 主线程分发完已收到的消息后报Error
+        private bool m_lost;
+
+        // 跑分发协程的NetMgr
+        private NetMgr m_dispatcher;
+
         public event NetworkConnectDelegate ConnectStateEvent;
         public event NetworkReceivMsgDelegate ReceiveMsgEvent;
 
         public void Start(IpData ipData, bool isIpv6 = false)
         {
             m_ipData = ipData;
-            Connect(ipData);
+            Connect(ipData, isIpv6);
 
-            // start dispatch msg
-            NetMgr.Instance.StartCoroutine(DispatchMsg());
+            // start dispatch msg 每个NetMgr只起一个
+            if (m_dispatcher != NetMgr.Instance)
+            {
+                m_dispatcher = NetMgr.Instance;
+                m_dispatcher.StartCoroutine(DispatchMsg());
+            }
         }
 
         public void Dispose()
@@ -57,6 +70,10 @@ namespace VelroVia.Network
                 catch (Exception e)
                 {
                     LogDebug.Log("发送消息失败==>" + e.Message);
+                    if (!m_socket.Connected)
+                    {
+                        lock (m_lock) m_lost = true;
+                    }
                 }
             }
         }
@@ -69,10 +86,18 @@ namespace VelroVia.Network
             while (true)
             {
                 yield return new WaitForEndOfFrame();
-                if (m_msgPakages.Count > 0)
+                lock (m_lock)
                 {
-                    MsgPackage _msg = m_msgPakages.Dequeue();
-                    DispatchReceiveMsgEvent(_msg);
+                    if (m_msgPakages.Count > 0)
+                    {
+                        MsgPackage _msg = m_msgPakages.Dequeue();
+                        DispatchReceiveMsgEvent(_msg);
+                    }
+                    else if (m_lost)
+                    {
+                        m_lost = false;
+                        DispatchConnectStateEvent(eNetWrokState.Error);
+                    }
                 }
             }
         }
@@ -128,18 +153,41 @@ namespace VelroVia.Network
                 Socket _socket = ar.AsyncState as Socket;
                 int _length = _socket.EndReceive(ar);
 
-                for (int i = 0; i < _length; i++)
+                lock (m_lock)
                 {
-                    m_allByteDatas.Add(m_bytes[i]);
+                    // 已Stop或换了新socket
+                    if (_socket != m_socket)
+                    {
+                        return;
+                    }
+                    // 0字节 服务端关闭了连接
+                    if (_length == 0)
+                    {
+                        m_lost = true;
+                        return;
+                    }
+
+                    for (int i = 0; i < _length; i++)
+                    {
+                        m_allByteDatas.Add(m_bytes[i]);
+                    }
+
+                    CheckReceiveHandle();
+
+                    m_socket.BeginReceive(m_bytes, 0, 1024, SocketFlags.None, ReceiveMsgHandle, m_socket);
                 }
-
-                CheckReceiveHandle();
-
-                m_socket.BeginReceive(m_bytes, 0, 1024, SocketFlags.None, ReceiveMsgHandle, m_socket);
             }
             catch (Exception e)
             {
                 LogDebug.LogErrorFormat("接收消息出错==>{0}", e.Message);
+                lock (m_lock)
+                {
+                    // Stop关掉的旧socket不算断开
+                    if (ar.AsyncState == m_socket)
+                    {
+                        m_lost = true;
+                    }
+                }
             }
         }
 
@@ -194,23 +242,27 @@ namespace VelroVia.Network
         /// </summary>
         private void Stop()
         {
-            ClearReceiveBytes();
-
-            // clear old socket
-            if (m_socket != null)
+            lock (m_lock)
             {
-                try
-                {
-                    m_socket.Disconnect(false);
-                    m_socket.Shutdown(SocketShutdown.Both);
-                    m_socket.Close();
+                ClearReceiveBytes();
+                m_lost = false;
 
-                    m_socket = null;
-                }
-                catch (Exception)
+                // clear old socket
+                if (m_socket != null)
                 {
-                    m_socket.Close();
-                    m_socket = null;
+                    try
+                    {
+                        m_socket.Disconnect(false);
+                        m_socket.Shutdown(SocketShutdown.Both);
+                        m_socket.Close();
+
+                        m_socket = null;
+                    }
+                    catch (Exception)
+                    {
+                        m_socket.Close();
+                        m_socket = null;
+                    }
                 }
             }
         }
