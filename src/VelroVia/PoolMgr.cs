@@ -53,14 +53,16 @@ namespace VelroVia
 
         public MsgPackage Get_MsgPackage(ushort id, byte[] bytes)
         {
-            MsgPackage _msgPackage = stack_msgPackes.Get();
+            // 消息包在socket线程取出 在主线程散回 加锁
+            MsgPackage _msgPackage;
+            lock (stack_msgPackes) _msgPackage = stack_msgPackes.Get();
             _msgPackage.OnInit(id, bytes);
             return _msgPackage;
         }
 
         public void Release_MsgPackage(MsgPackage msgP)
         {
-            stack_msgPackes.Release(msgP);
+            lock (stack_msgPackes) stack_msgPackes.Release(msgP);
         }
 
         #endregion
