@@ -92,7 +92,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         rigid = GetComponent<Rigidbody2D>();
         // On any difficulty other than Easy, HP is doubled and the attack cooldown drops to 30
         // percent, e.g. an AttackCD of 2 becomes 0.6.
-        HP = EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2);
+        HP = SpawnHp;
         AttackCD *= (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 0.3f);
         ATK = EnemyRole.Attack;
         HUDMgr.Instance.RegisterHpSlider(this);
@@ -410,11 +410,14 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         Path = path; 
     }
 
+    /// <summary>Base role HP, doubled off Easy.</summary>
+    private int SpawnHp { get { return EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2); } }
+
     public void Recover(int rhp)
     {
         HP += rhp;
         // Healing never goes above the spawn HP, twice the base role HP off Easy.
-        HP = Mathf.Clamp(HP, 0, EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2));
+        HP = Mathf.Clamp(HP, 0, SpawnHp);
         HUDMgr.Instance.ShowNum("+ " + rhp, transform.position, 1, ShowNumType.Recover);
     }
 
@@ -507,7 +510,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         if (MonoSingleton<Player>.Instance.IsDead) return;
         if (!MonoSingleton<Player>.Instance.Gaming) return;
 
-        if (RecovePerSec > 0 && HP < EnemyRole.HP * (StarMgr.Instance.Difficulty == DifficultyType.Easy ? 1 : 2))
+        if (RecovePerSec > 0 && HP < SpawnHp)
         {
             _recovetimer += Time.deltaTime;
             if (_recovetimer > 3f)
