@@ -143,10 +143,10 @@ namespace VelroVia {
                 reader.ReadLine(); //隔行读分隔符
 
                 //Item数据获取
-                BundleInfoItem newInfo = new BundleInfoItem(name, hash, cfgpath, depens);
-                BundleInfo infoItem = PoolMgr.Instance.Get_BundleInfo(newInfo);
+                BundleInfoItem item = new BundleInfoItem(name, hash, cfgpath, depens);
+                BundleInfo info = PoolMgr.Instance.Get_BundleInfo(item);
                 // A hash that appears twice in the table throws on Add.
-                m_allBundles.Add(hash, infoItem);
+                m_allBundles.Add(hash, info);
             }
 
             //构建引用关系！！！

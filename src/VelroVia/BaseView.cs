@@ -55,10 +55,10 @@ namespace VelroVia
 
       // The controller stays in ViewControlMgr with its view detached, so a later instance with
       // the same key reuses it in OnInit.
-      var vm = BaseMgr<ViewControlMgr>.Instance.Get(viewKey);
-      if (vm != null)
+      var vc = BaseMgr<ViewControlMgr>.Instance.Get(viewKey);
+      if (vc != null)
       {
-        vm.SetView(null);
+        vc.SetView(null);
       }
     }
 

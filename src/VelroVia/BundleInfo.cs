@@ -147,16 +147,16 @@ namespace VelroVia
         }
         
         public UnityEngine.GameObject Instantiate(string assetName) {
-            UnityEngine.Object go = LoadAsset<UnityEngine.Object>(assetName);
-            if (go == null) {
+            UnityEngine.Object prefab = LoadAsset<UnityEngine.Object>(assetName);
+            if (prefab == null) {
                 return null;
             }
-            UnityEngine.GameObject temp = UnityEngine.GameObject.Instantiate(go) as UnityEngine.GameObject;
-            if (temp != null) {
+            UnityEngine.GameObject clone = UnityEngine.GameObject.Instantiate(prefab) as UnityEngine.GameObject;
+            if (clone != null) {
                 // The clone keeps the bundle loaded until it is destroyed.
-                Retain(temp);
+                Retain(clone);
             }
-            return temp;
+            return clone;
         }
 
         public UnityEngine.Sprite LoadSprite(UnityEngine.GameObject user, string assetName) {

@@ -243,8 +243,8 @@ namespace VelroVia
         static Configuration()
         {
             mDictionary = new Dictionary<string, Dictionary<string, string>>();
-            string configtext = Application.persistentDataPath + "/Config.txt";
-            byte[] bytes = System.IO.File.ReadAllBytes(configtext);
+            string configPath = Application.persistentDataPath + "/Config.txt";
+            byte[] bytes = System.IO.File.ReadAllBytes(configPath);
             ConfigReader reader = new ConfigReader(bytes);
             mDictionary = reader.ReadDictionary();
         }

@@ -102,27 +102,27 @@ namespace VelroVia
       // The sign is split off and reapplied, so the ranges below test the magnitude. Below 10000
       // the plain number is returned. Examples: 25000 gives "2.50万", -25000 gives "-2.50万",
       // 300000000 gives "3.00亿".
-      int a = 1;
+      int sign = 1;
       if (num < 0)
       {
-        a = -1;
+        sign = -1;
         num = num * (-1);
       }
 
       if (num < 10000)
       {
-        return (num * a).ToString();
+        return (num * sign).ToString();
       }
       else if (10000 <= num && num < 100000000)
       {
         float f = num / 10000.0f;
-        f = f * a;
+        f = f * sign;
         return string.Format("{0:f2}万", f);
       }
       else if (num >= 100000000)
       {
         float f = num / 100000000.0f;
-        f = f * a;
+        f = f * sign;
         return string.Format("{0:f2}亿", f);
       }
       return "Null";

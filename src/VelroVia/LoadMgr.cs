@@ -57,15 +57,15 @@ namespace VelroVia
             // This path loads the UI bundle directory as one bundle and instantiates the holder
             // named abName from it.
             String uiPath = ABPathTools.UIABPath().TrimEnd('/');
-            BundleInfo bi1 = ABMgr.Instance.LoadBundleSync(uiPath);
-            GameObject prefab1 = bi1.Instantiate(abName);
+            BundleInfo bundleInfo = ABMgr.Instance.LoadBundleSync(uiPath);
+            GameObject holder = bundleInfo.Instantiate(abName);
             // The dictionary entry keeps the holder reusable until DisposeGo destroys it.
-            prefab1.transform.SetParent(transform);
-            prefab1.name = abName;
+            holder.transform.SetParent(transform);
+            holder.name = abName;
 
-            m_assets.Add(abName, prefab1);
+            m_assets.Add(abName, holder);
 
-            SpriteData data = prefab1.GetComponent<SpriteData>();
+            SpriteData data = holder.GetComponent<SpriteData>();
             Sprite spData = data.GetSprite(spaName);
 
             return spData;

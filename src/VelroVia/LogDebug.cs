@@ -26,7 +26,7 @@ namespace VelroVia
         /// <summary>
         /// 实例化委托，警告日志
         /// </summary>
-        public static GameDebugLog LogLogWarning = MyLogWarning;
+        public static GameDebugLog LogWarning = MyLogWarning;
         /// <summary>
         /// 实例化委托，调试日志,格式
         /// </summary>

@@ -35,7 +35,7 @@ namespace VelroVia
             }
         }
 
-        public System.Action Halde
+        public System.Action Handle
         {
             get
             {

@@ -27,18 +27,18 @@ namespace VelroVia
         // Each layer gets its own canvas whose sortingOrder is the enum's numeric value, so the
         // WindowLayer values decide stacking order.
         WindowLayer[] valus = { WindowLayer.UIHiden, WindowLayer.Bottom, WindowLayer.Medium, WindowLayer.Top, WindowLayer.TopMost };
-            Camera uiCameraPrefab = new GameObject().AddComponent<Camera>();
-            uiCameraPrefab.clearFlags = CameraClearFlags.Depth;
+            Camera uiCamera = new GameObject().AddComponent<Camera>();
+            uiCamera.clearFlags = CameraClearFlags.Depth;
             // The camera renders only the UI layer. Views under UIHiden sit on a different layer,
             // so they are not drawn.
-            uiCameraPrefab.cullingMask = 1 << LayerMask.NameToLayer("UI");
-            uiCameraPrefab.orthographic = true;
+            uiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+            uiCamera.orthographic = true;
             // Clearing only depth at depth 10 draws over lower-depth cameras without wiping their
             // color.
-            uiCameraPrefab.depth = 10;
-            uiCameraPrefab.name = "UICamera";
-            uiCameraPrefab.transform.SetParent(this.transform);
-            uiCameraPrefab.transform.localPosition = Vector3.zero;
+            uiCamera.depth = 10;
+            uiCamera.name = "UICamera";
+            uiCamera.transform.SetParent(this.transform);
+            uiCamera.transform.localPosition = Vector3.zero;
             foreach (var item in valus)
             {
                 string strKey = item.ToString();
@@ -46,7 +46,7 @@ namespace VelroVia
                 m_allLayers.Add(item, root);
                 Canvas canvas = root.AddComponent<Canvas>();
                 canvas.renderMode = RenderMode.ScreenSpaceCamera;
-                canvas.worldCamera = uiCameraPrefab;
+                canvas.worldCamera = uiCamera;
                 canvas.sortingOrder = (int)item;
                 CanvasScaler canvasScaler = root.AddComponent<CanvasScaler>();
                 canvasScaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
@@ -106,7 +106,7 @@ namespace VelroVia
                     {
                         // The handle is read before the data goes back to the pool, because
                         // Release clears it.
-                        Action _tempHandle = _tempLoad.Halde;
+                        Action _tempHandle = _tempLoad.Handle;
                         PoolMgr.Instance.Release_UILoad_Data(_tempLoad);
                         _tempLoad = null;
                         m_cacheLoading.RemoveAt(0);
@@ -258,9 +258,9 @@ namespace VelroVia
 
         private BaseView GetView(string viewName)
         {
-            BaseView View = null;
-            m_views.TryGetValue(viewName, out View);
-            return View;
+            BaseView view = null;
+            m_views.TryGetValue(viewName, out view);
+            return view;
         }
 
         /// <summary>
