@@ -98,7 +98,7 @@ namespace VelroVia
       }
       else
       {
-        Controller = vc as BaseViewController;
+        Controller = vc;
         Controller.SetView(this);
       }
     }

@@ -99,7 +99,7 @@ namespace VelroVia
 
                 // With 1 of 3 done and the current request at 0.5, this gives ceil(1.5 / 3 * 100)
                 // = 50.
-                return Mathf.CeilToInt(m_hasLoadCount / (float)m_totalCount * 100);
+                return Mathf.CeilToInt(m_hasLoadCount / m_totalCount * 100);
             }
         }
 

@@ -75,7 +75,7 @@ namespace VelroVia
       {
         data.IsPause = false;
         // Loaded instances are kept as children of the manager object.
-        data.transform.transform.SetParent(this.transform);
+        data.transform.SetParent(this.transform);
         if (IsContainClip(clipName))
         {
           // A name that is already cached is overwritten in both maps.
@@ -226,7 +226,7 @@ namespace VelroVia
       }
       else
       {
-        asource.audio.PlayDelayed((float)asource.delay);
+        asource.audio.PlayDelayed(asource.delay);
         asource.audio.PlayScheduled(AudioSettings.dspTime + asource.delay);
       }
     }

@@ -10,7 +10,7 @@ namespace VelroVia
     /// </summary>
     public class StarMgr : MonoSingleton<StarMgr>
     {
-        public static StarType CurrentStarType = 0;
+        public static StarType CurrentStarType = StarType.Def;
         public StarMgr() : base()
         {
 
@@ -52,7 +52,7 @@ namespace VelroVia
             // Resource name is "Star_" plus the enum name.
             string resName = "Star_" + star;
             //加载新场景
-            CurrentStar = LoadMgr.Instance.LoadStarScenes("" + resName).GetComponent<BaseStar>();
+            CurrentStar = LoadMgr.Instance.LoadStarScenes(resName).GetComponent<BaseStar>();
             if (CurrentStar == null)
             {
                 LogDebug.LogErrorFormat("加载星球： {0} 失败！", star.ToString());
