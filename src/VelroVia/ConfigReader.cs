@@ -289,8 +289,7 @@ namespace VelroVia
         {
             if (mDictionary.ContainsKey(mainKey))
             {
-                int count = mDictionary[mainKey].Count;
-                return count;
+                return mDictionary[mainKey].Count;
             }
             return 0;
         }

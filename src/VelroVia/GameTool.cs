@@ -263,17 +263,13 @@ namespace VelroVia
 
     public static string GetMinuteTime(float time, eTimeType type = eTimeType.HMS)
     {
-      int h = 0;
-      int m = 0;
-      int s = 0;
       // Example: 3725 seconds gives 01:02:05. The MS format drops the hours, so 3725 shows as
       // 02:05. Fractions of a second are truncated.
-      h = (int)(time / 3600);
-      m = (int)(time % 3600 / 60);
-      s = (int)(time % 60);
+      int h = (int)(time / 3600);
+      int m = (int)(time % 3600 / 60);
+      int s = (int)(time % 60);
 
-      string result = type == eTimeType.HMS ? string.Format("{0:d2}:{1:d2}:{2:d2}", h, m, s) : string.Format("{0:d2}:{1:d2}", m, s);
-      return result;
+      return type == eTimeType.HMS ? string.Format("{0:d2}:{1:d2}:{2:d2}", h, m, s) : string.Format("{0:d2}:{1:d2}", m, s);
     }
 
     /// <summary>

@@ -49,9 +49,7 @@ namespace VelroVia
             {
                 GameObject go = m_assets[abName];
                 SpriteData spd = go.GetComponent<SpriteData>();
-                Sprite spaData = spd.GetSprite(spaName);
-
-                return spaData;
+                return spd.GetSprite(spaName);
             }
             
             // This path loads the UI bundle directory as one bundle and instantiates the holder
@@ -66,9 +64,7 @@ namespace VelroVia
             m_assets.Add(abName, holder);
 
             SpriteData data = holder.GetComponent<SpriteData>();
-            Sprite spData = data.GetSprite(spaName);
-
-            return spData;
+            return data.GetSprite(spaName);
         }
 
         public void LoadUISpriteAsync(string assetName, Action<Sprite> handle)
@@ -109,18 +105,14 @@ namespace VelroVia
 
         public GameObject LoadStarScenes(string assetName)
         {
-            GameObject obj = null;
             // Each scene prefab is its own bundle under "Scenes/", named like the asset.
-            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "Scenes/" + assetName).Instantiate(assetName);
-            return obj;
+            return ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "Scenes/" + assetName).Instantiate(assetName);
         }
 
         public GameObject LoadGameObject(string assetName)
         {
-            GameObject obj = null;
             // Each prefab is its own bundle named after the asset.
-            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + assetName).Instantiate(assetName);
-            return obj;
+            return ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + assetName).Instantiate(assetName);
         }
 
         public T LoadGameObject<T>(string assetName)
@@ -144,17 +136,14 @@ namespace VelroVia
         /// </summary>
         public GameObject LoadUiGameObject(string assetName)
         {
-            GameObject obj = null;
             // All UI prefabs share the single "uiprefabs" bundle.
-            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs").
+            return ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs").
                 Instantiate(assetName);
-            return obj;
         }
 
         public T LoadUiGameObject<T>(string assetName)
         {
-            GameObject obj = null;
-            obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs")
+            GameObject obj = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + "uiprefabs")
                 .Instantiate(assetName);
             return obj.GetComponent<T>();
         }
@@ -176,21 +165,16 @@ namespace VelroVia
         /// <param name="assetName"> assetName </param>
         public ScriptableObject LoadScriptableObject(string assetName, out BundleInfo bundleInfo)
         {
-            ScriptableObject obj = null;
-            bundleInfo = null;
             bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.PrefabsABPath() + assetName);
             // Gives null if the asset is not a ScriptableObject. bundleInfo is handed out so the
             // caller can reach the bundle afterwards.
-            obj = bundleInfo.Bundle.LoadAsset(assetName) as ScriptableObject;
-            return obj;
+            return bundleInfo.Bundle.LoadAsset(assetName) as ScriptableObject;
         }
 
         public T LoadJson<T>(string assetName, out BundleInfo bundleInfo, bool delEnd = true)
         {
-            TextAsset ta = null;
-            bundleInfo = null;
             bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.GetProjConfig().configsDir);
-            ta = bundleInfo.Bundle.LoadAsset<TextAsset>(assetName);
+            TextAsset ta = bundleInfo.Bundle.LoadAsset<TextAsset>(assetName);
 
             string dataStr = ta.text;
             if (delEnd)
@@ -201,21 +185,17 @@ namespace VelroVia
                 int dot = dataStr.IndexOf(':');
                 dataStr = dataStr.Substring(dot + 1, dataStr.Length - dot - 2);
             }
-            T obj = JsonUtility.FromJson<T>(dataStr);
-            return obj;
+            return JsonUtility.FromJson<T>(dataStr);
         }
 
         #region Skeleton
 
         public Spine.Unity.SkeletonDataAsset LoadSkeletonDataAsset(string assetName, out BundleInfo bundleInfo)
         {
-            Spine.Unity.SkeletonDataAsset sda = null;
-            bundleInfo = null;
             // All Spine data assets share one bundle, named by the path without its trailing
             // slash.
             bundleInfo = ABMgr.Instance.LoadBundleSync(ABPathTools.SkeletondataPath().TrimEnd('/'));
-            sda = bundleInfo.Bundle.LoadAsset<Spine.Unity.SkeletonDataAsset>(assetName);
-            return sda;
+            return bundleInfo.Bundle.LoadAsset<Spine.Unity.SkeletonDataAsset>(assetName);
         }
 
         /// <summary>

@@ -25,8 +25,7 @@ namespace VelroVia
         public AsyncOperation LoadSettingSceneAsync(string sceneName)
         {
             CurrentScene = sceneName;
-            AsyncOperation _asyncOp = SceneManager.LoadSceneAsync(sceneName);
-            return _asyncOp;
+            return SceneManager.LoadSceneAsync(sceneName);
         }
 
         /// <summary>
@@ -35,7 +34,7 @@ namespace VelroVia
         public void LoadABSceneSync(string abName)
         {
             CurrentScene = abName;
-            var _bundleInfo = ABMgr.Instance.LoadBundleSync(abName);
+            ABMgr.Instance.LoadBundleSync(abName);
             SceneManager.LoadScene(abName);
         }
 

@@ -362,8 +362,7 @@ namespace VelroVia
       {
         return m_projConfig;
       }
-      var projConfig = Resources.Load<ProjConfigObj>("projconfig");
-      m_projConfig = projConfig;
+      m_projConfig = Resources.Load<ProjConfigObj>("projconfig");
       return m_projConfig;
     }
 
@@ -430,16 +429,12 @@ namespace VelroVia
     /// <returns></returns>
     public static string StreamingAssesPath()
     {
-      string path = string.Empty;
-      path = Application.streamingAssetsPath;
-      return path;
+      return Application.streamingAssetsPath;
     }
 
     public static string PersistentDataPath()
     {
-      string path = string.Empty;
-      path = "file://" + Application.persistentDataPath;
-      return path;
+      return "file://" + Application.persistentDataPath;
     }
 
     /// <summary>
@@ -450,9 +445,7 @@ namespace VelroVia
     /// <returns></returns>
     public static string PersistentDir()
     {
-      string path = string.Empty;
-      path = Application.persistentDataPath;
-      return path;
+      return Application.persistentDataPath;
     }
 
   }
