@@ -102,27 +102,27 @@ namespace VelroVia
       // The sign is split off and reapplied, so the ranges below test the magnitude. Below 10000
       // the plain number is returned. Examples: 25000 gives "2.50万", -25000 gives "-2.50万",
       // 300000000 gives "3.00亿".
-      int a = 1;
+      int sign = 1;
       if (num < 0)
       {
-        a = -1;
+        sign = -1;
         num = num * (-1);
       }
 
       if (num < 10000)
       {
-        return (num * a).ToString();
+        return (num * sign).ToString();
       }
       else if (10000 <= num && num < 100000000)
       {
         float f = num / 10000.0f;
-        f = f * a;
+        f = f * sign;
         return string.Format("{0:f2}万", f);
       }
       else if (num >= 100000000)
       {
         float f = num / 100000000.0f;
-        f = f * a;
+        f = f * sign;
         return string.Format("{0:f2}亿", f);
       }
       return "Null";
@@ -263,17 +263,13 @@ namespace VelroVia
 
     public static string GetMinuteTime(float time, eTimeType type = eTimeType.HMS)
     {
-      int h = 0;
-      int m = 0;
-      int s = 0;
       // Example: 3725 seconds gives 01:02:05. The MS format drops the hours, so 3725 shows as
       // 02:05. Fractions of a second are truncated.
-      h = (int)(time / 3600);
-      m = (int)(time % 3600 / 60);
-      s = (int)(time % 60);
+      int h = (int)(time / 3600);
+      int m = (int)(time % 3600 / 60);
+      int s = (int)(time % 60);
 
-      string result = type == eTimeType.HMS ? string.Format("{0:d2}:{1:d2}:{2:d2}", h, m, s) : string.Format("{0:d2}:{1:d2}", m, s);
-      return result;
+      return type == eTimeType.HMS ? string.Format("{0:d2}:{1:d2}:{2:d2}", h, m, s) : string.Format("{0:d2}:{1:d2}", m, s);
     }
 
     /// <summary>
