@@ -11,9 +11,9 @@ public class AirflowExplode : BaseExplode
     }
 
 
-    public override void Explode(BaseBomb bomb, IExplodeEventCallback selfName)
+    public override void Explode(BaseBomb bomb, IExplodeEventCallback callback)
     {
-        base.Explode(bomb, selfName);
+        base.Explode(bomb, callback);
 
         MonoSingleton<HUDMgr>.Instance.ShowWord(MimeticWordType.Ping, transform.position + new Vector3(2, 0, 0));
 

@@ -19,7 +19,7 @@ public abstract class BaseExplode : MonoBehaviour
 
     private Vector3 _scale = Vector3.one;
 
-    public virtual void Explode( BaseBomb bomb, IExplodeEventCallback selfName)
+    public virtual void Explode( BaseBomb bomb, IExplodeEventCallback callback)
     {
 
         // Saves the prefab scale before enlarging it, so AfterExplode can undo the talent scaling
@@ -34,7 +34,7 @@ public abstract class BaseExplode : MonoBehaviour
         this.info.Damages = new List<int>();
 
         this.BombInfo = bomb;
-        this.callbackObj = selfName;
+        this.callbackObj = callback;
 
         sa = this.GetComponent<SkeletonAnimation>();
         sa.Initialize(true);

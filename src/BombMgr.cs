@@ -69,22 +69,22 @@ public static class BombMgr
     }
 
     /// <summary>
-    /// Returns false when every type is already held. Otherwise it picks one not yet held, so temp
-    /// is never empty here.
+    /// Returns false when every type is already held. Otherwise it picks one not yet held, so
+    /// candidates is never empty here.
     /// </summary>
     public static bool GetRandomSkillItem(out SkillItem skill)
     {
         skill = null;
         if (haveSkills.Count >= Types.Length)
             return false;
-        List<BombType> temp = new List<BombType>(Types);
+        List<BombType> candidates = new List<BombType>(Types);
 
-        temp.RemoveAll((BombType t) =>
+        candidates.RemoveAll((BombType t) =>
         {
             return haveSkills.Contains(t);
         });
 
-        skill = RegisterSkillItem(temp[Random.Range(0, temp.Count)]);
+        skill = RegisterSkillItem(candidates[Random.Range(0, candidates.Count)]);
         return true;
     }
 
@@ -133,14 +133,14 @@ public static class BombMgr
 
     public static BombInfo GetBombInfo(BombType type)
     {
-        BombInfo ttt = null;
-        if (!infos.TryGetValue(type, out ttt))
+        BombInfo info = null;
+        if (!infos.TryGetValue(type, out info))
         {
             LogDebug.LogError("传入的炸弹类型不存在于列表中");
-            return ttt;
+            return info;
         }
 
-        return ttt;
+        return info;
     }
 
     public static void Change(BombType bomb)

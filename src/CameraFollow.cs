@@ -140,31 +140,31 @@ public class CameraFollow : VelroVia.MonoSingleton<CameraFollow>
     public void SetLockPos(Vector2 sPos, Vector2 ePos)
     {
         PosLock = true;
-        Vector2 SP = Vector2.zero;
-        Vector2 EP = Vector2.zero;
+        Vector2 maxPos = Vector2.zero;
+        Vector2 minPos = Vector2.zero;
         if (sPos.x > ePos.x)
         {
-            SP.x = sPos.x;
-            EP.x = ePos.x;
+            maxPos.x = sPos.x;
+            minPos.x = ePos.x;
         }
         else
         {
-            EP.x = sPos.x;
-            SP.x = ePos.x;
+            minPos.x = sPos.x;
+            maxPos.x = ePos.x;
         }
         if (sPos.y> ePos.y)
         {
-            SP.y = sPos.y;
-            EP.y = ePos.y;
+            maxPos.y = sPos.y;
+            minPos.y = ePos.y;
         }
         else
         {
-            EP.y = sPos.y;
-            SP.y = ePos.y;
+            minPos.y = sPos.y;
+            maxPos.y = ePos.y;
         }
         // Stores the smaller corner as StartLock and the larger as EndLock on each axis.
-        StartLock = EP;
-        EndLock = SP;
+        StartLock = minPos;
+        EndLock = maxPos;
     }
     public void LookAtTargetInTime(Transform tar, float duration, Action callback = null)
     {

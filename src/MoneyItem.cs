@@ -14,7 +14,7 @@ public class MoneyItem : BaseItem
     private Rigidbody2D rigid;
 
     private bool canAttract;
-    private int attackDis;
+    private int attractDis;
     private bool IsSee;
 
     private Tweener showTweener;
@@ -44,7 +44,7 @@ public class MoneyItem : BaseItem
         IsSee = false;
         if (canAttract)
         {
-            attackDis = TalentMgr.Infos.GetAttractDistance(level);
+            attractDis = TalentMgr.Infos.GetAttractDistance(level);
         }
 
         transform.localScale = Vector3.zero;
@@ -62,7 +62,7 @@ public class MoneyItem : BaseItem
     {
         // Attraction starts only after the scale-in has finished, and only within the talent
         // distance.
-        if (showTweener.IsComplete() && canAttract && !IsSee && Vector2.Distance(transform.position, RoleMgr.Instance.CurrentPlyer.position) <= attackDis)
+        if (showTweener.IsComplete() && canAttract && !IsSee && Vector2.Distance(transform.position, RoleMgr.Instance.CurrentPlyer.position) <= attractDis)
         {
             SeePlayer();
         }

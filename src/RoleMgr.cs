@@ -126,18 +126,18 @@ public class RoleMgr : MonoSingleton<RoleMgr>,IEventListner
         // Time runs at half speed during the death camera and is reset to 1 only at its end.
         Time.timeScale = 0.5f;
         CameraFollow.Instance.MainCamera.orthographicSize = 7;
-        bool part1 = true;
-        while (part1)
+        bool zooming = true;
+        while (zooming)
         {
             // Lerp toward size 3 from 7 at a rate tied to Time.deltaTime; stops at 4 so it never
             // has to reach 3.
             CameraFollow.Instance.MainCamera.orthographicSize = Mathf.Lerp(CameraFollow.Instance.MainCamera.orthographicSize, 3, Time.deltaTime);
             HUDMgr.Instance.UpdateCameraSize();
             if (CameraFollow.Instance.MainCamera.orthographicSize <= 4)
-                part1 = false;
+                zooming = false;
             yield return null;
         }
-        bool part2 = false;
+        bool plugDone = false;
         // The first callback hides the player partway through the effect; the second lets the
         // coroutine go on.
         PlugTool.Instance.ShowPlug(CurrentPlyer.position, (_, __) =>
@@ -145,9 +145,9 @@ public class RoleMgr : MonoSingleton<RoleMgr>,IEventListner
             HideRole();
         }, () =>
         {
-            part2 = true;
+            plugDone = true;
         });
-        yield return new WaitUntil(() => { return part2; });
+        yield return new WaitUntil(() => { return plugDone; });
         Time.timeScale = 1;
         CameraFollow.Instance.OnValidate();
         showingDeadCamera = false;
