@@ -6,7 +6,7 @@ using Animation = Spine.Animation;
 public class FxOffset : MonoBehaviour
 {
     public SkeletonGraphic sg;
-    public Transform sg2;
+    public Transform fx;
     Bone bone;
     public Vector3 Offset = Vector3.zero;
 
@@ -18,6 +18,6 @@ public class FxOffset : MonoBehaviour
     void Update()
     {
         // Bone world coordinates are relative to the skeleton, so the graphic's position is added.
-        sg2.position = Offset + new Vector3(bone.worldX, bone.worldY,0)+sg.transform.position;
+        fx.position = Offset + new Vector3(bone.worldX, bone.worldY,0)+sg.transform.position;
     }
 }

@@ -40,9 +40,9 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// </summary>
     public float ChargeValue { get; private set; }
 
-    private Action Update_0;
-    private Action OnDrag_0;
-    private Action OnPointerUp_0;
+    private Action _onUpdate;
+    private Action _onDrag;
+    private Action _onPointerUp;
     private bool _canThrow;
     private float _timer;
     private Transform _target;
@@ -83,17 +83,17 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
 
         if (MonoSingleton<StarMgr>.Instance.Difficulty == DifficultyType.Normal)
         {
-            Update_0 = this.Update_1;
-            OnDrag_0 = this.OnDrag_1;
-            OnPointerUp_0 = this.OnPointerUp_1;
+            _onUpdate = this.UpdatePriority;
+            _onDrag = this.OnDragPriority;
+            _onPointerUp = this.OnPointerUpPriority;
             _accumulateTime = 1 / AccumulateTimeN;
         }
         else
         {
 
-            Update_0 = this.Update_2;
-            OnDrag_0 = this.OnDrag_2;
-            OnPointerUp_0 = this.OnPointerUp_2;
+            _onUpdate = this.UpdateAccuracy;
+            _onDrag = this.OnDragAccuracy;
+            _onPointerUp = this.OnPointerUpAccuracy;
             _accumulateTime = 1 / AccumulateTimeC;
         }
 
@@ -125,9 +125,9 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
         {
             return;
         }
-        if (Update_0 != null)
+        if (_onUpdate != null)
         {
-            Update_0();
+            _onUpdate();
         }
     }
 
@@ -135,17 +135,17 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
 
     private void OnDrag()
     {
-        if (OnDrag_0 != null)
+        if (_onDrag != null)
         {
-            OnDrag_0();
+            _onDrag();
         }
     }
 
     private void OnPointerUp()
     {
-        if (OnPointerUp_0 != null)
+        if (_onPointerUp != null)
         {
-            OnPointerUp_0();
+            _onPointerUp();
         }
     }
 
@@ -154,7 +154,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先准备
     /// </summary>
-    private void Update_1()
+    private void UpdatePriority()
     {
         if (!_canThrow)
         {
@@ -197,7 +197,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先投掷
     /// </summary>
-    private void OnDrag_1()
+    private void OnDragPriority()
     {
         if (!_canThrow
             || MonoSingleton<Player>.Instance.IsDead
@@ -222,7 +222,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先投掷
     /// </summary>
-    private void OnPointerUp_1()
+    private void OnPointerUpPriority()
     {
         if (_point != null && _point.gameObject.activeSelf)
         {
@@ -269,7 +269,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先精准
     /// </summary>
-    private void Update_2()
+    private void UpdateAccuracy()
     {
         // 指针
         if (_point.gameObject.activeSelf)
@@ -296,7 +296,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先精准
     /// </summary>
-    private void OnDrag_2()
+    private void OnDragAccuracy()
     {
         if (MonoSingleton<Player>.Instance.IsDead
             || !MonoSingleton<Player>.Instance.Gaming)
@@ -326,7 +326,7 @@ public class PlayerThrowBomb : MonoBehaviour, IExplodeEventCallback, ITalent, IC
     /// <summary>
     /// 优先精准
     /// </summary>
-    private void OnPointerUp_2()
+    private void OnPointerUpAccuracy()
     {
         if (_isAimAt)
         {
