@@ -57,9 +57,8 @@ public class ExitPoint : MonoBehaviour
         };
 
         //玩家才触发
-        int layer = LayerMask.NameToLayer("Root");
         // The Root layer, combined with a name check for "Player".
-        if (collision.gameObject.layer == layer &&
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Root") &&
             collision.name.Contains("Player"))
         {
             canTrigger = false;

@@ -70,7 +70,7 @@ public class GameObjectPool {
         for (int i = 0; i < goList.Count; i++) {
             if (goList[i] == null) {
                 //新实例化，创建
-                goList[i] = GameObject.Instantiate(prefab) as GameObject;
+                goList[i] = GameObject.Instantiate(prefab);
                 goList[i].transform.SetParent(parent);
                 return goList[i];
             } else if (!goList[i].activeInHierarchy) {
@@ -85,7 +85,7 @@ public class GameObjectPool {
             goList.RemoveAt(0);
         }
 
-        GameObject instance = GameObject.Instantiate(prefab) as GameObject;
+        GameObject instance = GameObject.Instantiate(prefab);
         instance.transform.SetParent(parent);
         goList.Add(instance);
         return instance;
