@@ -142,17 +142,17 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 				// A cell is blocked only by a non-trigger collider on DisallowedLayer covering its
 				// centre. Triggers never block.
 				Collider2D[] collider2Ds = Physics2D.OverlapPointAll(new Vector3(worldPointX, worldPointY), DisallowedLayer);
-				bool flag = true;
+				bool walkable = true;
 				foreach (var item in collider2Ds)
 				{
 					if (!item.isTrigger)
 					{
-						flag = false;
+						walkable = false;
 						break;
 					}
 				}
 
-				if (flag)
+				if (walkable)
 				{
 					// Node arguments follow the order used throughout: grid x, grid y, world y,
 					// ID, world x, z, walkable, parent.
@@ -293,9 +293,9 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 	private Node currentNode;
 
 	private int maxSearchRounds;
-	private List<Node> list = new List<Node>();
-	private List<float> dir = new List<float>();
-	private Vector2 temp = Vector2.zero;
+	private List<Node> candidates = new List<Node>();
+	private List<float> distances = new List<float>();
+	private Vector2 candidatePos = Vector2.zero;
 	private int range = 2;
 
 	private IEnumerator PathHandler(Vector3 startPos, Vector3 endPos, Action<List<Vector3>> listMethod)
@@ -459,8 +459,8 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 		}
 		else
 		{
-			list.Clear();
-			dir.Clear();
+			candidates.Clear();
+			distances.Clear();
 
 			// A blocked cell falls back to the walkable cell nearest pos within a 5x5 square
 			// (range 2), or null if there is none.
@@ -471,26 +471,26 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 					if (j > -1 && j < Map.GetLength(1) && i > -1 && i < Map.GetLength(0) && Map[i, j].walkable)
 					{
 						Node checkCandidate = new Node(i, j, Map[i, j].yCoord, Map[i, j].ID, Map[i, j].xCoord, Map[i, j].zCoord, Map[i, j].walkable, null);
-						list.Add(checkCandidate);
-						temp.x = checkCandidate.xCoord;
-						temp.y = checkCandidate.yCoord;
-						dir.Add(Vector2.Distance(pos, temp));
+						candidates.Add(checkCandidate);
+						candidatePos.x = checkCandidate.xCoord;
+						candidatePos.y = checkCandidate.yCoord;
+						distances.Add(Vector2.Distance(pos, candidatePos));
 					}
 				}
 			}
-			if (list.Count > 0)
+			if (candidates.Count > 0)
 			{
-				float bestDir = dir[0];
+				float bestDistance = distances[0];
 				int bestId = 0;
-				for (int i = 0; i < dir.Count; i++)
+				for (int i = 0; i < distances.Count; i++)
 				{
-					if (dir[i] < bestDir)
+					if (distances[i] < bestDistance)
 					{
-						bestDir = dir[i];
+						bestDistance = distances[i];
 						bestId = i;
 					}
 				}
-				return list[bestId];
+				return candidates[bestId];
 			}
 			else
 			{
@@ -508,14 +508,14 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 		zp = Mathf.Clamp(zp, 0, Map.GetLength(1) - 1);
 		Node initNode = Map[xp, zp];
 		List<Node> candidateList = new List<Node>();
-		int rangeTemp = 1;
+		int ringRadius = 1;
 
 		// Rings grow one cell per round, for up to 10/Tilesize rounds, about 10 world units. For
 		// example, Tilesize 0.5 allows 20 rings.
 		while (candidateList.Count < 1 && maxSearchRounds < 10f / Tilesize)
 		{
-			candidateList = EndNodeNeighbourCheck(xp, zp, rangeTemp);
-			rangeTemp++;
+			candidateList = EndNodeNeighbourCheck(xp, zp, ringRadius);
+			ringRadius++;
 			maxSearchRounds++;
 		}
 
@@ -694,14 +694,14 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 		// 0. For example, aggression 1 with dx 3 and dy 4 gives 7·20 = 140. Higher values weigh
 		// distance more, expanding fewer nodes at the cost of route length.
 		int tempHeuristicAggression = HeuristicAggression < 0 ? 0 : HeuristicAggression;
-		return ((int)(Mathf.Abs(x - endNode.x) * (10 + (10 * tempHeuristicAggression)))) + ((int)(Mathf.Abs(y - endNode.y) * (10 + (10 * tempHeuristicAggression))));
+		return (Mathf.Abs(x - endNode.x) * (10 + (10 * tempHeuristicAggression))) + (Mathf.Abs(y - endNode.y) * (10 + (10 * tempHeuristicAggression)));
 	}
 
 	//find the heuristic value between two nodes
 	private int GetHeuristics(Node a, Node b)
 	{
 		int tempHeuristicAggression = HeuristicAggression < 0 ? 0 : HeuristicAggression;
-		return ((int)(Mathf.Abs(a.x - b.x) * (10 + (10 * tempHeuristicAggression)))) + ((int)(Mathf.Abs(a.y - b.y) * (10 + (10 * tempHeuristicAggression))));
+		return (Mathf.Abs(a.x - b.x) * (10 + (10 * tempHeuristicAggression))) + (Mathf.Abs(a.y - b.y) * (10 + (10 * tempHeuristicAggression)));
 	}
 
 	//distance between two nodes
@@ -828,25 +828,25 @@ public class FindPathMgr : VelroVia.MonoSingleton<FindPathMgr>
 			bool swap = true;
 			while (swap)
 			{
-				int pik1 = (lowest * 2) + 1;
-				int pik2 = (lowest * 2) + 2;
+				int leftChild = (lowest * 2) + 1;
+				int rightChild = (lowest * 2) + 2;
 
 				int swapCandidate = -1;
 
-				if (pik1 < sortedOpenList.Count)
+				if (leftChild < sortedOpenList.Count)
 				{
-					swapCandidate = pik1;
+					swapCandidate = leftChild;
 				}
 				else
 				{
 					break;
 				}
 
-				if (pik2 < sortedOpenList.Count)
+				if (rightChild < sortedOpenList.Count)
 				{
-					if (sortedOpenList[pik2].F < sortedOpenList[pik1].F)
+					if (sortedOpenList[rightChild].F < sortedOpenList[leftChild].F)
 					{
-						swapCandidate = pik2;
+						swapCandidate = rightChild;
 					}
 				}
 
