@@ -34,7 +34,7 @@ public static class TalentMgr
     /// Keyed by talent type, so Init throws on a duplicate type in the list, and calling Init twice
     /// throws for every type already present.
     /// </summary>
-    private static Dictionary<TalentType, TalentInfo> infos2 = new Dictionary<TalentType, TalentInfo>();
+    private static Dictionary<TalentType, TalentInfo> infosByType = new Dictionary<TalentType, TalentInfo>();
 
     #endregion
 
@@ -49,7 +49,7 @@ public static class TalentMgr
         Talents = new Dictionary<TalentType, int>();
         foreach (TalentInfo item in list)
         {
-            infos2.Add(item.Type, item);
+            infosByType.Add(item.Type, item);
         }
         Types = new List<TalentType>();
         foreach (var item in list)
@@ -104,7 +104,7 @@ public static class TalentMgr
             for (int i = 0; i < talents.Length; i++)
             {
                 // Int Random.Range excludes its upper bound, so MaxLv + 1 rolls 1 to MaxLv.
-                talents[i] = new TalentData(types[i], Random.Range(1, infos2[types[i]].MaxLv + 1));
+                talents[i] = new TalentData(types[i], Random.Range(1, infosByType[types[i]].MaxLv + 1));
             }
         }
         return talents;
@@ -139,19 +139,19 @@ public static class TalentMgr
         // res is the same array as talents, and unknown entries are changed in place, so the
         // caller's array is modified too.
         res = talents;
-        int index = 0;
+        int replaced = 0;
         foreach (TalentData item in talents)
         {
             if (!Types.Contains(item.Talents))
             {
-                index++;
+                replaced++;
                 item.Talents = GetRandomTalent();
                 // The old level is clamped into the new type's range, e.g. level 7 becomes 5 if
                 // the rolled type has MaxLv 5.
                 item.Levels = Mathf.Clamp(item.Levels, 1, GetTalentInfo(item.Talents).MaxLv);
             }
         }
-        return index == 0;
+        return replaced == 0;
     }
     /// <summary>
     /// 根据配置随机获取天赋
@@ -163,8 +163,7 @@ public static class TalentMgr
         // Count is the zero-based star position plus one, plus one more for humanoids. A star at
         // position 2 gives 3, or 4 for a humanoid. A star missing from the list gives 0 (or 1 for
         // humanoid), and 0 makes GetRandomTalents return null.
-        int result = arrangeStar.IndexOf(role.FromStar) + 1 + (role.CatchType == RoleInfo.RoleCatchType.Humanoid ? 1 : 0);
-        return GetRandomTalents(result, false);
+        return GetRandomTalents(arrangeStar.IndexOf(role.FromStar) + 1 + (role.CatchType == RoleInfo.RoleCatchType.Humanoid ? 1 : 0), false);
     }
     /// <summary>
     /// 是否有该天赋
@@ -260,7 +259,7 @@ public static class TalentMgr
     public static string GetTalentName(TalentData data)
     {
         // Indexer throws KeyNotFoundException for a type not loaded by Init.
-        return infos2[data.Talents].Name_T;
+        return infosByType[data.Talents].Name_T;
     }
     public static string GetTalentName(TalentData[] data)
     {
@@ -282,7 +281,7 @@ public static class TalentMgr
         // Logs and returns null for an unknown type; the TalentInfos getters call straight through
         // on that result.
         TalentInfo result = null;
-        if (infos2.TryGetValue(type, out result))
+        if (infosByType.TryGetValue(type, out result))
         {
             return result;
         }
@@ -344,7 +343,7 @@ public class TalentInfos
     public float GetExplodeRange(int lv)
     {
         // Config values are percentages, e.g. 30 becomes 0.3f.
-        return ((float)TalentMgr.GetTalentInfo(TalentType.ExplodeRange).GetAblityFromLv(lv)) * 0.01F;
+        return TalentMgr.GetTalentInfo(TalentType.ExplodeRange).GetAblityFromLv(lv) * 0.01F;
     }
     /// <summary>
     /// 获取吸血加成(30 - 30)
@@ -370,7 +369,7 @@ public class TalentInfos
     public float GetSmaller()
     {
         // Always reads the level 1 value, whatever the talent level.
-        return ((float)TalentMgr.GetTalentInfo(TalentType.Smaller).GetAblityFromLv(1)) * 0.01F;
+        return TalentMgr.GetTalentInfo(TalentType.Smaller).GetAblityFromLv(1) * 0.01F;
     }
     /// <summary>
     /// 获取吸取金币的距离
@@ -386,7 +385,7 @@ public class TalentInfos
     /// <returns></returns>
     public float GetAdditionalMoneyRate(int lv)
     {
-        return ((float)TalentMgr.GetTalentInfo(TalentType.AdditionalMoney).GetAblityFromLv(lv)) * 0.01F;
+        return TalentMgr.GetTalentInfo(TalentType.AdditionalMoney).GetAblityFromLv(lv) * 0.01F;
     }
     /// <summary>
     /// 获取回血百分比
@@ -394,7 +393,7 @@ public class TalentInfos
     /// <returns></returns>
     public float GetRecoverRate(int lv)
     {
-        return ((float)TalentMgr.GetTalentInfo(TalentType.Recover).GetAblityFromLv(lv)) * 0.01F;
+        return TalentMgr.GetTalentInfo(TalentType.Recover).GetAblityFromLv(lv) * 0.01F;
     }
     /// <summary>
     /// 获取增加暴击几率(50 - 0.5F, 90 - 0.9F)
@@ -402,7 +401,7 @@ public class TalentInfos
     /// <returns></returns>
     public float GetIncreaseCritRate(int lv)
     {
-        return ((float)TalentMgr.GetTalentInfo(TalentType.IncreaseCrit).GetAblityFromLv(lv)) * 0.01F;
+        return TalentMgr.GetTalentInfo(TalentType.IncreaseCrit).GetAblityFromLv(lv) * 0.01F;
     }
     /// <summary>
     /// 获取护盾时间
