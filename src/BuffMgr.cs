@@ -43,7 +43,7 @@ public static class BuffMgr
     /// <summary>
     /// Returns false for transforms not registered, not an error.
     /// </summary>
-    public static bool CheckBbfforHaveBuff(Transform trans, BuffType type)
+    public static bool CheckBufforHaveBuff(Transform trans, BuffType type)
     {
         if (bufforMapTransform.ContainsKey(trans))
         {

@@ -48,13 +48,13 @@ public abstract class Buffor : MonoBehaviour, ITalent
     /// True while Update enumerates Buffs; removal waits until end of frame, since changing the
     /// dictionary would invalidate the enumerator.
     /// </summary>
-    bool HashSetMoveNexting;
+    bool isEnumeratingBuffs;
     protected abstract void BuffEnter(BaseBuff buff);
     protected virtual void Update()
     {
         if (Buffs.Count > 0)
         {
-            HashSetMoveNexting = true;
+            isEnumeratingBuffs = true;
             var enumerate = Buffs.GetEnumerator();
             while (enumerate.MoveNext())
             {
@@ -70,7 +70,7 @@ public abstract class Buffor : MonoBehaviour, ITalent
                 BuffUpdate(enumerate.Current.Value);
             }
             enumerate.Dispose();
-            HashSetMoveNexting = false;
+            isEnumeratingBuffs = false;
         }
 
         if (UpdateTalent != null)
@@ -90,13 +90,13 @@ public abstract class Buffor : MonoBehaviour, ITalent
     {
         if (Buffs.ContainsKey(buffType))
         {
-            StartCoroutine(_UnRegistEvent(buffType));
+            StartCoroutine(DeferredRemoveBuff(buffType));
         }
     }
-    System.Collections.IEnumerator _UnRegistEvent(BuffType buffType)
+    System.Collections.IEnumerator DeferredRemoveBuff(BuffType buffType)
     {
-        if (HashSetMoveNexting)
-            yield return wfs;
+        if (isEnumeratingBuffs)
+            yield return waitForEndOfFrame;
         // A second RemoveBuff for the same type in one frame starts another coroutine, which finds
         // the entry already removed by the first.
         if (!Buffs.ContainsKey(buffType)) yield break;
@@ -104,7 +104,7 @@ public abstract class Buffor : MonoBehaviour, ITalent
         Buffs.Remove(buffType);
         yield break;
     }
-    private WaitForEndOfFrame wfs = new WaitForEndOfFrame();
+    private WaitForEndOfFrame waitForEndOfFrame = new WaitForEndOfFrame();
 
     protected abstract void BuffExit(BaseBuff buff);
     public TalentData[] Datas { get; set; }

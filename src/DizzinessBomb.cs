@@ -28,7 +28,7 @@ public class DizzinessBomb : BaseBomb
         // still counts.
         if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
-            if (BombManName != collision.name && !BuffMgr.CheckBbfforHaveBuff(collision.transform.parent,BuffType.Invincible))
+            if (BombManName != collision.name && !BuffMgr.CheckBufforHaveBuff(collision.transform.parent,BuffType.Invincible))
             {
                 this.TriggerWelp = collision.transform;
 

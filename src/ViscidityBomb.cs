@@ -45,7 +45,7 @@ public class ViscidityBomb : BaseBomb
         {
             if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
             {
-                if (BombManName != collision.name && !BuffMgr.CheckBbfforHaveBuff(collision.transform.parent, BuffType.Invincible))
+                if (BombManName != collision.name && !BuffMgr.CheckBufforHaveBuff(collision.transform.parent, BuffType.Invincible))
                 {
                     TriggerWelp = collision.transform;
                     transform.SetParent(collision.transform);
