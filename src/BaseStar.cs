@@ -81,23 +81,23 @@ public abstract class BaseStar : MonoBehaviour, IEventListner
         if (null != CurrentMap)
             CurrentMap.OnSuspend();
 
-        BaseMap temp = Maps.TryGet(id);
-        if (null == temp)
+        BaseMap map = Maps.TryGet(id);
+        if (null == map)
         {
-            temp = LoadMap(id);
+            map = LoadMap(id);
 
             // Keyed by the ID just assigned in LoadMap; if LoadMap returns null this line throws.
-            Maps.Add(temp.MapID, temp);
+            Maps.Add(map.MapID, map);
 
             // A map loaded for the first time gets OnSwichEnter, while a cached map gets OnResume
             // instead.
-            temp.OnSwichEnter();
+            map.OnSwichEnter();
         }
         else
         {
-            temp.OnResume();
+            map.OnResume();
         }
-        CurrentMap = temp;
+        CurrentMap = map;
     }
 
     public void SwichMapAt()

@@ -150,9 +150,9 @@ public class Boss1 : BaseBoss,IExplodeEventCallback,IByExplosion
 
     private void SetBomb( Vector3 target )
     {
-        var tempGameObject = MonoSingleton<PoolManager>.Instance.GetInstance( BombType.ViscidityBomb.ToString() );
-        tempGameObject.transform.position = transform.position + EyePoint;
-        var bomb = tempGameObject.GetComponent<BaseBomb>();
+        var bombObject = MonoSingleton<PoolManager>.Instance.GetInstance( BombType.ViscidityBomb.ToString() );
+        bombObject.transform.position = transform.position + EyePoint;
+        var bomb = bombObject.GetComponent<BaseBomb>();
         // The direction is taken from the boss position, not from the eye-offset spawn point.
         bomb.ThrowBomb( (target - transform.position).normalized,_anim.Value.name,this,Role.Attack );
     }
@@ -234,15 +234,15 @@ public class Boss1 : BaseBoss,IExplodeEventCallback,IByExplosion
         }
         _IsDisposePre = true;
         behaviorTree.DisableBehavior();
-        int maxNum = 0;
+        int tries = 0;
         // Each injured minion should leave the list through EnemyOnOnDead. If one does not, the
         // list head never changes, so the loop stops after 100 tries and the list is cleared
         // anyway.
         while( _ZhaoHuan.Value.Count > 0 )
         {
             _ZhaoHuan.Value[0].SendMessage( "Injured", 999 );
-            maxNum++;
-            if( maxNum > 100 )
+            tries++;
+            if( tries > 100 )
             {
                 VelroVia.LogDebug.LogError( "while循环次数超限" );
                 break;

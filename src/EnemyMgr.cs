@@ -77,8 +77,8 @@ public class EnemyMgr : Singleton<EnemyMgr>, IEventListner
         for (int i = 0; i < count; i++)
         {
             tr = tfs[UnityEngine.Random.Range(0, tfs.Count)];
-            var temp1 = tr;
-            MonoSingleton<TimerMgr>.Instance.AddTimer(2000, 1, () => GenerateEnemy(new GenerateEnemyInfo { addOnDead = true, targetPoint = temp1 }), false, true);
+            var spawnPoint = tr;
+            MonoSingleton<TimerMgr>.Instance.AddTimer(2000, 1, () => GenerateEnemy(new GenerateEnemyInfo { addOnDead = true, targetPoint = spawnPoint }), false, true);
             Current++;
             tfs.Remove(tr);
         }

@@ -19,7 +19,7 @@ public class FindPathMove : Action {
 	private float _scaleX = 1;
 	private Vector3 _scale = Vector3.one;
 
-	private float _tempDistance;
+	private float _waypointDistance;
 	private float moveTimerDelta;
 
 	public override void OnStart()
@@ -73,14 +73,14 @@ public class FindPathMove : Action {
 		// Step length is speed times the frame's deltaTime, e.g. 5 × 0.02 = 0.1 units.
 		_checkDis = Time.deltaTime * MoveSpeed.Value;
 
-		_tempDistance = Vector3.Distance(transform.position, Path[0]);
+		_waypointDistance = Vector3.Distance(transform.position, Path[0]);
 
         // Drops waypoints within one step plus 0.1; the last one only once within ArriveDistance.
-        while (_tempDistance < (_checkDis+0.1f)) {
+        while (_waypointDistance < (_checkDis+0.1f)) {
 			{
                 //当前距离小于ArriveDistance  则目标为终点  反之为路径
                 if (Path.Count == 1) {
-					if (_tempDistance < ArriveDistance) {
+					if (_waypointDistance < ArriveDistance) {
 						
 						moveTimerDelta = 0f;
 						Path.RemoveAt(0);
@@ -100,7 +100,7 @@ public class FindPathMove : Action {
 				return;
 			}
 
-			_tempDistance = Vector3.Distance(transform.position, Path[0]);
+			_waypointDistance = Vector3.Distance(transform.position, Path[0]);
 		}
 
         //移动计数器到达时间

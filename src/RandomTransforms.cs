@@ -22,15 +22,15 @@ public class RandomTransforms : Action
         {
             return TaskStatus.Failure;
         }
-        int temp = 0;
+        int tries = 0;
         Transform tr = Result.Value;
         // Repicks until the result differs from the previous Result, unless it may stay the same.
-        while (tr==Result.Value && (temp == 0 || !ResIncludeOri))
+        while (tr==Result.Value && (tries == 0 || !ResIncludeOri))
         {
             Result.Value = Transforms.Value[UnityEngine.Random.Range(0, Transforms.Value.Count)];
-            temp++;
+            tries++;
             // Stops lists that hold only the current Result from looping forever.
-            if (temp >= 10000)
+            if (tries >= 10000)
             {
                 Debug.Log("循环次数超限10000次");
                 return TaskStatus.Failure;

@@ -60,7 +60,7 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
     private FSMSystem fsm;
     private bool _isInit;
     private bool _invincible;
-    private float _tempDistance;
+    private float _waypointDistance;
     private int _reduceDamage;
     private int _leeching;
     private bool _smaller;
@@ -287,16 +287,16 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
             else
             {
                 //begGold
-                MoneyItem info = MonoSingleton<PoolManager>.Instance.GetInstance<MoneyItem>("MoneyItem");
-                info.AwardMoney = UnityEngine.Random.Range(EnemyRole.Level, EnemyRole.Level * 10);
-                info.transform.position = transform.position; 
+                MoneyItem money = MonoSingleton<PoolManager>.Instance.GetInstance<MoneyItem>("MoneyItem");
+                money.AwardMoney = UnityEngine.Random.Range(EnemyRole.Level, EnemyRole.Level * 10);
+                money.transform.position = transform.position; 
             }
 
             if (StarMgr.Instance.Difficulty == DifficultyType.Crazy)
             {
-                MoneyItem info = MonoSingleton<PoolManager>.Instance.GetInstance<MoneyItem>("MoneyItem");
-                info.AwardMoney = UnityEngine.Random.Range(EnemyRole.Level, EnemyRole.Level * 10);
-                info.transform.position = transform.position;
+                MoneyItem money = MonoSingleton<PoolManager>.Instance.GetInstance<MoneyItem>("MoneyItem");
+                money.AwardMoney = UnityEngine.Random.Range(EnemyRole.Level, EnemyRole.Level * 10);
+                money.transform.position = transform.position;
             }
 
             // The enemy is destroyed here, so OnDestroy runs its state machine cleanup a second
@@ -366,17 +366,17 @@ public class SimpleMove : Buffor, IExplodeEventCallback, IByExplosion, IPitStary
         {
             _checkDis = Time.fixedDeltaTime * _moveSpeed;
         }
-        _tempDistance = Vector3.Distance(transform.position, Path[0]); 
+        _waypointDistance = Vector3.Distance(transform.position, Path[0]); 
 
         // Waypoints already within reach are skipped in a loop, so several can be used up in one
         // step.
-        while (_tempDistance < _checkDis + 0.2f)
+        while (_waypointDistance < _checkDis + 0.2f)
         {
             moveTimerDelta = 0; 
             Path.RemoveAt(0);
             if (Path.Count == 0)
                 return;
-            _tempDistance = Vector3.Distance(transform.position, Path[0]);
+            _waypointDistance = Vector3.Distance(transform.position, Path[0]);
         }
         // If no waypoint is reached within 0.7s the path is dropped, so a blocked enemy stops
         // instead of pushing on.

@@ -131,11 +131,11 @@ public class TaskMgr : Singleton<TaskMgr>, IEventListner
         int lenght = this.Current / awardSize;
         if (lenght != 0)
         {
-            StarInfo tempMap = InfoMgr.Instance.GetStarInfo(StarMgr.CurrentStarType);
+            StarInfo starInfo = InfoMgr.Instance.GetStarInfo(StarMgr.CurrentStarType);
             for (int i = 0; i < lenght; i++)
             {
                 // Throws if the star's WildWhelpID list is empty and at least one reward is due.
-                int roleId = tempMap.WildWhelpID[Random.Range(0, tempMap.WildWhelpID.Count)];
+                int roleId = starInfo.WildWhelpID[Random.Range(0, starInfo.WildWhelpID.Count)];
                 SaveRoleToDbInfo role = new SaveRoleToDbInfo()
                 {
                     Nickname = InfoMgr.Instance.GetRoleInfo(roleId).Name,
@@ -154,12 +154,12 @@ public class TaskMgr : Singleton<TaskMgr>, IEventListner
         {
             if (InfoMgr.Instance.GetBossWelpInfo(StarMgr.CurrentStarType) != null)
             {
-                RoleInfo rolet = InfoMgr.Instance.GetBossWelpInfo(StarMgr.CurrentStarType);
+                RoleInfo bossWelp = InfoMgr.Instance.GetBossWelpInfo(StarMgr.CurrentStarType);
                 SaveRoleToDbInfo role = new SaveRoleToDbInfo()
                 {
-                    Nickname = rolet.Name,
-                    RoleId = rolet.ID,
-                    TalentDatas = Tools.SerializeTalent(TalentMgr.GetRandomTalents(rolet)),
+                    Nickname = bossWelp.Name,
+                    RoleId = bossWelp.ID,
+                    TalentDatas = Tools.SerializeTalent(TalentMgr.GetRandomTalents(bossWelp)),
                     BombId = (int)BombMgr.GetRandomType()
                 };
                 if (InfoMgr.Instance.AddSaveRole(role, out item))
@@ -173,9 +173,9 @@ public class TaskMgr : Singleton<TaskMgr>, IEventListner
 
         List<int> ids = new List<int>();
 
-        foreach (SaveRoleInfo item2 in gotCats)
+        foreach (SaveRoleInfo gotCat in gotCats)
         {
-            ids.Add(item2.OnlyId);
+            ids.Add(gotCat.OnlyId);
         }
         return ids.ToArray();
     }
