@@ -4,8 +4,8 @@ using VelroVia;
 using UnityEngine;
 
 public class SceneUp : VelroVia.MonoSingleton<SceneUp> {
-    public static int A;
-    public static int H;
+    public static int TimerRepeatsAdded;
+    public static int TimerHandlesCalled;
     public static System.DateTime StartTime = System.DateTime.Now;
 
     private void Awake() {

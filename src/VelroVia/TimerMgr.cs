@@ -60,7 +60,7 @@ namespace VelroVia
                     {
                         // 执行一次?
                         m_allTimers[i].Handle();
-                        SceneUp.H++;
+                        SceneUp.TimerHandlesCalled++;
                     }
                 }
             }
@@ -86,7 +86,7 @@ namespace VelroVia
 
             m_allTimers.Add(_data);
 
-            SceneUp.A += repeatTimes;
+            SceneUp.TimerRepeatsAdded += repeatTimes;
             return _data;
         }
     }
