@@ -3,7 +3,6 @@ using Spine.Unity;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using AnimationPlayer = Spine.AnimationState;
 
 [TaskCategory("Daltetec/Skeleton动画")]
 public class PlayIdle : Action

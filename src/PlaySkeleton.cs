@@ -2,7 +2,6 @@ using Spine;
 using Spine.Unity;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using AnimationPlayer = Spine.AnimationState;
 
 [TaskCategory("Daltetec/Skeleton动画")]
 public class PlaySkeleton : Action
