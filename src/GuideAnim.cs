@@ -14,9 +14,9 @@ public class GuideAnim : MonoBehaviour
     float yVelocity;
     public void Show(Canvas canvas, RectTransform rectTransform)
     {
-        Vector3[] p = new Vector3[4];
-        rectTransform.GetWorldCorners(p);
-        Show(canvas, p);
+        Vector3[] corners = new Vector3[4];
+        rectTransform.GetWorldCorners(corners);
+        Show(canvas, corners);
     }
     public void Show(Canvas canvas, Vector3[] corners)
     {
@@ -24,28 +24,28 @@ public class GuideAnim : MonoBehaviour
         diameter = Vector2.Distance(WordToCanvasPos(canvas, corners[0]), WordToCanvasPos(canvas, corners[2])) / 2;
         float x = corners[0].x + (corners[3].x - corners[0].x) / 2;
         float y = corners[0].y + (corners[1].y - corners[0].y) / 2;
-        Vector3 p = new Vector3(x, y, 0);
+        Vector3 centerPos = new Vector3(x, y, 0);
         Vector2 pos = Vector2.zero;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, p, canvas.GetComponent<Camera>(), out pos);
-        p = new Vector4(pos.x, pos.y, 0, 0);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, centerPos, canvas.GetComponent<Camera>(), out pos);
+        centerPos = new Vector4(pos.x, pos.y, 0, 0);
 
         material = GetComponent<Image>().material;
-        material.SetVector("_Center", p);
+        material.SetVector("_Center", centerPos);
         material.SetColor("_Color", new Color(0, 0, 0, 0.7f));
         (canvas.transform as RectTransform).GetWorldCorners(corners);
         for (int i = 0; i < corners.Length; i++)
         {
-            current = Mathf.Max(Vector3.Distance(WordToCanvasPos(canvas, corners[i]), p), current);
+            current = Mathf.Max(Vector3.Distance(WordToCanvasPos(canvas, corners[i]), centerPos), current);
         }
         material.SetFloat("_Silder", current);
     }
     void Update()
     {
         // Unscaled time keeps the animation running while the game is paused.
-        var v = Mathf.SmoothDamp(current, diameter, ref yVelocity, 0.2f, float.MaxValue, Time.unscaledDeltaTime);
-        if (!Mathf.Approximately(v, current))
+        var smoothed = Mathf.SmoothDamp(current, diameter, ref yVelocity, 0.2f, float.MaxValue, Time.unscaledDeltaTime);
+        if (!Mathf.Approximately(smoothed, current))
         {
-            current = v;
+            current = smoothed;
             material.SetFloat("_Silder", current);
         }
     }

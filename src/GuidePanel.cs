@@ -40,7 +40,7 @@ public class GuidePanel : BaseView
     /// Maps each part to its first item; later items with the same part are reached only by
     /// MoveNext stepping through the array.
     /// </summary>
-    private Dictionary<GuidePass, int> PartFromId = new Dictionary<GuidePass, int>();
+    private Dictionary<GuidePass, int> IdFromPart = new Dictionary<GuidePass, int>();
 
     private GuideItem CurrentPage;
     private GuideItem EmptyPage;
@@ -66,7 +66,7 @@ public class GuidePanel : BaseView
 
         _canvas = GameObject.Find(layer.ToString()).GetComponent<Canvas>();
 
-        PartFromId.Clear();
+        IdFromPart.Clear();
         Transform parent = transform.FindChild("GuideItems");
         Items = new GuideItem[parent.childCount];
         for (int i = 0; i < Items.Length; i++)
@@ -75,9 +75,9 @@ public class GuidePanel : BaseView
 
             // Only the first child carrying a given part is recorded, so a part starts at its
             // lowest sibling index.
-            if (!PartFromId.ContainsKey(Items[i].Parts))
+            if (!IdFromPart.ContainsKey(Items[i].Parts))
             {
-                PartFromId.Add(Items[i].Parts, i);
+                IdFromPart.Add(Items[i].Parts, i);
             }
         }
 
@@ -93,10 +93,10 @@ public class GuidePanel : BaseView
     {
         // While a close is pending, new parts are ignored so the running EnterPass can finish the
         // exit and hide the backdrop.
-        if (!_waitForClose && PartFromId.ContainsKey(pass))
+        if (!_waitForClose && IdFromPart.ContainsKey(pass))
         {
             Bg.gameObject.SetActive(true);
-            _page = PartFromId[pass];
+            _page = IdFromPart[pass];
             StartCoroutine(EnterPass(Items[_page]));
         }
     }
@@ -209,21 +209,21 @@ public class GuidePanel : BaseView
     private IEnumerator ShowString(Text text, string tar)
     {
         StringBuilder sb = new StringBuilder();
-        float s = 1f / Speed;
+        float charDelay = 1f / Speed;
 
-        char a1 = '<';
-        char a2 = '>';
-        bool wait4A = false;
+        char tagStart = '<';
+        char tagEnd = '>';
+        bool inTag = false;
 
         while (sb.Length < tar.Length)
         {
-            if (wait4A)
+            if (inTag)
             {
                 // The closing '>' is not appended here; it falls through to the else branch below,
                 // which appends it and redraws.
-                if (tar[sb.Length] == a2)
+                if (tar[sb.Length] == tagEnd)
                 {
-                    wait4A = false;
+                    inTag = false;
                 }
                 else
                 {
@@ -232,16 +232,16 @@ public class GuidePanel : BaseView
                 }
             }
 
-            if (tar[sb.Length] == a1)
+            if (tar[sb.Length] == tagStart)
             {
-                wait4A = true;
+                inTag = true;
                 sb.Append(tar[sb.Length]);
             }
             else
             {
                 sb.Append(tar[sb.Length]);
                 text.text = sb.ToString();
-                yield return new WaitForSecondsRealtime(s);
+                yield return new WaitForSecondsRealtime(charDelay);
             }
         }
     }
