@@ -219,8 +219,8 @@ public class CompoundPanel2 : BaseView,IFindComponent
     private void CheckCompoundBtn()
     {
         int comCount = 0;
-        foreach (int a in CompoundRole.InShowID)
-            if (a != -1)
+        foreach (int id in CompoundRole.InShowID)
+            if (id != -1)
                 comCount++;
         switch (comCount)
         {
@@ -406,9 +406,9 @@ public class CompoundPanel2 : BaseView,IFindComponent
         _switchRoleBtn[0].interactable = _curRolePage != 1;
         _switchRoleBtn[1].interactable = _curRolePage != _maxRolePage;
 
-        int tempPage = (_curRolePage - 1) * 9;
+        int firstIndex = (_curRolePage - 1) * 9;
         // The last page holds only the remainder, e.g. page 3 of 19 roles covers indices 18..18.
-        var roles = rolesOnlyId.GetRange(tempPage, tempPage + 9 <= rolesOnlyId.Count ? 9 : rolesOnlyId.Count - tempPage).ToArray();
+        var roles = rolesOnlyId.GetRange(firstIndex, firstIndex + 9 <= rolesOnlyId.Count ? 9 : rolesOnlyId.Count - firstIndex).ToArray();
         for (int i = 0; i < compoundRoles.Length; i++)
         {
             if (i < roles.Length)

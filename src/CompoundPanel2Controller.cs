@@ -14,14 +14,14 @@ public class CompoundPanel2Controller : BaseViewController
     public void ShowAllRole()
     {
         // A copy of the saved roles is sorted, so the order depends on SaveRoleInfo's comparison.
-        List<SaveRoleInfo> out1 = new List<SaveRoleInfo>(InfoMgr.Instance.GetAllSaveRoles());
-        out1.Sort();
+        List<SaveRoleInfo> saveRoles = new List<SaveRoleInfo>(InfoMgr.Instance.GetAllSaveRoles());
+        saveRoles.Sort();
 
         List<int> rolesOnlyId = new List<int>();
 
-        foreach (var a in out1)
+        foreach (var role in saveRoles)
         {
-            rolesOnlyId.Add(a.OnlyId);
+            rolesOnlyId.Add(role.OnlyId);
         }
 
         MyView.UpdateGroupV(rolesOnlyId);

@@ -238,15 +238,15 @@ public class CompoundRole : BaseDragRole
 
         // The Collider result (TargetPoints.Length) is outside this range, so dropping there adds
         // nothing.
-        int id = StayInTargetUI(Input.mousePosition);
-        if (id >= 0 && id < TargetPoints.Length)//在目标展示图片上吧 且有空位置
+        int slot = StayInTargetUI(Input.mousePosition);
+        if (slot >= 0 && slot < TargetPoints.Length)//在目标展示图片上吧 且有空位置
         {
-            Enter(id);
+            Enter(slot);
         }
         BaseDragRole.Dragging = false;
     }
 
-    void Enter(int res)
+    void Enter(int slot)
     {
         IsInShow = true;//加入展示状态
         CanDrag = false;//不可以再拖动
@@ -254,10 +254,10 @@ public class CompoundRole : BaseDragRole
         // Ends any drag here too, since the tap path returns before the reset below.
         BaseDragRole.Dragging = false;
 
-        TarShowImgs[res].sprite = RoleImg.sprite;
-        TarShowImgs[res].color = Color.white;
-        TarShowImgs[res].rectTransform.sizeDelta = RoleImg.rectTransform.sizeDelta;
-        CompoundPanel2.Instance.AddTarShow(res, this);
+        TarShowImgs[slot].sprite = RoleImg.sprite;
+        TarShowImgs[slot].color = Color.white;
+        TarShowImgs[slot].rectTransform.sizeDelta = RoleImg.rectTransform.sizeDelta;
+        CompoundPanel2.Instance.AddTarShow(slot, this);
 
         RoleImg.color = _disPlayColor;
     }
