@@ -18,7 +18,7 @@ public class ButtonClickAnim : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     ButtonIdleAnimType idleAnim;
     ButtonClickAnimType clickAnim;
 
-    DateTime dt = DateTime.Now;
+    DateTime pressTime = DateTime.Now;
 
     public enum ButtonIdleAnimType
     {
@@ -72,7 +72,7 @@ public class ButtonClickAnim : MonoBehaviour, IPointerDownHandler, IPointerUpHan
         if (tweener_idle != null)
         {
             tweener_idle.Pause();
-            dt = DateTime.Now;
+            pressTime = DateTime.Now;
         }
 
         if (tweener_click == null)
@@ -100,10 +100,10 @@ public class ButtonClickAnim : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     {
         if (tweener_idle != null)
         {
-            var s = DateTime.Now - dt;
+            var held = DateTime.Now - pressTime;
             // Moves the idle loop on by the time held, e.g. a 0.3 s hold resumes 0.3 s further in,
             // as if it never paused.
-            tweener_idle.fullPosition += (float)s.TotalSeconds;
+            tweener_idle.fullPosition += (float)held.TotalSeconds;
             tweener_idle.Play();
         }
         tweener_click.PlayBackwards();

@@ -35,7 +35,7 @@ public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
     private float W = 14.4f;
     private Vector3[] _mode = new Vector3[] { new Vector3(-1, 1, 10), new Vector3(1, 1, 10), new Vector3(1, -1, 10), new Vector3(-1, -1, 10) };
     private Vector3[] _currentPos = new Vector3[4];
-    private Vector3 temp = Vector3.zero;
+    private Vector3 crossPoint = Vector3.zero;
     private float size;
     private Dictionary<Transform, Image> Points = new Dictionary<Transform, Image>();
 
@@ -471,9 +471,9 @@ public class HUDMgr : VelroVia.MonoSingleton<HUDMgr>, VelroVia.IEventListner
     {
         for (int i = 0; i < 4; i++)
         {
-            if (DaltetecMath.LianZX_JD(player.position, enemy.position, _mainCameraTR.position+ _currentPos[i], _mainCameraTR.position + _currentPos[(i + 1) % 4], out temp) == DaltetecMath.CrossPointType.Exist)
+            if (DaltetecMath.LianZX_JD(player.position, enemy.position, _mainCameraTR.position+ _currentPos[i], _mainCameraTR.position + _currentPos[(i + 1) % 4], out crossPoint) == DaltetecMath.CrossPointType.Exist)
             {
-                point.position = temp;
+                point.position = crossPoint;
                 return true;
             }
         }

@@ -54,8 +54,8 @@ public class HorizontalScroll : MyScroll, IScrollEvent
     public virtual void MathGroupWith()
     {
         int count = 0;
-        int chi = content.childCount;
-        for (int i = 0; i < chi; i++)
+        int childCount = content.childCount;
+        for (int i = 0; i < childCount; i++)
         {
             if (content.transform.GetChild(i).gameObject.activeSelf)
             {
@@ -63,7 +63,7 @@ public class HorizontalScroll : MyScroll, IScrollEvent
             }
         }
         float width = 0;
-        if (chi > 0)
+        if (childCount > 0)
         {
             width = content.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta.x;
         }
