@@ -193,7 +193,7 @@ public class AccountPanel : BaseView
         {
             return;
         }
-        MyController.OnClickCollider();
+        MyController.OnClickBack();
     }
 
     public void OnClickReStartBtn()

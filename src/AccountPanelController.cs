@@ -10,7 +10,7 @@ public class AccountPanelController : BaseViewController
     /// <summary>
     /// Back closes with reStart false, and retry closes with reStart true.
     /// </summary>
-    public void OnClickCollider()
+    public void OnClickBack()
     {
         MyView.ClosePanel(false);
     }

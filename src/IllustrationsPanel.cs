@@ -162,10 +162,10 @@ public class IllustrationsPanel : BaseView, IFindComponent, IReferenceViewCompon
 
         for (int i = 0; i < _tags.Length; i++)
         {
-            int temp = i;
+            int tagIndex = i;
             _tagBtns[i] = MonoSingleton<LoadMgr>.Instance.LoadUiGameObject("tagBtn").GetComponent<Button>();
             _tagBtns[i].transform.SetParent(TagGroup.transform, false);
-            _tagBtns[i].onClick.AddListener(() => OnClickTagBtn(temp));
+            _tagBtns[i].onClick.AddListener(() => OnClickTagBtn(tagIndex));
             _tagBtns[i].GetComponentInChildren<Text>().text = TagBtnNames[_tags[i]];
         }
     }
@@ -184,7 +184,7 @@ public class IllustrationsPanel : BaseView, IFindComponent, IReferenceViewCompon
         switch (_tags[CurrentTag])
         {
             case TagBtnType.Role:
-                int t = 0;
+                int order = 0;
                 for (int i = 0; i < MyController.Roles.Length; i++)
                 {
                     // Page p shows items from p*size to (p+1)*size-1; page 1 of roles shows
@@ -196,7 +196,7 @@ public class IllustrationsPanel : BaseView, IFindComponent, IReferenceViewCompon
                         // Visible roles grow from zero to 0.9 scale, each starting 0.1 s after the
                         // previous one.
                         MyController.Roles[i].transform.localScale = Vector3.zero;
-                        MyController.Roles[i].transform.DOScale(new Vector3(0.9f, 0.9f, 1), 0.2f).SetDelay(t++ * 0.1f).SetAutoKill();
+                        MyController.Roles[i].transform.DOScale(new Vector3(0.9f, 0.9f, 1), 0.2f).SetDelay(order++ * 0.1f).SetAutoKill();
                     }
                     else
                     {

@@ -50,15 +50,15 @@ public class IllustrationsPanelController : BaseViewController
         }
 
         Bombs = new IllustrationsInfo1[BombMgr.Types.Length];
-        BombType type1 = BombType.ElasticBomb;
+        BombType bombType = BombType.ElasticBomb;
         for (int i = 0; i < Bombs.Length; i++)
         {
-            type1 = BombMgr.Types[i];
+            bombType = BombMgr.Types[i];
             Bombs[i] = MonoSingleton<LoadMgr>.Instance.LoadUiGameObject<IllustrationsInfo1>("IllustrationsInfo1");
             Bombs[i].transform.SetParent(MyView.ShowInfoGroup.transform, false);
-            BombInfo info = BombMgr.GetBombInfo(type1);
+            BombInfo info = BombMgr.GetBombInfo(bombType);
             // Bomb entries have no level text, so the third argument is empty.
-            Bombs[i].Init(Tools.LoadBombSprite(type1), info.Name_B + "：" + info.Introduce_B, string.Empty);
+            Bombs[i].Init(Tools.LoadBombSprite(bombType), info.Name_B + "：" + info.Introduce_B, string.Empty);
         }
 
         // Tag buttons must exist before OnClickTagBtn, which colours them and pages the first

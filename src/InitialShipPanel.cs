@@ -10,7 +10,7 @@ using Spine.Unity;
 public class InitialShipPanel : BaseView
 {
 	/// <summary>
-	/// Laid out from the shown code: the Update loop pins the Ship transform to the "dian" bone of
+	/// The Update loop pins the Ship transform to the "dian" bone of
 	/// the ship skeleton each frame, so the ship button and role art move with the ship animation.
 	/// </summary>
 	private Button _CompoundBtn;

@@ -8,7 +8,7 @@ public class InitialShipPanelController : BaseViewController
 	/// <summary>
 	/// Placeholders: current energy, max energy, pet nickname, planet name.
 	/// </summary>
-	private string tip1 = "是否消耗一格({0}/{1})飞船能量让{2}飞往{3}";
+	private string goToStarTip = "是否消耗一格({0}/{1})飞船能量让{2}飞往{3}";
 
 	public override eEventType[] ListenEvts
 	{
@@ -81,7 +81,7 @@ public class InitialShipPanelController : BaseViewController
 			return;
 		}
 
-		DialogBoxMgr.ShowBox(string.Format(tip1, EnergySystemMgr.Instance.CurrentPower, EnergySystemMgr.Instance.MaxPower,
+		DialogBoxMgr.ShowBox(string.Format(goToStarTip, EnergySystemMgr.Instance.CurrentPower, EnergySystemMgr.Instance.MaxPower,
 			InfoMgr.Instance.GetSaveRoleFromOnlyId(InfoMgr.Instance.InBattle).Nickname, InfoMgr.Instance.GetStarInfo(InfoMgr.Instance.LastSelectStar).StarName),
 			(click) =>
 		{
