@@ -44,7 +44,7 @@ public class JoystickUI : SimpleJoystick
         }
         // Atan2 measures from +x, and subtracting 90 makes straight up 0. Axis (0,1) gives 0, and
         // (1,0) gives -90.
-        _localEulerAngles.z = Mathf.Atan2(VerticalAxis.Value, HorizintalAxis.Value) * 180.00f / 3.1415927f - 90;
+        _localEulerAngles.z = Mathf.Atan2(VerticalAxis.Value, HorizintalAxis.Value) * 180.00f / Mathf.PI - 90;
         NewStick.localEulerAngles = _localEulerAngles;
     }
 

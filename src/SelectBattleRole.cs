@@ -178,8 +178,7 @@ public class SelectBattleRole : BaseDragRole
             result = SelectStarPanel2Controller.Instance.AddShowBattleRole(true, this);
         else
         {
-            int id = StayInTargetUI(Input.mousePosition);
-            result = SelectStarPanel2Controller.Instance.AddShowBattleRole(!(id == -1), this);
+            result = SelectStarPanel2Controller.Instance.AddShowBattleRole(!(StayInTargetUI(Input.mousePosition) == -1), this);
         }
 
         if (result)
