@@ -190,13 +190,13 @@ public class MianBaoJiEvent : MonoBehaviour
 
     public void ShowFadeBg()
     {
-        float temp = Offset.color.a;
+        float alpha = Offset.color.a;
         int i = 1;
         Offset.color = new Color(1, 1, 1, 0);
         // Fades alpha back in over five timer ticks, from a fifth of the original up to all of it.
         MonoSingleton<TimerMgr>.Instance.AddTimer(100, 5, () =>
         {
-            Offset.color = new Color(1, 1, 1, temp * i++ / 5);
+            Offset.color = new Color(1, 1, 1, alpha * i++ / 5);
         });
     }
 

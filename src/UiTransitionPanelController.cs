@@ -50,14 +50,14 @@ public static class UiTransitionMgr
 	/// <summary>
 	/// Clears the handlers of every caller; the argument is not used.
 	/// </summary>
-	public static void ClearEvent(this UiTransitionPanel controller)
+	public static void ClearEvent(this UiTransitionPanel panel)
 	{
 		TransitionStart = null;
 		TransitionFade = null;
 		TransitionEnd = null;
 	}
 
-	public static void ChangeState(this UiTransitionPanel controller, string state)
+	public static void ChangeState(this UiTransitionPanel panel, string state)
 	{
 		switch (state)
 		{
