@@ -89,8 +89,7 @@ public class CheckUpdateMgr : MonoSingleton<CheckUpdateMgr>
         string _persisDir = ABPathTools.PersistentDir();
 
         // 加载服务器端的文件
-        string tempInfoPath = severUrl + "/" + m_infoFileName;
-        WWW _www = new WWW(tempInfoPath);
+        WWW _www = new WWW(severUrl + "/" + m_infoFileName);
         yield return _www;
         if (!string.IsNullOrEmpty(_www.error))
         {
@@ -208,16 +207,16 @@ public class CheckUpdateMgr : MonoSingleton<CheckUpdateMgr>
         List<string> _severHash = ParseConfigHash(severContent);
         List<string> _localHash = ParseConfigHash(localContent);
 
-        int _temp = 0;
+        int _localIndex = 0;
         // 循环服务端
         for (int i = 0; i < _severNames.Count; i++)
         {
             if (_localNames.Contains(_severNames[i]))
             {
-                _temp = _localNames.IndexOf(_severNames[i]);
-                if (_severHash[i] != _localHash[_temp])
+                _localIndex = _localNames.IndexOf(_severNames[i]);
+                if (_severHash[i] != _localHash[_localIndex])
                 {
-                    deletes.Add(_localNames[_temp]);
+                    deletes.Add(_localNames[_localIndex]);
                     newers.Add(_severNames[i]);
                 }
             }
@@ -268,8 +267,8 @@ public class CheckUpdateMgr : MonoSingleton<CheckUpdateMgr>
         {
             _abNames.Add(_lines[i]);
             // 偏移一个值
-            int _tempLength = int.Parse(_lines[i + 4]);
-            i += _tempLength;
+            int _dependCount = int.Parse(_lines[i + 4]);
+            i += _dependCount;
         }
 
         return _abNames;
@@ -290,8 +289,8 @@ public class CheckUpdateMgr : MonoSingleton<CheckUpdateMgr>
         {
             _abNames.Add(_lines[i]);
             // 偏移一个值
-            int _tempLength = int.Parse(_lines[i + 1]);
-            i += _tempLength;
+            int _dependCount = int.Parse(_lines[i + 1]);
+            i += _dependCount;
         }
 
         return _abNames;
