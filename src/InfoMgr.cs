@@ -243,7 +243,7 @@ public class InfoMgr : MonoSingleton<InfoMgr>
         SQLiteHelper.Instance.ExecuteQuery("delete from SaveRole;");
         SQLiteHelper.Instance.CloseConnection();
         RoleInfo _info = null;
-        int _testi = 0;
+        int _newOnlyId = 0;
         // Uses role IDs 1..count directly, so with count 1 the first role must have ID 1 and must
         // not be a Boss or nothing is added.
         for (int i = 1; i <= count; i++)
@@ -260,7 +260,7 @@ public class InfoMgr : MonoSingleton<InfoMgr>
             };
             // The new OnlyID is not stored in SaveRoles here; LoadSaveRoleFromDB reads these rows
             // back from the table afterwards.
-            AddSaveRoleIntoDb(sriToDb, out _testi);
+            AddSaveRoleIntoDb(sriToDb, out _newOnlyId);
             if (!Infos.UnlockWhelps.Contains(sriToDb.RoleId))
                 Infos.UnlockWhelps.Add(sriToDb.RoleId);
         }
@@ -620,15 +620,15 @@ public class InfoMgr : MonoSingleton<InfoMgr>
         }
         // Rewrites happen after reading finishes, on the same open connection, so the reader is
         // not mixed with updates.
-        foreach(int removeId in nobomb)
+        foreach(int onlyId in nobomb)
         {
             // Ordinal 4 is the BombID column in Ordinals.
-            ExecuteUpdateSaveRoleIntoDb(SaveRoles[removeId], new int[] { 4 });
+            ExecuteUpdateSaveRoleIntoDb(SaveRoles[onlyId], new int[] { 4 });
         }
-        foreach (int removeId in notalent)
+        foreach (int onlyId in notalent)
         {
             // Ordinal 2 is the Talent column in Ordinals.
-            ExecuteUpdateSaveRoleIntoDb(SaveRoles[removeId], new int[] { 2 });
+            ExecuteUpdateSaveRoleIntoDb(SaveRoles[onlyId], new int[] { 2 });
         }
 
         SQLiteHelper.Instance.CloseConnection();

@@ -602,17 +602,17 @@ public class CompoundMgr : Singleton<CompoundMgr>
         {
             AllLv.Add(item, new List<RoleInfo>());
         }
-        foreach (var item in MonoSingleton<InfoMgr>.Instance.AllLevels.Values)
+        foreach (var roles in MonoSingleton<InfoMgr>.Instance.AllLevels.Values)
         {
-            foreach (var item2 in item)
+            foreach (var role in roles)
             {
-                if (item2.CatchType == RoleInfo.RoleCatchType.Humanoid)
+                if (role.CatchType == RoleInfo.RoleCatchType.Humanoid)
                 {
-                    HumanoidWhelp.Add(item2.Level, item2);
+                    HumanoidWhelp.Add(role.Level, role);
                 }
                 else
                 {
-                    AllLv[item2.Level].Add(item2);
+                    AllLv[role.Level].Add(role);
                 }
             }
         }
@@ -665,8 +665,7 @@ public class CompoundMgr : Singleton<CompoundMgr>
         // level's normal roles.
         if (HumanoidWhelpProbability.ContainsKey(tarLv)) //存在人形
         {
-            var h = Tools.GetRandom();
-            if (h < HumanoidWhelpProbability[tarLv])
+            if (Tools.GetRandom() < HumanoidWhelpProbability[tarLv])
             {
                 res = HumanoidWhelp[tarLv];
                 return true;
