@@ -14,9 +14,9 @@ public class CheckGameObjectsActive : Action {
         }
 
         // Fails as soon as any one object is active in the hierarchy.
-        foreach (var @var in Target.Value)
+        foreach (var go in Target.Value)
         {
-            if (@var.activeInHierarchy)
+            if (go.activeInHierarchy)
             {
                 return TaskStatus.Failure;
 

@@ -20,9 +20,9 @@ public static class FileHelper
 			Directory.Delete(subdir, true);
 		}
 		//删除dir文件夹下的所有文件.
-		foreach (var subdir in Directory.GetFiles(dir))
+		foreach (var file in Directory.GetFiles(dir))
 		{
-			File.Delete(subdir);
+			File.Delete(file);
 		}
 	}
 

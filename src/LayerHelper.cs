@@ -48,9 +48,9 @@ public static class LayerHelper
 		return (target & layerMask) == layerMask;
 	}
 
-	public static bool CheckLayer(this GameObject go, int layerMaskIndex)
+	public static bool CheckLayer(this GameObject go, int layerIndex)
 	{
 		// Takes a layer index, not a mask.
-		return go.layer == layerMaskIndex;
+		return go.layer == layerIndex;
 	}
 }

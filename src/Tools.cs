@@ -599,7 +599,6 @@ public static class Tools
     /// <returns></returns>
     public static TalentData[] DeserializeTalent(this string talent)
     {
-        TalentData data;
         char cSplit = ',';
         char talentSplit = ':';
         try
@@ -617,8 +616,7 @@ public static class Tools
                 {
                     lv = Mathf.Clamp(lv, 1, TalentMgr.GetTalentInfo(type).MaxLv);
                 }
-                data = new TalentData(type, lv);
-                result.Add(data);
+                result.Add(new TalentData(type, lv));
             }
             return result.ToArray();
         }
