@@ -260,8 +260,7 @@ public class DatabaseTest : MonoBehaviour
 		}
 		if (!w.isDone)
 			yield return null;
-		var tempBytes = w.bytes;
-		WriteText(tempBytes, "This is Load By TestText.txt:\r\n");
+		WriteText(w.bytes, "This is Load By TestText.txt:\r\n");
 	}
 
 	void WriteText(byte[] bStream, string testBegin = "This Text Begin..       end.\r\n这是第二行a ！、、、、end。")

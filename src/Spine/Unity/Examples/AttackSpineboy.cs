@@ -25,7 +25,7 @@ namespace Spine.Unity.Examples
                     spineboy.AnimationState.AddAnimation(0, "idle", true, 0f);
                     // Ten presses take health from 100 to 0; for example, 70 health fills the
                     // gauge to 0.7.
-                    gauge.fillPercent = (float)currentHealth / 100;
+                    gauge.fillPercent = (float)currentHealth / maxHealth;
                 }
                 else if (currentHealth >= 0)
                 {
